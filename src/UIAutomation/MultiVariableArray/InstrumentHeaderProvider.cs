@@ -1,0 +1,47 @@
+using torneTec.Common.CmnDSTypes;
+using torneTec.Common.Language;
+using torneTec.Runtime.InteropServices;
+using torneTec.Runtime.InteropServices.BehaviorModes;
+using torneTec.Runtime.InteropServices.Collections;
+using torneTec.Runtime.InteropServices.Constants;
+using torneTec.Runtime.InteropServices.Exceptions;
+using torneTec.Runtime.InteropServices.Utility;
+using torneTec.Visualization.Instruments.Header;
+using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.UIAutomation.MultiVariableArray;
+using torneTec.Visualization.UIAutomation.MultiVariableArray.SubControls;
+using System.Windows.Automation.Provider;
+using System.Windows;
+
+namespace torneTec.Visualization.UIAutomation.MultiVariableArray
+{
+    /// <summary>
+    /// Header band at the top of the instrument, the first child of the root.
+    /// </summary>
+    public class InstrumentHeaderProvider : BaseProvider
+    {
+        public override Rect BoundingRectangle => GetBounds();
+        public override string Name => "Header";
+        private VariableArrayInstrumentProvider ParentProvider { get; }
+
+        public InstrumentHeaderProvider(VariableArrayInstrumentProvider parentProvider)
+        {
+            ParentProvider = parentProvider;
+        }
+
+        public override IRawElementProviderFragment? GetNextSibling() => ParentProvider.VariableRowArrayProvider;
+
+        public override IRawElementProviderFragment? GetParent() => ParentProvider;
+
+        /// <summary>
+        /// Takes the instrument's full rectangle and keeps only its top, cut to the header's
+        /// height, because the root's bounds already include the header.
+        /// </summary>
+        private Rect GetBounds()
+        {
+            Rect bounds = ParentProvider.BoundingRectangle;
+            bounds.Height = ParentProvider.Instrument.Header.Bounds.Height;
+            return bounds;
+        }
+    }
+}
