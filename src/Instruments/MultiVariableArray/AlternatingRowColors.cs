@@ -7,7 +7,6 @@ using System.Runtime.CompilerServices;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Common.Automation;
-using torneTec.Visualization.Instruments.MultiVariableArray.XMLDeserialization;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {

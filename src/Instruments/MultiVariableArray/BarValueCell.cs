@@ -6,7 +6,6 @@ using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
-using torneTec.Visualization.Instruments.MultiVariableArray.Tools;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using torneTec.Visualization.Common;
 using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Layouter;
-using torneTec.Visualization.Variables;
 using Message = System.Windows.Forms.Message;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;

@@ -11,7 +11,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
   using torneTec.Common.Automation.Enums;
   using torneTec.Visualization.Automation;
   using torneTec.Visualization.Automation.Internal;
-  using torneTec.Visualization.Framework;
   using torneTec.Visualization.PropertyGrid;
 
   /// <summary>

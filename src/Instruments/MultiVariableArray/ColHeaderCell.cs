@@ -10,7 +10,6 @@ using System.Drawing;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Runtime.Serialization;
-using torneTec.Visualization.Logging;
 using torneTec.Common.Automation;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray

@@ -10,7 +10,6 @@ using System.Runtime.Serialization;
 using torneTec.Visualization.Renderer;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.Automation;
-using torneTec.Visualization.Logging;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
 

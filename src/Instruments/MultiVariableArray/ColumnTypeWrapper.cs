@@ -1,4 +1,3 @@
-using torneTec.Model.Visualization;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray

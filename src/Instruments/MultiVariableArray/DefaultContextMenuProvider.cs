@@ -1,6 +1,5 @@
 using System.Drawing;
 using System.Windows.Forms;
-using torneTec.Visualization.Container;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {

@@ -5,7 +5,6 @@ using System.Windows.Forms;
 using torneTec.Visualization.Common;
 using torneTec.Visualization.Layouter;
 using torneTec.Visualization.Renderer;
-using torneTec.Visualization.Variables;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;
 

@@ -4,10 +4,8 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using torneTec.Runtime.InstrumentHandling.InstrumentHeader;
 using torneTec.Runtime.InstrumentHandling.VisualizationTypeDefinitions.Extensions;
 
-using torneTec.Runtime.InstrumentHandling.VisualizationCommonClasses.Automation.Dispatchable;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;
 

@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using torneTec.Runtime.InstrumentHandling.VisualizationCommonClasses.Automation.Dispatchable;
 using torneTec.Runtime.InstrumentHandling.VisualizationTypeDefinitions.Extensions;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;

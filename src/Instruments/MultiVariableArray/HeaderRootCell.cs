@@ -5,8 +5,6 @@ using System.Runtime.Serialization;
 using System.Security;
 using System.Security.Permissions;
 using System.Windows.Forms;
-using torneTec.Runtime.InstrumentHandling.VisualizationCommonClasses.Automation.Dispatchable;
-using torneTec.Runtime.Utility;
 using torneTec.Visualization.Common;
 using torneTec.Visualization.Layouter;
 

@@ -7,7 +7,7 @@ using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
-using torneTec.Common.Automation.STAInvoker;
+using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.VariableAccessLib;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray

@@ -2,8 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using torneTec.Common.Types.Renderer;
 using torneTec.Visualization.Common;
-using torneTec.Visualization.Variables;
-using torneTec.Visualization.Variables.Values;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;
 

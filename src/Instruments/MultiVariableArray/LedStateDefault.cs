@@ -1,11 +1,9 @@
 using torneTec.Common.Automation;
-using torneTec.Runtime.InteropServices;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.Instruments.Misc;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 using torneTec.Visualization.PropertyGrid;
-using torneTec.Visualization.VisualizationHelpDocument;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -15,7 +13,6 @@ using System.Runtime.Serialization;
 using System.Windows.Automation;
 using System.Windows.Forms;
 using Visualization.ExtensionMethods;
-using Visualization.VisualizationCommonClasses;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {

@@ -17,7 +17,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
   using PropertyGrid.Dialogs;
 
   using Properties;
-  using VariableAccess;
 
   /// <summary>
   /// A value cell that acts as a multi-state led.

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using torneTec.Visualization.Instruments.Cells;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using torneTec.Common.Automation;

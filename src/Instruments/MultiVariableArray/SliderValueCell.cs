@@ -6,7 +6,6 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
-using torneTec.Instrumentation;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 

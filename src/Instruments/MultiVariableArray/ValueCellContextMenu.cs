@@ -1,4 +1,3 @@
-using torneTec.Model.Visualization;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 using System;
 using System.Linq;

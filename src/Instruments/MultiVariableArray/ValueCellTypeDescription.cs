@@ -1,6 +1,3 @@
-using torneTec.Model;
-using torneTec.Model.Extension.MultiVariableArray;
-using torneTec.Model.Visualization;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray

@@ -3,10 +3,8 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using torneTec.Visualization.Automation;
-using torneTec.Visualization.Expressions;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 using torneTec.Visualization.Layouter;
-using torneTec.Visualization.Util.Extensions;
 
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;

@@ -17,7 +17,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     using torneTec.Common.Automation.Enums;
     using torneTec.Common.Interop.Win32Native;
     using torneTec.Common.Keyboard;
-    using torneTec.Common.Types.Automation.Events;
     using torneTec.Common.UndoService;
     using torneTec.Common.VariableAccessLib;
     using torneTec.Visualization.Automation;
@@ -28,8 +27,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     using torneTec.Visualization.Instruments.Header;
     using torneTec.Visualization.Instruments.MultiVariableArray.Instrument;
     using torneTec.Visualization.Instruments.MultiVariableArray.Navigator;
-    using torneTec.Visualization.Instruments.MultiVariableArray.PropertyGrid;
-    using torneTec.Visualization.Instruments.MultiVariableArray.UI;
     using torneTec.Visualization.Instruments.VariableVisualization;
     using torneTec.Visualization.Layouter;
     using torneTec.Visualization.Navigator;
@@ -38,7 +35,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     using torneTec.Visualization.Searching;
     using torneTec.Visualization.UIAutomation;
     using COMEvents = torneTec.Visualization.Automation.COMEvents;
-    using ExtensionMethods = torneTec.Visualization.ExtensionMethods;
 
     /// <summary>
     /// VariableArray Instrument Class

@@ -6,28 +6,19 @@ using System.Runtime.InteropServices;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using torneTec;
-using torneTec.ControlDesk.VariableAccessManager;
-using torneTec.ControlDesk.VariableAccessManager.StandardInterface;
 using torneTec.Common;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
 using torneTec.Common.DataTypes;
-using torneTec.Common.Runtime;
 using torneTec.Visualization;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
-using torneTec.Visualization.Instruments.MultiVariableArray.Data;
-using torneTec.Visualization.Instruments.MultiVariableArray.Help;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 using torneTec.Visualization.Instruments.Messages;
 using torneTec.Visualization.Layouter;
-using torneTec.Visualization.Logging;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.PropertyGrid;
-using torneTec.Visualization.PropertyGrid.Editors;
-using torneTec.Visualization.PropertyGrid.EquationStorage.EquationControl;
-using torneTec.Visualization.PropertyGrid.EquationStorage.TypeConverter;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {

@@ -1,11 +1,3 @@
-using torneTec.Common.CmnDSTypes;
-using torneTec.Common.Language;
-using torneTec.Runtime.InteropServices;
-using torneTec.Runtime.InteropServices.BehaviorModes;
-using torneTec.Runtime.InteropServices.Collections;
-using torneTec.Runtime.InteropServices.Constants;
-using torneTec.Runtime.InteropServices.Exceptions;
-using torneTec.Runtime.InteropServices.Utility;
 using torneTec.Visualization.Instruments.Header;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using System.Windows.Automation.Provider;

@@ -1,14 +1,6 @@
 using System.Windows.Automation.Provider;
 using System.Windows;
 using System.Drawing;
-using torneTec.Common.CmnDSTypes;
-using torneTec.Common.Language;
-using torneTec.Runtime.InteropServices;
-using torneTec.Runtime.InteropServices.BehaviorModes;
-using torneTec.Runtime.InteropServices.Collections;
-using torneTec.Runtime.InteropServices.Constants;
-using torneTec.Runtime.InteropServices.Exceptions;
-using torneTec.Runtime.InteropServices.Utility;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.Header;
 using torneTec.Visualization.Instruments.MultiVariableArray;

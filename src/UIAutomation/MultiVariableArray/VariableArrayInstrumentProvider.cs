@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using System.Windows.Automation.Provider;
-using torneTec.Foundation.UIAutomation;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.Layouter;

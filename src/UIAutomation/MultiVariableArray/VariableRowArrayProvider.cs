@@ -1,14 +1,5 @@
-using torneTec.Common.CmnDSTypes;
-using torneTec.Common.Language;
-using torneTec.Runtime.InteropServices;
-using torneTec.Runtime.InteropServices.BehaviorModes;
-using torneTec.Runtime.InteropServices.Collections;
-using torneTec.Runtime.InteropServices.Constants;
-using torneTec.Runtime.InteropServices.Exceptions;
-using torneTec.Runtime.InteropServices.Utility;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.UIAutomation.MultiVariableArray;
-using torneTec.Visualization.UIAutomation.MultiVariableArray.SubControls;
 using System.Windows.Automation.Provider;
 using System.Windows;
 using System.Drawing;

@@ -9,7 +9,6 @@ using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
 using torneTec.Visualization.Instruments.Navigator;
 using torneTec.Visualization.Instruments.Navigator.Commands;
-using torneTec.Visualization.Instruments.VarArray;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.Searching;
 

@@ -1,7 +1,6 @@
 using System;
 
 using torneTec.Common.VariableAccessLib;
-using torneTec.Common.VariableAccessLib.Automation;
 using torneTec.Visualization.Instruments.Navigator;
 using torneTec.Visualization.Instruments.VarArray.Navigator;
 using torneTec.Visualization.Navigator;
