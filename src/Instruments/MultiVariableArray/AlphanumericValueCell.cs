@@ -561,7 +561,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 switch (newMode)
                 {
-                    case ValueConversionMode.Off:
+                    case ValueConversionMode.Source:
                         if (this.VariableManager.ConvertedDisplayFormat is IDisplayFormatEvents convertedDisplayFormat)
                         {
                             convertedDisplayFormat.DisplayFormatChanged -= new DisplayFormatChangedEventHandler(OnDisplayFormatChanged);
@@ -571,7 +571,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                             sourceDisplayFormat.DisplayFormatChanged += new DisplayFormatChangedEventHandler(OnDisplayFormatChanged);
                         }
                         break;
-                    case ValueConversionMode.Scaling:
+                    case ValueConversionMode.Converted:
                         if (this.VariableManager.SourceDisplayFormat is IDisplayFormatEvents sourceDisplayFormat2)
                         {
                             sourceDisplayFormat2.DisplayFormatChanged -= new DisplayFormatChangedEventHandler(OnDisplayFormatChanged);
@@ -596,7 +596,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             if (this.VariableManager is not null)
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Off)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     if (this.VariableManager.SourceDisplayFormat is IDisplayFormatEvents iDisplayFormatEvents)
                     {
@@ -618,7 +618,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             if (this.VariableManager is not null)
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Off)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     if (this.VariableManager.SourceDisplayFormat is IDisplayFormatEvents iDisplayFormatEvents)
                     {

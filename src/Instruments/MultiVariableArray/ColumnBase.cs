@@ -657,8 +657,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// </summary>
         public void OptimizeColumnWidthLeft()
         {
-            // Leftmost columns have no left neighbour, so nothing happens then.
-            ColumnBase leftColumn = VariableArray.Columns.GetColumnLeft(this);
+            // The first column's left neighbour is the row header. A column outside the collection
+            // has none, so nothing happens then.
+            IColumn leftColumn = VariableArray.Columns.GetColumnLeft(this);
 
             leftColumn?.OptimizeColumnWidth();
         }

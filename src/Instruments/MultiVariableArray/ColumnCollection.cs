@@ -56,11 +56,11 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         #region AutomationMethods
 
-        Automation.IViColumn Automation.IViColumns.Add(Common.Automation.Enums.VariableArrayColumnTypeConstants VariableArrayColumnType)
+        Automation.IViColumn Automation.IViColumns.Add(torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants VariableArrayColumnType)
         {
             if (m_STAInvoker.InvokeRequired)
             {
-                STAInvoker.STACallWrapper<Automation.IViColumn, Common.Automation.Enums.VariableArrayColumnTypeConstants> wrapper = delegate(Common.Automation.Enums.VariableArrayColumnTypeConstants x) { return ((Automation.IViColumns)this).Add(x); };
+                STAInvoker.STACallWrapper<Automation.IViColumn, torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants> wrapper = delegate(torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants x) { return ((Automation.IViColumns)this).Add(x); };
                 return (Automation.IViColumn)m_STAInvoker.Call(wrapper, VariableArrayColumnType);
             }
 
@@ -447,29 +447,29 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         #region IColumnsInternal implementation
 
-        Automation.IViColumn Automation.Internal.IColumnsInternal.Add(Common.Automation.Enums.VariableArrayColumnTypeConstants variableArrayColumnType)
+        Automation.IViColumn Automation.Internal.IColumnsInternal.Add(torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants variableArrayColumnType)
         {
             Automation.IViColumn retVal = null;
             // Column type values not listed here give null and add no column.
             switch (variableArrayColumnType)
             {
-                case Common.Automation.Enums.VariableArrayColumnTypeConstants.VariableArrayColumnTypeIndicator:  
+                case torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants.IndicatorCell:  
                     retVal = Add(ColumnTypes.Indicator);
                     break;
 
-                case Common.Automation.Enums.VariableArrayColumnTypeConstants.VariableArrayColumnTypeLabel:
+                case torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants.LabelCell:
                     retVal = Add(ColumnTypes.Label);
                     break;
 
-                case Common.Automation.Enums.VariableArrayColumnTypeConstants.VariableArrayColumnTypeMinMax:    
+                case torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants.MinMaxCell:    
                     retVal = Add(ColumnTypes.MinMax);
                     break;
 
-                case Common.Automation.Enums.VariableArrayColumnTypeConstants.VariableArrayColumnTypeRangeCheck:   
+                case torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants.RangeCheckCell:   
                     retVal = Add(ColumnTypes.RangeCheck);
                     break;
 
-                case Common.Automation.Enums.VariableArrayColumnTypeConstants.VariableArrayColumnTypeValue:
+                case torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants.ValueCell:
                     retVal = Add(ColumnTypes.Value);
                     break;
             }

@@ -1,4 +1,5 @@
 using System.Windows.Forms;
+using torneTec.Visualization.Instruments.VariableVisualization;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray;
 

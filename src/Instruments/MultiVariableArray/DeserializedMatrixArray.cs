@@ -105,8 +105,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
       variableArrayInstrument.VariableRowArray.Columns.Add(ColumnTypes.Label);
       ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).Label =
         "{%BLOCK%}/{%VARIABLE%}";
-      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).UseStringAbbreviation =
-        true;
+      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).TextAbbreviationRule =
+        torneTec.Common.Automation.Enums.TextAbbreviationRule.PathEllipsis;
       variableArrayInstrument.VariableRowArray.Columns[1].Width =
         (int)(((SubInstrComponentReader)reader.SubInstrBase.ColumnsImpl.SubInstrVarName).
           RelativeWidth * width / 100);
@@ -145,8 +145,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
       variableArrayInstrument.VariableRowArray.Columns.Add(ColumnTypes.Label);
       ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).Label =
         "{%BLOCK%}/{%VARIABLE%}";
-      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).UseStringAbbreviation =
-        true;
+      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).TextAbbreviationRule =
+        torneTec.Common.Automation.Enums.TextAbbreviationRule.PathEllipsis;
       variableArrayInstrument.VariableRowArray.Columns[1].Width =
         (int)(((SubInstrComponentReader)reader.SubInstrBase.ColumnsImpl.SubInstrVarName).
           RelativeWidth * width / 100);
@@ -176,8 +176,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
       variableArrayInstrument.VariableRowArray.Columns.Add(ColumnTypes.Label);
       ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).Label =
         "{%BLOCK%}/{%VARIABLE%}";
-      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).UseStringAbbreviation =
-        true;
+      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).TextAbbreviationRule =
+        torneTec.Common.Automation.Enums.TextAbbreviationRule.PathEllipsis;
       variableArrayInstrument.VariableRowArray.Columns[1].Width =
         (int)(((SubInstrComponentReader)reader.SubInstrBase.ColumnsImpl.SubInstrVarName).
           RelativeWidth * width / 100);
@@ -204,7 +204,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
     void
     ConfigureForMatrixArray() {
       variableArrayInstrument.VariableRowArray.Columns.Clear();
-      variableArrayInstrument.VariableRowArray.Header.ColHeader.Height = 0;
+      variableArrayInstrument.VariableRowArray.Header.ColumnHeader.Height = 0;
       variableArrayInstrument.VariableRowArray.Header.RowHeader.Width = 0;
 
       variableArrayInstrument.InstrumentBorder.Enabled = false;
@@ -228,8 +228,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
       variableArrayInstrument.VariableRowArray.Columns.Add(ColumnTypes.Label);
       ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).Label =
         "{%BLOCK%}/{%VARIABLE%}";
-      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).UseStringAbbreviation =
-        true;
+      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).TextAbbreviationRule =
+        torneTec.Common.Automation.Enums.TextAbbreviationRule.PathEllipsis;
       variableArrayInstrument.VariableRowArray.Columns[1].Width =
         (int)(((SubInstrComponentReader)reader.SubInstrBase.ColumnsImpl.SubInstrVarName).
           RelativeWidth * width / 100);
@@ -259,8 +259,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
       variableArrayInstrument.VariableRowArray.Columns.Add(ColumnTypes.Label);
       ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).Label =
         "{%BLOCK%}/{%VARIABLE%}";
-      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).UseStringAbbreviation =
-        true;
+      ((LabelColumn)variableArrayInstrument.VariableRowArray.Columns[1]).TextAbbreviationRule =
+        torneTec.Common.Automation.Enums.TextAbbreviationRule.PathEllipsis;
       variableArrayInstrument.VariableRowArray.Columns[1].Width =
         (int)(((SubInstrComponentReader)reader.SubInstrBase.ColumnsImpl.SubInstrVarName).
           RelativeWidth * width / 100);

@@ -51,7 +51,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       // For Unknown types DeserializedSubInstrument and all highlight values stay null.
       switch (m_InstrumentType)
       {
-        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.NumericEdit:
+        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.NumericInput:
           m_DeserializedSubInstrument = new torneTec.Visualization.Instruments.MFCDeserialization.NumericInput2CtrlReader(stream);
           // The highlight values are read only when the reader produced a SubInstrBase. Otherwise
           // they stay null, so callers can tell "not stored" apart from an explicit false or a
@@ -63,7 +63,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             this.m_HighlightedForegroundColor = ((torneTec.Visualization.Instruments.MFCDeserialization.NumericInput2CtrlReader)this.m_DeserializedSubInstrument).SubInstrBase.Configuration.HighlightedForegroundColor;
           }
           break;
-        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.MultiStateLed:
+        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.MultiStateLED:
           m_DeserializedSubInstrument = new torneTec.Visualization.Instruments.MFCDeserialization.MultiStateLEDCtrlReader(stream);
           if (((torneTec.Visualization.Instruments.MFCDeserialization.MultiStateLEDCtrlReader)m_DeserializedSubInstrument).SubInstrBase != null)
           {
@@ -72,7 +72,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             this.m_HighlightedForegroundColor = ((torneTec.Visualization.Instruments.MFCDeserialization.MultiStateLEDCtrlReader)this.m_DeserializedSubInstrument).SubInstrBase.Configuration.HighlightedForegroundColor;
           }
           break;
-        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.Display2:
+        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.Display:
           m_DeserializedSubInstrument = new torneTec.Visualization.Instruments.MFCDeserialization.Display2CtrlReader(stream);
           if (((torneTec.Visualization.Instruments.MFCDeserialization.Display2CtrlReader)m_DeserializedSubInstrument).SubInstrBase != null)
           {
@@ -81,7 +81,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             this.m_HighlightedForegroundColor = ((torneTec.Visualization.Instruments.MFCDeserialization.Display2CtrlReader)this.m_DeserializedSubInstrument).SubInstrBase.Configuration.HighlightedForegroundColor;
           }
           break;
-        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.Bitfield:
+        case torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.BitfieldEditor:
           m_DeserializedSubInstrument = new torneTec.Visualization.Instruments.MFCDeserialization.BitfieldEditorCtrlReader(stream);
           if (((torneTec.Visualization.Instruments.MFCDeserialization.BitfieldEditorCtrlReader)m_DeserializedSubInstrument).SubInstrBase != null)
           {
@@ -106,9 +106,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     }
 
     /// <summary>
-    /// The object's runtime type matches InstrumentType: NumericEdit gives a
-    /// NumericInput2CtrlReader, MultiStateLed a MultiStateLEDCtrlReader, Display2 a
-    /// Display2CtrlReader, Bitfield a BitfieldEditorCtrlReader and Bar a BarCtrlReader.
+    /// The object's runtime type matches InstrumentType: NumericInput gives a
+    /// NumericInput2CtrlReader, MultiStateLED a MultiStateLEDCtrlReader, Display a
+    /// Display2CtrlReader, BitfieldEditor a BitfieldEditorCtrlReader and Bar a BarCtrlReader.
     /// </summary>
     public object DeserializedSubInstrument
     {
@@ -193,18 +193,18 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
          instrumentGuid.Equals(new Guid("8C970FCA-C298-425E-83CD-B594E41707A4")) ||
          instrumentGuid.Equals(new Guid("70586EB9-E240-4eb0-AC4B-BF326AB1A5F9")))
       {
-        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.NumericEdit;
+        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.NumericInput;
       }
       else if (instrumentGuid.Equals(new Guid("A021C236-47C5-45D9-ADE3-6121C655094A")) ||
               instrumentGuid.Equals(new Guid("318c241e-4822-4c0e-a550-69822caf48cc")) ||
               instrumentGuid.Equals(new Guid("75145DAA-B748-4d08-83AB-A77F5626C72E")))
       {
-        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.MultiStateLed;
+        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.MultiStateLED;
       }
       else if (instrumentGuid.Equals(new Guid("86A0D0B8-F30A-48c6-A1DE-3F685E890D3C")) ||
               instrumentGuid.Equals(new Guid("41F77DAB-3039-11D6-9E51-0060978046D1")))
       {
-        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.Display2;
+        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.Display;
       }
       else if (instrumentGuid.Equals(new Guid("C1749FC5-A5AC-4071-92ED-AB8F977080FA")) ||
               instrumentGuid.Equals(new Guid("29D020E1-81DF-11d6-9EA6-0060978046D1")))
@@ -214,7 +214,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       else if (instrumentGuid.Equals(new Guid("AA6AA4EC-031E-426c-A954-C89AF2CB4CAC")) ||
               instrumentGuid.Equals(new Guid("AD07E7FB-6C67-4fa7-91F7-5E6046652CF2")))
       {
-        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.Bitfield;
+        m_InstrumentType = torneTec.Visualization.Instruments.MFCDeserialization.SubInstrumentType.BitfieldEditor;
       }
     }
 

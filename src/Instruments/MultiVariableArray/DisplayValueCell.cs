@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using torneTec.Common.Automation;
+using torneTec.Visualization.Automation.Internal;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {
@@ -25,15 +26,15 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         #region AutomationProperties
 
-        Common.Automation.Enums.VariableArrayCellTypeConstants Automation.IViDisplayCell.CellType
+        torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants Automation.IViDisplayCell.CellType
         {
             get
             {
                 // Calls that arrive off the UI thread run this same getter again on the UI thread.
                 if (m_STAInvoker.InvokeRequired)
                 {
-                    STAInvoker.STACallWrapper<Common.Automation.Enums.VariableArrayCellTypeConstants> wrapper = delegate { return ((Automation.IViDisplayCell)this).CellType; };
-                    return (Common.Automation.Enums.VariableArrayCellTypeConstants)m_STAInvoker.Call(wrapper);
+                    STAInvoker.STACallWrapper<torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants> wrapper = delegate { return ((Automation.IViDisplayCell)this).CellType; };
+                    return (torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants)m_STAInvoker.Call(wrapper);
                 }
 
                 using (new AutomationFlag(true))
@@ -276,7 +277,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             if (this.VariableManager != null)
             {
-                if (newMode == ValueConversionMode.SourceValue)
+                if (newMode == ValueConversionMode.Source)
                 {
                     IDisplayFormatEvents events = this.VariableManager.ConvertedDisplayFormat as IDisplayFormatEvents;
                     if (events != null)
@@ -289,7 +290,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                         events.DisplayFormatChanged += OnDisplayFormatChanged;
                     }
                 }
-                else if (newMode == ValueConversionMode.ConvertedValue)
+                else if (newMode == ValueConversionMode.Converted)
                 {
                     IDisplayFormatEvents events = this.VariableManager.SourceDisplayFormat as IDisplayFormatEvents;
                     if (events != null)
@@ -311,7 +312,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             if (this.VariableManager != null)
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.SourceValue)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     IDisplayFormatEvents events = this.VariableManager.SourceDisplayFormat as IDisplayFormatEvents;
                     if (events != null)
@@ -339,7 +340,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             if (this.VariableManager != null)
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.SourceValue)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     IDisplayFormatEvents events = this.VariableManager.SourceDisplayFormat as IDisplayFormatEvents;
                     if (events != null)

@@ -41,6 +41,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         Forced = 2
     }
 
+    /// <summary>
+    /// Numeric values are fixed; Off must stay 0 so an uninitialised field, including after
+    /// deserialization before InitIndicatorCell runs, means no proposed-value icon.
+    /// </summary>
     public enum ProposedCalibrationState
     {
         Off = 0,

@@ -9,20 +9,10 @@ using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
 using static torneTec.Common.Automation.STAInvoker;
 using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization.Renderer;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {
-    /// <summary>
-    /// Numeric values are fixed; Off must stay 0 so an uninitialised field, including after
-    /// deserialization before InitIndicatorCell runs, means no proposed-value icon.
-    /// </summary>
-    enum ProposedCalibrationState
-    {
-        Off = 0,
-        ActiveUnchanged = 1,
-        ActiveChanged = 2
-    }
-
     /// <summary>
     /// A VariableArray cell that indicates current page, tendency and proposed values.
     /// </summary>
@@ -134,7 +124,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             get
             {
-                return VariableArrayCellTypeConstants.Indicator;
+                return VariableArrayCellTypeConstants.vactIndicator;
             }
         }
 

@@ -96,7 +96,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 		{
 			get
 			{
-				return CommonTypes.VariableArrayColumnTypeConstants.vactLabel;
+				return CommonTypes.VariableArrayColumnTypeConstants.LabelCell;
 			}
 		}
 

@@ -2,6 +2,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 {
   using System;
   using System.ComponentModel;
+  using System.ComponentModel.Design;
   using System.Drawing;
   using System.Drawing.Design;
   using System.Runtime.InteropServices;
@@ -10,9 +11,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
   using Automation;
   using Automation.Internal;
-  using Common.Automation;
-  using Common.Automation.Enums;
-  using Common.VariableAccessLib;
+  using torneTec.Common.Automation;
+  using torneTec.Common.Automation.Enums;
+  using torneTec.Common.VariableAccessLib;
   using PropertyGrid;
   using PropertyGrid.Dialogs;
 
@@ -302,9 +303,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       get
       {
         ValueConversionMode conversionMode = this.VariableManager.ValueConversionMode;
-        // This must stay consistent with Value: for the bit conversions in intern mode, the ranges
+        // This must stay consistent with Value: for the bit conversions in converted mode, the ranges
         // are checked against the source value, so the mode reports Source.
-        if(conversionMode == ValueConversionMode.Intern)
+        if(conversionMode == ValueConversionMode.Converted)
         {
           if(this.VariableManager.ConversionType == VaVariableConversionTypeConstants.VA_PHYS_VALUE_AS_BIT ||
             this.VariableManager.ConversionType == VaVariableConversionTypeConstants.VA_PHYS_VALUE_TO_BITPATTERN)
@@ -433,7 +434,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
       // The value-change event is raised only for changes that did not come from automation calls,
       // which set the automation flag.
-      if(!torneTec.Visualization.AutomationFlag.IsAutomated)
+      if(!torneTec.Common.Automation.AutomationFlag.IsAutomated)
       {
         this.OnValueChangeInternal(this, EventArgs.Empty);
       }

@@ -3,12 +3,14 @@ using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
+using torneTec.Common.Automation;
 using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Common;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.ScalePainterClasses;
 using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.Instruments.VariableVisualization;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {
@@ -75,7 +77,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       {
         // Min and Max are ordered here, so a user who enters a minimum above the maximum still
         // gets a valid range, e.g. Min 10, Max 2 gives CurrentMax 10.
-        if (VariableManager.ValueConversionMode == ValueConversionMode.unconverted)
+        if (VariableManager.ValueConversionMode == ValueConversionMode.Source)
         {
           return Math.Max(Min.SourceValue, Max.SourceValue);
         }
@@ -94,7 +96,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       {
         // Same ordering as CurrentMax, in the unit chosen by the value conversion mode; e.g. Min
         // 10, Max 2 gives CurrentMin 2.
-        if (VariableManager.ValueConversionMode == ValueConversionMode.unconverted)
+        if (VariableManager.ValueConversionMode == ValueConversionMode.Source)
         {
           return Math.Min(Min.SourceValue, Max.SourceValue);
         }
@@ -624,14 +626,14 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       {
         // Mask variables, and converted mode with unknown or multi-variable calibration
         // conversion, mark the scale invalid.
-        if (VariableManager.VariableCharacteristics == VaVariableCharacteristicsConstants.Mask)
+        if (VariableManager.VariableCharacteristics == VaVariableCharacteristicsConstants.vcMask)
         {
           linearScaleVisualizationState = VisualizationState.Invalid;
         }
         else
           if ((VariableManager.ConversionType == VaVariableConversionTypeConstants.Unknown ||
                VariableManager.ConversionType == VaVariableConversionTypeConstants.MultiVarCalibration) &&
-                VariableManager.ValueConversionMode == ValueConversionMode.converted)
+                VariableManager.ValueConversionMode == ValueConversionMode.Converted)
         {
           linearScaleVisualizationState = VisualizationState.Invalid;
         }

@@ -239,7 +239,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         VariableArrayCellTypeConstants ICellInternal.CellType
         {
-            get { return VariableArrayCellTypeConstants.vaCellMinMax; }
+            get { return VariableArrayCellTypeConstants.vactMinMax; }
         }
 
         double IMinMaxCellInternal.Max

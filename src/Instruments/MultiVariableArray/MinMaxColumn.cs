@@ -46,7 +46,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 		{
 			get
 			{
-				return CommonTypes.VariableArrayColumnTypeConstants.vactMinMax;
+				return CommonTypes.VariableArrayColumnTypeConstants.MinMaxCell;
 			}
 		}
 

@@ -5,6 +5,7 @@ using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.VariableVisualization;
 using torneTec.Visualization.Layouter;
+using torneTec.Visualization.PropertyGrid;
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
@@ -1490,7 +1491,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         newType = ValueCellTypes.Display;
       }
 
-      cell.ChangeCellType(newType);
+      cell.ChangeCellType(newType, false);
       this.Rows[rowIndex][colIndex].IsFocused = true;
     }
     #endregion Methods

@@ -528,7 +528,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 // This reads VariableManager without a null check, so it expects a variable
                 // manager to be assigned.
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.None)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     return this.OffValue.SourceValue;
                 }
@@ -538,7 +538,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             set
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.None)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     this.OffValue.SourceValue = value;
                 }
@@ -553,7 +553,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             get
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.None)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     return this.OnValue.SourceValue;
                 }
@@ -563,7 +563,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             set
             {
-                if (this.VariableManager.ValueConversionMode == ValueConversionMode.None)
+                if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
                 {
                     this.OnValue.SourceValue = value;
                 }

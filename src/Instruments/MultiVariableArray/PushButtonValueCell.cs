@@ -36,7 +36,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// Gets/sets the cell type.
         /// </summary>
         /// <value>celltype</value>
-        Common.Automation.Enums.VariableArrayCellTypeConstants IViPushButtonCell.CellType
+        torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants IViPushButtonCell.CellType
         {
             get
             {
@@ -44,7 +44,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 // calling this same property there, which then takes the direct path below.
                 if (m_STAInvoker.InvokeRequired)
                 {
-                    STAInvoker.STACallWrapper<Common.Automation.Enums.VariableArrayCellTypeConstants> callback = () => ((IViPushButtonCell)this).CellType;
+                    STAInvoker.STACallWrapper<torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants> callback = () => ((IViPushButtonCell)this).CellType;
                     var applyer = m_STAInvoker.Call(callback);
                     return applyer;
                 }
@@ -365,14 +365,14 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 // The variable manager's conversion mode decides which half of the pair is live:
                 // source mode uses the raw value, and every other mode uses the converted value.
-                if (VariableManager.ValueConversionMode != ValueConversionMode.SourceValue)
+                if (VariableManager.ValueConversionMode != ValueConversionMode.Source)
                     return Value.ConvertedValue;
                 else
                     return Value.SourceValue;
             }
             set
             {
-                if (VariableManager.ValueConversionMode == ValueConversionMode.SourceValue)
+                if (VariableManager.ValueConversionMode == ValueConversionMode.Source)
                     Value.SourceValue = value;
                 else
                     Value.ConvertedValue = value;

@@ -8,6 +8,7 @@ using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
+using torneTec.Visualization.Renderer;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {
@@ -316,7 +317,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             }
         }
 
-        VariableArrayCellTypeConstants ICellInternal.CellType => VariableArrayCellTypeConstants.VARARRAY_CELL_RANGE;
+        VariableArrayCellTypeConstants ICellInternal.CellType => VariableArrayCellTypeConstants.vactRangeCheck;
 
         double IRangeBaseInternal.RangeMaxConverted
         {

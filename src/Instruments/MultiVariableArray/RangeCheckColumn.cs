@@ -46,7 +46,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 		{
 			get
 			{
-				return CommonTypes.VariableArrayColumnTypeConstants.vactRangeCheck;
+				return CommonTypes.VariableArrayColumnTypeConstants.RangeCheckCell;
 			}
 		}
 

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 using System.Windows.Forms.VisualStyles;
+using torneTec.Common.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.PropertyGrid;
 using VarViz_VariableAccessLib = torneTec.Common.VariableAccessLib;
@@ -517,16 +518,16 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 // A variable that is only readable cannot be written by a button, so the button
                 // turns read-only.
-                if (this.VariableManager.VariableCharacteristics == VarViz_VariableAccessLib.VaVariableCharacteristicsConstants.VaIsReadable)
+                if (this.VariableManager.VariableCharacteristics == VarViz_VariableAccessLib.VaVariableCharacteristicsConstants.vcReadable)
                 {
                     this.buttonVisualizationState = VisualizationState.ReadOnly;
                 }
                 else if (this.VariableManager.ConversionType == VarViz_VariableAccessLib.VaVariableConversionTypeConstants.VaEnumerationConversion || 
                          this.VariableManager.ConversionType == VarViz_VariableAccessLib.VaVariableConversionTypeConstants.VaBitfieldConversion)
                 {
-                    // Enumeration and bitfield variables shown as text are read-only for buttons;
-                    // other modes keep the base state.
-                    if (this.VariableManager.ValueConversionMode == ValueConversionMode.AsText)
+                    // Enumeration and bitfield variables in converted mode are shown as text, so they are
+                    // read-only for buttons; source mode keeps the base state.
+                    if (this.VariableManager.ValueConversionMode == ValueConversionMode.Converted)
                     {
                         this.buttonVisualizationState = VisualizationState.ReadOnly;
                     }

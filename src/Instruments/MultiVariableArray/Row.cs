@@ -11,6 +11,7 @@ using System.Runtime.Serialization;
 using System.Windows.Forms;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.Instruments.MultiVariableArray.Properties;
 using torneTec.Visualization.PropertyGrid;
 
 [Serializable]
@@ -83,7 +84,7 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 			Cells = new(this);
 			foreach (GridCell cell in list.OfType<GridCell>())
 			{
-				_ = Cells.Add(cell);
+				Cells.Add(cell);
 			}
 		}
 		else if (rowVersion == 3)
@@ -92,7 +93,7 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 			Cells = new(this);
 			foreach (GridCell cell in list)
 			{
-				_ = Cells.Add(cell);
+				Cells.Add(cell);
 			}
 		}
 		else
@@ -673,7 +674,7 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 		IsSelected = true;
 		// Sets only the flag and repaints. It raises no instrument callback and no selection
 		// event, unlike SetSelectionState.
-		VariableArray.Invalidate(new(VariableArray.ContentBoundsLeft,
+		VariableArray.Invalidate(new Rectangle(VariableArray.ContentBoundsLeft,
 			Top - VariableArray.VerticalScrollValue,
 			VariableArray.ContentBoundsRight,
 			Height));
@@ -800,7 +801,7 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 		{
 			PerformActionForNewCell(cell);
 
-			_ = Cells.Add(cell);
+			Cells.Add(cell);
 		}
 	}
 
@@ -853,7 +854,7 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 		}
 
 		isPreSelected = value;
-		VariableArray.Invalidate(new(VariableArray.ContentBoundsLeft,
+		VariableArray.Invalidate(new Rectangle(VariableArray.ContentBoundsLeft,
 			Top - VariableArray.VerticalScrollValue,
 			VariableArray.ContentBoundsRight,
 			Height));
@@ -871,7 +872,7 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 		// selection event.
 		VariableArray.Instrument?.OnRowSelectionStateChanged(this as IViRow, value);
 		
-		VariableArray.Invalidate(new(VariableArray.ContentBoundsLeft,
+		VariableArray.Invalidate(new Rectangle(VariableArray.ContentBoundsLeft,
 			Top - VariableArray.VerticalScrollValue,
 			VariableArray.ContentBoundsRight,
 			Height));

@@ -103,7 +103,7 @@ public class RowHeaderArea : HeaderElement, IColumn, INotifyPropertyChanged
                    bounds,
                    Owner.VariableArray.ColorProvider.HeaderGradientBegin,
                    Owner.VariableArray.ColorProvider.HeaderGradientEnd,
-                   0 ) )
+                   LinearGradientMode.Horizontal ) )
         {
             var cb = new ColorBlend();
             cb.Colors = [

@@ -455,7 +455,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             bool variableManagerIsSupported = false;
             // A null variableInfo passes this check. Bus, structure-array, array-of-structure and
             // structure-element characteristics are rejected here and in ConnectMainVariable.
-            bool variableInfoIsSupported = (variableInfo == null) || ((variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.Bus) && (variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.ArrayOfStructure) && (variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.StructureArray) && (variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.StructureElement));
+            bool variableInfoIsSupported = (variableInfo == null) || ((variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.vcBus) && (variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.vcArrayOfStructure) && (variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.vcStructureArray) && (variableInfo.VariableCharacteristics != VaVariableCharacteristicsConstants.vcStructureElement));
             if (variableInfoIsSupported)
             {
                 var vmVarArray = variableManager as VariableManagerVarArray;
@@ -514,10 +514,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             if (variableInfo != null)
             {
-                if (variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.Bus
-                    || variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.ArrayOfStructure
-                    || variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.StructureArray
-                    || variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.StructureElement)
+                if (variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcBus
+                    || variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcArrayOfStructure
+                    || variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcStructureArray
+                    || variableInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcStructureElement)
                 {
                     throw new ArgumentException("Row does not support this kind of variable.");
                 }

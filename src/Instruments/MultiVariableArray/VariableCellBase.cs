@@ -2,6 +2,9 @@ using System;
 using System.ComponentModel;
 using System.Diagnostics.CodeAnalysis;
 using System.Runtime.Serialization;
+using torneTec.Common.Automation;
+using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.DragAndDrop;
 
 namespace torneTec.Visualization.Instruments.MultiVariableArray
 {

@@ -61,7 +61,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 var varInfo = variableAdapter.VariableAccessor.VariableInfo;
                 // Axis vectors and structure function classes are always rejected before the
                 // connection is asked.
-                if (varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vaVcAxisVector || varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vaVcStructureFuncClass)
+                if (varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcAxisVector || varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcStructureFuncClass)
                 {
                     return false;
                 }
@@ -87,7 +87,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (IsConnected)
             {
                 var varInfo = MainVariableAdapter.VariableAccessor.VariableInfo;
-                if (varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vaVcAxisVector || varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vaVcStructureFuncClass)
+                if (varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcAxisVector || varInfo.VariableCharacteristics == VaVariableCharacteristicsConstants.vcStructureFuncClass)
                 {
                     return false;
                 }

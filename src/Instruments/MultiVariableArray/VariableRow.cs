@@ -10,6 +10,7 @@ using torneTec.Common;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
 using torneTec.Common.DataTypes;
+using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
@@ -35,6 +36,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 		#region Fields
 
 		private readonly RowNavigatorInfo rowNavigatorInfo;
+
+		private DeserializedMatrixArrayRow deserializedMatrixArrayRow;
 
 		private readonly IVariableManagerFactory variableManagerFactory;
 
@@ -403,7 +406,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             IValueChangeProviderInternal parentObject = this.VariableArray;
 
             // Inform parent
-            if (parentObject != null && this.RangeChecker != null && this.RangeChecker.RangeCheckState != RangeCheckState.RegularRangeCheck)
+            if (parentObject != null && this.RangeChecker != null && this.RangeChecker.RangeCheckState != RangeCheckState.Valid)
             {
                 parentObject.OnRangeExceededInternal(this, e);
             }
@@ -523,40 +526,40 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 // exception.
                 switch (variableArrayCellType)
                 {
-                    case VariableArrayValueCellTypeConstants.Alphanumeric:
+                    case VariableArrayValueCellTypeConstants.vavcAlphanumericInput:
                         // The false argument is passed the same way for every type, so scripted
                         // type changes all follow one path.
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.Alphanumeric, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.Bar:
+                    case VariableArrayValueCellTypeConstants.vavcBar:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.Bar, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.Bitfield:
+                    case VariableArrayValueCellTypeConstants.vavcBitfield:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.Bitfield, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.CheckButton:
+                    case VariableArrayValueCellTypeConstants.vavcCheckButton:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.CheckButton, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.Display:
+                    case VariableArrayValueCellTypeConstants.vavcDisplay:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.Display, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.LED:
+                    case VariableArrayValueCellTypeConstants.vavcLED:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.LED, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.OnOffButton:
+                    case VariableArrayValueCellTypeConstants.vavcOnOffButton:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.OnOffButton, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.PushButton:
+                    case VariableArrayValueCellTypeConstants.vavcPushButton:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.PushButton, false);
                         break;
-                    case VariableArrayValueCellTypeConstants.Slider:
+                    case VariableArrayValueCellTypeConstants.vavcSlider:
                         newObject = valueColumn.ChangeCellType(ValueCellTypes.Slider, false);
                         break;
                 }
             }
             else
             {
-                throw new ArgumentException(@"Wrong column type. A ""VariableArrayColumnTypeConstants.Value"" was required.");
+                throw new ArgumentException(@"Wrong column type. A ""VariableArrayColumnTypeConstants.ValueCell"" was required.");
             }
 
             return newObject;
@@ -644,6 +647,76 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             return result;
         }
         #endregion Protected Methods
+
+        #region Initialization
+
+        /// <summary>
+        /// Gets or sets the data of this row read from a layout of the older matrix array control.
+        /// Its highlight settings become the row's custom colours.
+        /// </summary>
+        internal DeserializedMatrixArrayRow DeserializedMatrixArrayRow
+        {
+            get
+            {
+                return this.deserializedMatrixArrayRow;
+            }
+
+            set
+            {
+                this.deserializedMatrixArrayRow = value;
+                if (value == null)
+                {
+                    return;
+                }
+
+                // Colours the old control did not store keep their defaults.
+                if (value.HighlightedBackgroundColor.HasValue)
+                {
+                    this.BackgroundColor = value.HighlightedBackgroundColor.Value;
+                }
+
+                if (value.HighlightedForegroundColor.HasValue)
+                {
+                    this.ForegroundColor = value.HighlightedForegroundColor.Value;
+                }
+
+                if (value.HighLight.HasValue)
+                {
+                    this.UseCustomColors = value.HighLight.Value;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Joins the row and its variable manager: the manager learns its row, and the row follows
+        /// the manager's state, read-only, value, conversion-mode and variable changes. Runs from
+        /// the constructor and, for loaded rows, from OnDeserialization. The MinMax events are
+        /// hooked separately (constructor, OnEndCreating).
+        /// </summary>
+        private void InitVariableRow()
+        {
+            VariableManagerVarArray manager = this.VariableManager;
+            if (manager == null)
+            {
+                return;
+            }
+
+            // Automation events, FireValueChanged and the search for a variable find the row
+            // through this link.
+            manager.VariableRow = this;
+
+            IVariableAdapterEvents adapterEvents = manager;
+            adapterEvents.StateChanged += this.AdapterEvents_StateChanged;
+            adapterEvents.VariableChanged += this.AdapterEvents_VariableChanged;
+            manager.ReadOnlyStateChanged += this.ManagerEvents_ReadOnlyStateChanged;
+            manager.ValueChanged += this.VariableManagerVarArray_ValueChanged;
+            manager.ValueConversionModeChanged += this.VariableManagerVarArray_ValueConversionModeChanged;
+            manager.VariableChanged += this.VariableManagerVarArray_VariableChanged;
+
+            this.UpdateVisualizationState();
+        }
+
+        #endregion Initialization
 
         #region Private and Internal Methods
 

@@ -88,7 +88,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
             {
                 if (EditingControl.InvokeRequired)
                 {
-                    return EditingControl.Invoke(new Func<Rectangle>(GetBounds));
+                    return (Rectangle)EditingControl.Invoke(new Func<Rectangle>(GetBounds));
                 }
 
                 // Bounds are in parent coordinates, so RectangleToScreen maps them to screen
@@ -109,7 +109,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
             {
                 if (EditingControl.InvokeRequired)
                 {
-                    return EditingControl.Invoke(new Func<IntPtr>(GetWindowHandle));
+                    return (IntPtr)EditingControl.Invoke(new Func<IntPtr>(GetWindowHandle));
                 }
 
                 return EditingControl.Handle;

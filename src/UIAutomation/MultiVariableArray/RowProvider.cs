@@ -4,6 +4,7 @@ using System.Drawing;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.Header;
 using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.Automation.Internal;
 
 namespace torneTec.Visualization.UIAutomation.MultiVariableArray
 {

@@ -69,7 +69,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
         {
             if (Control.InvokeRequired)
             {
-                return Control.Invoke(GetBounds);
+                return (Rect)Control.Invoke(GetBounds);
             }
 
             System.Drawing.Rectangle globalBounds = Control.RectangleToScreen(Control.ClientRectangle);
@@ -100,7 +100,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
         {
             if (Control.InvokeRequired)
             {
-                return Control.Invoke(GetHandle);
+                return (nint)Control.Invoke(GetHandle);
             }
 
             return Control.Handle;

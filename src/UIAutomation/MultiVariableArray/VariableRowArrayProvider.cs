@@ -45,7 +45,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
             {
                 if (Instrument.VariableRowArray.InvokeRequired)
                 {
-                    return Instrument.VariableRowArray.Invoke(GetBounds);
+                    return (Rectangle)Instrument.VariableRowArray.Invoke(GetBounds);
                 }
 
                 return Instrument.VariableRowArray.RectangleToScreen(Instrument.VariableRowArray.ClientRectangle);

@@ -9,6 +9,7 @@ using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
 using torneTec.Visualization.Instruments.Navigator;
 using torneTec.Visualization.Instruments.Navigator.Commands;
+using torneTec.Visualization.Instruments.VarArray.Navigator;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.Searching;
 
@@ -46,10 +47,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Navigator
                     CustomVariableCharacteristics =
                         new List<VaVariableCharacteristicsConstants>
                         {
-                            VaVariableCharacteristicsConstants.VariableCharacteristicsReadable,
-                            VaVariableCharacteristicsConstants.VariableCharacteristicsEnum,
-                            VaVariableCharacteristicsConstants.VariableCharacteristicsMeasurable,
-                            VaVariableCharacteristicsConstants.VariableCharacteristicsWriteable
+                            VaVariableCharacteristicsConstants.vcReadable,
+                            VaVariableCharacteristicsConstants.vcEnumeration,
+                            VaVariableCharacteristicsConstants.vcMeasurable,
+                            VaVariableCharacteristicsConstants.vcWriteable
                         }
             });
             CommandsInternal.Add(new VariableCutCommand(row.VariableManager) { NavigatorInfo = this});
@@ -140,7 +141,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Navigator
         {
             if (VisualizationFeatures.Full)
             {
-                Instrument.ConnectionObject.OnRowDragDrop(e, row);
+                ((VariableArrayConnectionObject)Instrument.ConnectionObject).OnRowDragDrop(e, row);
             }
         }
 
@@ -148,7 +149,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Navigator
         {
             if (VisualizationFeatures.Full)
             {
-                Instrument.ConnectionObject.OnRowDragEnter(e, row);
+                ((VariableArrayConnectionObject)Instrument.ConnectionObject).OnRowDragEnter(e, row);
             }
         }
 
@@ -156,7 +157,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Navigator
         {
             if (VisualizationFeatures.Full)
             {
-                Instrument.ConnectionObject.OnRowDragLeave(e, row);
+                ((VariableArrayConnectionObject)Instrument.ConnectionObject).OnRowDragLeave(e, row);
             }
         }
 
@@ -172,7 +173,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Navigator
                     return;
                 }
 
-                Instrument.ConnectionObject.OnRowDragOver(e, row);
+                ((VariableArrayConnectionObject)Instrument.ConnectionObject).OnRowDragOver(e, row);
             }
         }
 

@@ -1,0 +1,17 @@
+namespace torneTec.Visualization.Automation.Internal
+{
+    /// <summary>
+    /// Internal twin of <see cref="IViAlphanumericInputCell"/>, called on the UI thread.
+    /// </summary>
+    public interface IAlphanumericInputCellInternal
+    {
+        #region Properties
+
+        /// <summary>
+        /// Gets the range check of the cell.
+        /// </summary>
+        IViRangeCheck RangeCheck { get; }
+
+        #endregion Properties
+    }
+}

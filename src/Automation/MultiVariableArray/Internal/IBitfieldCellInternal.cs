@@ -1,0 +1,9 @@
+namespace torneTec.Visualization.Automation.Internal
+{
+    /// <summary>
+    /// Internal twin of <see cref="IViBitfieldCell"/>. It declares no members.
+    /// </summary>
+    public interface IBitfieldCellInternal
+    {
+    }
+}

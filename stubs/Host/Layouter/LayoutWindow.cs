@@ -1,0 +1,588 @@
+// Stand-in for the host framework: a layout window that holds instruments, creates, lays out and paints
+// them, and hands them mouse, keyboard, window messages, drag & drop, commands and save/load.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Windows.Forms;
+using torneTec.Visualization.Instruments;
+using torneTec.Visualization.Navigator;
+using torneTec.Visualization.UIAutomation;
+
+namespace torneTec.Visualization.Layouter
+{
+    public class LayoutWindow : Form, IInstrumentContainer, IContainerWindow, ILayoutContext, IMessageFilter
+    {
+        private const int WindowMessageKillFocus = 0x0008;
+        private const int WindowMessageCancelMode = 0x001F;
+        private const int WindowMessageKeyDown = 0x0100;
+        private const int WindowMessageKeyUp = 0x0101;
+        private const int WindowMessageChar = 0x0102;
+        private const int WindowMessageSysKeyDown = 0x0104;
+        private const int WindowMessageMouseWheel = 0x020A;
+
+        /// <summary>The instruments, bottom first (the last one is painted on top).</summary>
+        private readonly List<ConnectableInstrument> instruments = new List<ConnectableInstrument>();
+
+        private ConnectableInstrument mouseInstrument;
+        private ConnectableInstrument hoverInstrument;
+        private ConnectableInstrument dragInstrument;
+        private int dragKeyState;
+        private bool forwardingMessage;
+
+        public LayoutWindow()
+            : this("Layout1")
+        {
+        }
+
+        public LayoutWindow(string layoutName)
+        {
+            this.LayoutName = layoutName;
+            this.Text = layoutName;
+            this.AllowDrop = true;
+            this.DoubleBuffered = true;
+            this.BackColor = SystemColors.Window;
+            this.ClientSize = new Size(640, 400);
+            this.ClientComponents.Register<IWin32Window>(this);
+            Application.AddMessageFilter(this);
+        }
+
+        public string LayoutName { get; set; }
+
+        public IReadOnlyList<ConnectableInstrument> Instruments => this.instruments;
+
+        public LayoutGlobalSettings GlobalSettings { get; } = new LayoutGlobalSettings();
+
+        /// <summary>The host services the instruments look up with GetClientComponent.</summary>
+        public ClientComponentAccessProvider ClientComponents { get; } = new ClientComponentAccessProvider();
+
+        public bool IsLayoutLocked { get; set; }
+
+        /// <summary>True when an instrument reported a modification since the last save.</summary>
+        public bool IsModified { get; set; }
+
+        /// <summary>The main item of the selection (it gets the keyboard and the commands).</summary>
+        public ConnectableInstrument MainInstrument => this.instruments.FirstOrDefault(i => i.IsMainItem()) ?? this.instruments.FirstOrDefault(i => i.IsSelected());
+
+        IContainerWindow IInstrumentContainer.ContainerWindow => this;
+
+        ILayoutContext IInstrumentContainer.LayoutContext => this;
+
+        string ILayoutContext.Name => this.LayoutName;
+
+        /// <summary>
+        /// Adds an instrument that the caller has constructed and runs the host's creation steps:
+        /// OnStartCreating, OnEndCreating, then SetExtent with the bounds.
+        /// </summary>
+        public void AddInstrument(ConnectableInstrument instrument, Rectangle bounds)
+        {
+            if (instrument is null)
+            {
+                throw new ArgumentNullException(nameof(instrument));
+            }
+
+            if (instrument.Name == instrument.GetType().Name)
+            {
+                // A new instrument gets a name that is unique in the layout, as the host names it.
+                int number = 1;
+
+                while (this.instruments.Any(i => i.Name == instrument.GetType().Name + "_" + number))
+                {
+                    number++;
+                }
+
+                instrument.Name = instrument.GetType().Name + "_" + number;
+            }
+
+            this.instruments.Add(instrument);
+            instrument.Modified += this.Instrument_Modified;
+            instrument.PerformCreate(this, bounds);
+            this.Invalidate(bounds);
+        }
+
+        /// <summary>The topmost instrument whose hit test finds the point, or null.</summary>
+        public ConnectableInstrument InstrumentAt(Point point)
+        {
+            for (int i = this.instruments.Count - 1; i >= 0; i--)
+            {
+                ConnectableInstrument instrument = this.instruments[i];
+
+                if (instrument.Visible && instrument.QueryHitPointEx(point) != InstrRegionType.TestUnknown)
+                {
+                    return instrument;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Sends a command string (as the host's key bindings and menus do) to the main instrument,
+        /// if it supports it. Returns whether it was handled.
+        /// </summary>
+        public bool SendCommand(string command)
+        {
+            return this.SendCommand(this.MainInstrument, command);
+        }
+
+        public bool SendCommand(ConnectableInstrument instrument, string command)
+        {
+            if (instrument is null || instrument.IsCommandIDSupported(command) != CommandIDSupportedType.CommandIDIsSupported)
+            {
+                return false;
+            }
+
+            return instrument.PerformCommand(command);
+        }
+
+        /// <summary>The instrument's navigator entry (made by its CreateNavigatorInfo once).</summary>
+        public INavigatorInfo GetNavigatorInfo(ConnectableInstrument instrument)
+        {
+            return instrument?.NavigatorInfo;
+        }
+
+        /// <summary>Asks the instrument for its UI Automation provider, as the layout's root asks.</summary>
+        public InstrumentCoreProvider GetUIAutomationProvider(ConnectableInstrument instrument)
+        {
+            return instrument?.GetUIAutomationProvider(null);
+        }
+
+        /// <summary>Shows the instrument's context menu for the point (window coordinates); returns the menu.</summary>
+        public ContextMenuStrip ShowContextMenu(ConnectableInstrument instrument, Point point)
+        {
+            ContextMenuStrip menu = instrument?.GetContextMenu(point);
+
+            if (menu is not null && menu.Items.Count > 0)
+            {
+                menu.Show(this, point);
+            }
+
+            return menu;
+        }
+
+        /// <summary>Saves the instrument with the BinaryFormatter (GetObjectData).</summary>
+        public byte[] SaveInstrument(ConnectableInstrument instrument)
+        {
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new BinaryFormatter().Serialize(stream, instrument);
+                this.IsModified = false;
+                instrument.ResetModified();
+                return stream.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Reads an instrument saved by SaveInstrument (serialization constructor, then OnDeserialization by the
+        /// formatter) without adding it to a layout.
+        /// </summary>
+        public static ConnectableInstrument Deserialize(byte[] data)
+        {
+            using (MemoryStream stream = new MemoryStream(data))
+            {
+                return (ConnectableInstrument)new BinaryFormatter().Deserialize(stream);
+            }
+        }
+
+        /// <summary>Loads an instrument saved by SaveInstrument and adds it at its saved position.</summary>
+        public ConnectableInstrument LoadInstrument(byte[] data)
+        {
+            ConnectableInstrument instrument = Deserialize(data);
+            this.AddInstrument(instrument, instrument.ClientPosition);
+            return instrument;
+        }
+
+        public Cursor GetCursor()
+        {
+            return this.Cursor;
+        }
+
+        public void SetCursor(Cursor cursor)
+        {
+            this.Cursor = cursor ?? Cursors.Default;
+        }
+
+        /// <summary>
+        /// Key messages go first to the main instrument's PreFilterMessage. The instrument passes
+        /// key-down and character messages on to its windows itself, so those are taken here.
+        /// </summary>
+        public bool PreFilterMessage(ref Message m)
+        {
+            if (m.Msg != WindowMessageKeyDown && m.Msg != WindowMessageKeyUp && m.Msg != WindowMessageChar && m.Msg != WindowMessageSysKeyDown)
+            {
+                return false;
+            }
+
+            IntPtr hwnd = m.HWnd;
+            ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(hwnd)) ?? this.MainInstrument;
+
+            if (instrument is null || instrument.IsDeleted || !this.IsMessageForThisLayout(m.HWnd, instrument))
+            {
+                return false;
+            }
+
+            bool terminate = false;
+            instrument.PerformPreFilterMessage(m, ref terminate);
+            return terminate || m.Msg != WindowMessageKeyUp;
+        }
+
+        void IInstrumentContainer.ReleaseCapturedInstrument(InstrumentRoot instrument)
+        {
+            if (this.mouseInstrument == instrument)
+            {
+                this.mouseInstrument = null;
+                this.Capture = false;
+            }
+        }
+
+        void IInstrumentContainer.SelectInstrument(InstrumentCore instrument, bool multiSelection)
+        {
+            if (!multiSelection)
+            {
+                foreach (ConnectableInstrument other in this.instruments.Where(i => i != instrument).ToList())
+                {
+                    other.SetMainItemState(false);
+                    other.SetSelectionState(false);
+                }
+            }
+
+            instrument.SetSelectionState(true);
+
+            if (!multiSelection || !this.instruments.Any(i => i.IsMainItem()))
+            {
+                foreach (ConnectableInstrument other in this.instruments.Where(i => i != instrument))
+                {
+                    other.SetMainItemState(false);
+                }
+
+                instrument.SetMainItemState(true);
+            }
+        }
+
+        void IInstrumentContainer.DeselectInstrument(InstrumentCore instrument)
+        {
+            bool wasMain = instrument.IsMainItem();
+            instrument.SetMainItemState(false);
+            instrument.SetSelectionState(false);
+
+            if (wasMain)
+            {
+                this.instruments.FirstOrDefault(i => i.IsSelected())?.SetMainItemState(true);
+            }
+        }
+
+        void IInstrumentContainer.RemoveInstrument(InstrumentCore instrument)
+        {
+            if (instrument is ConnectableInstrument connectable && this.instruments.Remove(connectable))
+            {
+                connectable.Modified -= this.Instrument_Modified;
+                this.mouseInstrument = this.mouseInstrument == connectable ? null : this.mouseInstrument;
+                this.hoverInstrument = this.hoverInstrument == connectable ? null : this.hoverInstrument;
+                this.dragInstrument = this.dragInstrument == connectable ? null : this.dragInstrument;
+                this.IsModified = true;
+                this.Invalidate();
+            }
+        }
+
+        void IInstrumentContainer.ChangeZOrder(InstrumentCore instrument, ZOrderChange change)
+        {
+            if (!(instrument is ConnectableInstrument connectable))
+            {
+                return;
+            }
+
+            int index = this.instruments.IndexOf(connectable);
+
+            if (index < 0)
+            {
+                return;
+            }
+
+            this.instruments.RemoveAt(index);
+
+            int newIndex = change switch
+            {
+                ZOrderChange.Up => Math.Min(index + 1, this.instruments.Count),
+                ZOrderChange.Down => Math.Max(index - 1, 0),
+                ZOrderChange.ToTop => this.instruments.Count,
+                _ => 0,
+            };
+
+            this.instruments.Insert(newIndex, connectable);
+            this.IsModified = true;
+            this.Invalidate(connectable.Bounds);
+        }
+
+        void IInstrumentContainer.OnChildWindowsChanged(InstrumentCore instrument)
+        {
+            instrument.RefreshExtent();
+        }
+
+        void IInstrumentContainer.OnInstrumentModified(InstrumentRoot instrument)
+        {
+            this.IsModified = true;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                Application.RemoveMessageFilter(this);
+            }
+
+            base.Dispose(disposing);
+        }
+
+        protected override void OnPaint(PaintEventArgs e)
+        {
+            base.OnPaint(e);
+
+            foreach (ConnectableInstrument instrument in this.instruments.ToList())
+            {
+                if (!instrument.Visible || !instrument.Bounds.IntersectsWith(e.ClipRectangle))
+                {
+                    continue;
+                }
+
+                System.Drawing.Drawing2D.GraphicsState state = e.Graphics.Save();
+                e.Graphics.SetClip(instrument.Bounds, System.Drawing.Drawing2D.CombineMode.Intersect);
+                instrument.PerformDraw(new PaintEventArgs(e.Graphics, Rectangle.Intersect(e.ClipRectangle, instrument.Bounds)));
+                e.Graphics.Restore(state);
+            }
+        }
+
+        protected override void OnMouseDown(MouseEventArgs e)
+        {
+            base.OnMouseDown(e);
+            ConnectableInstrument instrument = this.InstrumentAt(e.Location);
+
+            if (instrument is null)
+            {
+                foreach (ConnectableInstrument selected in this.instruments.Where(i => i.IsSelected()).ToList())
+                {
+                    selected.Deselect();
+                }
+
+                return;
+            }
+
+            bool multiSelection = (ModifierKeys & Keys.Control) != 0;
+
+            if (!instrument.IsSelected() || (!multiSelection && !instrument.IsMainItem()))
+            {
+                instrument.Select(multiSelection);
+            }
+
+            this.mouseInstrument = instrument;
+            this.Capture = true;
+            instrument.PerformMouseDown(e);
+        }
+
+        protected override void OnMouseMove(MouseEventArgs e)
+        {
+            base.OnMouseMove(e);
+            ConnectableInstrument instrument = this.mouseInstrument ?? this.InstrumentAt(e.Location);
+
+            if (instrument != this.hoverInstrument)
+            {
+                this.hoverInstrument?.PerformMouseLeave(EventArgs.Empty);
+                this.hoverInstrument = instrument;
+                this.hoverInstrument?.PerformMouseEnter(EventArgs.Empty);
+                this.ResetMouseEventArgs();
+            }
+
+            if (instrument is null)
+            {
+                this.Cursor = Cursors.Default;
+                return;
+            }
+
+            this.Cursor = instrument.GetCursor(e.Location, instrument.QueryHitPointEx(e.Location)) ?? Cursors.Default;
+            instrument.PerformMouseMove(e);
+        }
+
+        protected override void OnMouseUp(MouseEventArgs e)
+        {
+            base.OnMouseUp(e);
+            ConnectableInstrument instrument = this.mouseInstrument ?? this.InstrumentAt(e.Location);
+            this.mouseInstrument = null;
+            this.Capture = false;
+
+            if (instrument is null || instrument.IsDeleted)
+            {
+                return;
+            }
+
+            instrument.PerformMouseUp(e);
+
+            if (e.Button == MouseButtons.Right && !instrument.IsDeleted)
+            {
+                this.ShowContextMenu(instrument, e.Location);
+            }
+        }
+
+        protected override void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            base.OnMouseDoubleClick(e);
+            this.InstrumentAt(e.Location)?.PerformMouseDoubleClick(e);
+        }
+
+        protected override void OnMouseHover(EventArgs e)
+        {
+            base.OnMouseHover(e);
+            this.hoverInstrument?.PerformMouseHover(e);
+        }
+
+        protected override void OnMouseLeave(EventArgs e)
+        {
+            base.OnMouseLeave(e);
+            this.hoverInstrument?.PerformMouseLeave(e);
+            this.hoverInstrument = null;
+        }
+
+        /// <summary>The wheel goes to the instrument under the mouse if it takes it, as a window message.</summary>
+        protected override void OnMouseWheel(MouseEventArgs e)
+        {
+            base.OnMouseWheel(e);
+            ConnectableInstrument instrument = this.InstrumentAt(e.Location);
+
+            if (instrument is not null && instrument.HandleMouseWheel(e.Location))
+            {
+                IntPtr wParam = new IntPtr(unchecked((int)((uint)(short)e.Delta << 16)));
+                IntPtr lParam = new IntPtr(unchecked((e.Y << 16) | (e.X & 0xFFFF)));
+                this.ForwardWindowMessage(instrument, Message.Create(IntPtr.Zero, WindowMessageMouseWheel, wParam, lParam));
+            }
+        }
+
+        /// <summary>Focus loss and cancel-mode messages of the layout go to the main instrument.</summary>
+        protected override void WndProc(ref Message m)
+        {
+            base.WndProc(ref m);
+
+            if (m.Msg == WindowMessageKillFocus || m.Msg == WindowMessageCancelMode)
+            {
+                ConnectableInstrument instrument = this.MainInstrument;
+
+                if (instrument is not null)
+                {
+                    this.ForwardWindowMessage(instrument, Message.Create(IntPtr.Zero, m.Msg, m.WParam, m.LParam));
+                }
+            }
+        }
+
+        protected override void OnDragEnter(DragEventArgs e)
+        {
+            base.OnDragEnter(e);
+            this.dragInstrument = null;
+            this.OnDragOver(e);
+        }
+
+        protected override void OnDragOver(DragEventArgs e)
+        {
+            base.OnDragOver(e);
+            ConnectableInstrument instrument = this.InstrumentAt(this.PointToClient(new Point(e.X, e.Y)));
+
+            if (instrument != this.dragInstrument)
+            {
+                this.dragInstrument?.ConnectionObject?.DragLeave(EventArgs.Empty);
+                this.dragInstrument = instrument;
+                this.dragInstrument?.ConnectionObject?.DragEnter(e);
+            }
+
+            this.dragKeyState = e.KeyState;
+
+            if (instrument?.ConnectionObject is null)
+            {
+                e.Effect = DragDropEffects.None;
+                return;
+            }
+
+            instrument.ConnectionObject.DragOver(e);
+        }
+
+        protected override void OnDragLeave(EventArgs e)
+        {
+            base.OnDragLeave(e);
+            this.dragInstrument?.ConnectionObject?.DragLeave(e);
+            this.dragInstrument = null;
+        }
+
+        /// <summary>A left drop connects; a drop with the right button shows the instrument's drop menu.</summary>
+        protected override void OnDragDrop(DragEventArgs e)
+        {
+            base.OnDragDrop(e);
+            ConnectableInstrument instrument = this.dragInstrument;
+            this.dragInstrument = null;
+
+            if (instrument?.ConnectionObject is null)
+            {
+                return;
+            }
+
+            if ((this.dragKeyState & 2) != 0)
+            {
+                Point point = this.PointToClient(new Point(e.X, e.Y));
+                ContextMenuStrip menu = instrument.GetContextMenuDragDrop(point, e);
+                instrument.ConnectionObject.DragLeave(EventArgs.Empty);
+
+                if (menu is not null && menu.Items.Count > 0)
+                {
+                    menu.Show(this, point);
+                }
+
+                return;
+            }
+
+            instrument.ConnectionObject.DragDrop(e);
+        }
+
+        private void ForwardWindowMessage(ConnectableInstrument instrument, Message message)
+        {
+            if (this.forwardingMessage)
+            {
+                return;
+            }
+
+            this.forwardingMessage = true;
+
+            try
+            {
+                instrument.PerformWindowMessage(message);
+            }
+            finally
+            {
+                this.forwardingMessage = false;
+            }
+        }
+
+        private bool IsMessageForThisLayout(IntPtr hwnd, ConnectableInstrument instrument)
+        {
+            if (!this.IsHandleCreated)
+            {
+                return false;
+            }
+
+            if (hwnd == this.Handle || instrument.IsChild(hwnd))
+            {
+                return true;
+            }
+
+            for (Control control = Control.FromHandle(hwnd); control is not null; control = control.Parent)
+            {
+                if (control == this)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        private void Instrument_Modified(object sender, EventArgs e)
+        {
+            this.IsModified = true;
+        }
+    }
+}

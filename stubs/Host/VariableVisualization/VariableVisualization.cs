@@ -1,0 +1,304 @@
+// Stand-in for the host framework: the visualization a value cell hosts. It draws the variable's
+// display string, opens an editing control for input and writes the entered value through the
+// variable manager, raising the begin / value / end events of a user's value change.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using torneTec.Common.Automation.Enums;
+using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.Common;
+using torneTec.Visualization.Layouter;
+
+namespace torneTec.Visualization.Instruments.VariableVisualization
+{
+    public class VariableVisualization : IVariableVisualization, IInstrumentMouseInputReceiver, IMouseInputReceiver, IDisposable
+    {
+        private readonly VariableManagerBase variableManager;
+        private Rectangle position;
+        private RangeCheckState rangeCheckState;
+        private Font font;
+        private bool disposed;
+
+        /// <summary>
+        /// Creates the visualization of a variable. With <paramref name="choices"/> (the texts of an
+        /// enumeration variable) it is a combo box, otherwise a text box with a spin button.
+        /// </summary>
+        public VariableVisualization(VariableManagerBase variableManager, IEnumerable<string> choices = null)
+        {
+            this.variableManager = variableManager ?? throw new ArgumentNullException(nameof(variableManager));
+            var choiceList = choices?.ToList();
+            if (choiceList != null && choiceList.Count > 0)
+            {
+                CurrentControlRenderer = new ComboBoxVisualization(this, choiceList);
+            }
+            else
+            {
+                CurrentControlRenderer = new AlphaNumericTextBoxVisualization(this);
+            }
+
+            variableManager.DisplayStringChanged += OnDisplayStringChanged;
+        }
+
+        public event EventHandler BeginValueChangeByUserInput;
+
+        public event EventHandler ValueChangedByUserInput;
+
+        public event EventHandler EndValueChangeByUserInput;
+
+        /// <summary>The renderer of the visualization: text box with spin button, or combo box.</summary>
+        public ControlRenderer CurrentControlRenderer { get; }
+
+        /// <summary>The host window (the cell), which also parents the editing controls.</summary>
+        public IParentWindow ParentWindow { get; set; }
+
+        /// <summary>The open editing control, or null.</summary>
+        public Control EditingControl { get; private set; }
+
+        public Rectangle Position
+        {
+            get => position;
+            set => position = value;
+        }
+
+        public Font Font
+        {
+            get => font ?? Control.DefaultFont;
+            set
+            {
+                font = value;
+                if (EditingControl != null && value != null)
+                {
+                    EditingControl.Font = value;
+                }
+
+                Invalidate();
+            }
+        }
+
+        public Color OverflowColor { get; set; } = Color.Red;
+
+        public Color UnderflowColor { get; set; } = Color.Red;
+
+        public Color HotTrackColorBegin { get; set; } = SystemColors.HotTrack;
+
+        public Color HotTrackColorEnd { get; set; } = SystemColors.Highlight;
+
+        public Color ForegroundLeftUp { get; set; } = SystemColors.ControlLightLight;
+
+        public Color ForegroundRightDown { get; set; } = SystemColors.ControlDark;
+
+        public RangeCheckState RangeCheckState
+        {
+            get => rangeCheckState;
+            set
+            {
+                if (rangeCheckState != value)
+                {
+                    rangeCheckState = value;
+                    Invalidate();
+                }
+            }
+        }
+
+        public int PreferredHeight => TextRenderer.MeasureText("0", Font).Height + 4;
+
+        public int PreferredWidth => TextRenderer.MeasureText(DisplayString.Length > 0 ? DisplayString : "0", Font).Width + CurrentControlRenderer.ButtonWidth + 8;
+
+        /// <summary>The display string of the variable (its value as text in the current format).</summary>
+        internal string DisplayString => ((IValueAccessAsString)variableManager).Value ?? string.Empty;
+
+        internal bool IsReadOnly => variableManager.ReadOnly;
+
+        internal bool IsHot { get; private set; }
+
+        public void Draw(PaintEventArgs e)
+        {
+            CurrentControlRenderer.Draw(e);
+        }
+
+        /// <summary>Opens the editor with the current value.</summary>
+        public IEditingControl StartEditing()
+        {
+            return CurrentControlRenderer.OpenEditor(DisplayString, dropDown: false, selectAll: true);
+        }
+
+        /// <summary>Opens the editor with the typed character as the start of the new value.</summary>
+        public IEditingControl StartEditingByKey(int key, Keys modifier)
+        {
+            return CurrentControlRenderer.OpenEditor(((char)key).ToString(), dropDown: false, selectAll: false);
+        }
+
+        /// <summary>Opens the editor with its list dropped down (for a combo box).</summary>
+        public IEditingControl StartEditingExtended()
+        {
+            return CurrentControlRenderer.OpenEditor(DisplayString, dropDown: true, selectAll: true);
+        }
+
+        public void OnLButtonDown(MouseEventArgs e)
+        {
+            CurrentControlRenderer.OnLButtonDown(e.Location);
+        }
+
+        public void OnMouseDoubleClick(MouseEventArgs e)
+        {
+            if (position.Contains(e.Location) && !CurrentControlRenderer.IsOnButton(e.Location))
+            {
+                // An editor opened by the mouse is handed to the parent window through
+                // IEditingControlCreatedReceiver.ControlCreated.
+                StartEditing();
+            }
+        }
+
+        public void OnMouseEnter(EventArgs e)
+        {
+            IsHot = true;
+            Invalidate();
+        }
+
+        public void OnMouseLeave(EventArgs e)
+        {
+            IsHot = false;
+            Invalidate();
+        }
+
+        public void OnMouseMove(MouseEventArgs e)
+        {
+            CurrentControlRenderer.OnMouseMove(e.Location);
+        }
+
+        public void OnMouseUp(MouseEventArgs e)
+        {
+            CurrentControlRenderer.OnMouseUp(e.Location);
+        }
+
+        public void OnRButtonDown(MouseEventArgs e)
+        {
+            CurrentControlRenderer.CancelPress();
+        }
+
+        public InstrRegionType QueryHitPointEx(Point point)
+        {
+            if (!position.Contains(point))
+            {
+                return InstrRegionType.None;
+            }
+
+            return CurrentControlRenderer.IsOnButton(point) ? InstrRegionType.Widget : InstrRegionType.Content;
+        }
+
+        public Point TransformMouseCoordinates(Point point)
+        {
+            return point;
+        }
+
+        public void Dispose()
+        {
+            if (disposed)
+            {
+                return;
+            }
+
+            disposed = true;
+            CurrentControlRenderer.CancelPress();
+            (EditingControl as IEditingControl)?.DeleteControl();
+            variableManager.DisplayStringChanged -= OnDisplayStringChanged;
+        }
+
+        /// <summary>Writes a text entered by the user, as one value change with begin and end.</summary>
+        internal bool WriteText(string text)
+        {
+            if (IsReadOnly)
+            {
+                return false;
+            }
+
+            BeginValueChangeByUserInput?.Invoke(this, EventArgs.Empty);
+            try
+            {
+                ((IValueAccessAsString)variableManager).Value = text;
+                ValueChangedByUserInput?.Invoke(this, EventArgs.Empty);
+                return true;
+            }
+            catch (FormatException)
+            {
+                return false;
+            }
+            catch (OverflowException)
+            {
+                return false;
+            }
+            catch (ArgumentException)
+            {
+                return false;
+            }
+            finally
+            {
+                EndValueChangeByUserInput?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        internal void BeginUserChange()
+        {
+            BeginValueChangeByUserInput?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>One small increment or decrement within a begun user change.</summary>
+        internal void StepValue(bool up)
+        {
+            if (up)
+            {
+                variableManager.IncrementSmall();
+            }
+            else
+            {
+                variableManager.DecrementSmall();
+            }
+
+            ValueChangedByUserInput?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void EndUserChange()
+        {
+            EndValueChangeByUserInput?.Invoke(this, EventArgs.Empty);
+        }
+
+        internal void OnEditorOpened(Control editor)
+        {
+            EditingControl = editor;
+            ((IEditingControl)editor).ControlDeleted += OnEditorDeleted;
+            if (ParentWindow is IEditingControlCreatedReceiver receiver)
+            {
+                receiver.ControlCreated((IEditingControl)editor);
+            }
+            else
+            {
+                editor.Visible = true;
+                editor.Focus();
+            }
+        }
+
+        internal void Invalidate()
+        {
+            ParentWindow?.Invalidate(position);
+        }
+
+        private void OnEditorDeleted(object sender, EventArgs e)
+        {
+            ((IEditingControl)sender).ControlDeleted -= OnEditorDeleted;
+            if (ReferenceEquals(EditingControl, sender))
+            {
+                EditingControl = null;
+            }
+
+            Invalidate();
+        }
+
+        private void OnDisplayStringChanged(string newString)
+        {
+            Invalidate();
+        }
+    }
+}
