@@ -29,7 +29,6 @@ namespace torneTec.Visualization.Layouter
         private ConnectableInstrument mouseInstrument;
         private ConnectableInstrument hoverInstrument;
         private ConnectableInstrument dragInstrument;
-        private int dragKeyState;
         private bool forwardingMessage;
 
         public LayoutWindow()
@@ -491,8 +490,6 @@ namespace torneTec.Visualization.Layouter
                 this.dragInstrument?.ConnectionObject?.DragEnter(e);
             }
 
-            this.dragKeyState = e.KeyState;
-
             if (instrument?.ConnectionObject is null)
             {
                 e.Effect = DragDropEffects.None;
@@ -509,33 +506,21 @@ namespace torneTec.Visualization.Layouter
             this.dragInstrument = null;
         }
 
-        /// <summary>A left drop connects; a drop with the right button shows the instrument's drop menu.</summary>
+        /// <summary>The drop goes to the connection object of the instrument under it (a right-button drop shows its menu there).</summary>
         protected override void OnDragDrop(DragEventArgs e)
         {
             base.OnDragDrop(e);
-            ConnectableInstrument instrument = this.dragInstrument;
+            ConnectableInstrument instrument = this.dragInstrument ?? this.InstrumentAt(this.PointToClient(new Point(e.X, e.Y)));
             this.dragInstrument = null;
 
             if (instrument?.ConnectionObject is null)
             {
-                return;
-            }
-
-            if ((this.dragKeyState & 2) != 0)
-            {
-                Point point = this.PointToClient(new Point(e.X, e.Y));
-                ContextMenuStrip menu = instrument.GetContextMenuDragDrop(point, e);
-                instrument.ConnectionObject.DragLeave(EventArgs.Empty);
-
-                if (menu is not null && menu.Items.Count > 0)
-                {
-                    menu.Show(this, point);
-                }
-
+                e.Effect = DragDropEffects.None;
                 return;
             }
 
             instrument.ConnectionObject.DragDrop(e);
+            this.Invalidate(instrument.Bounds);
         }
 
         private void ForwardWindowMessage(ConnectableInstrument instrument, Message message)

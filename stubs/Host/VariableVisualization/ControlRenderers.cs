@@ -309,6 +309,8 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
 
         public Size ArrowSize => new Size(ButtonWidth, Position.Height);
 
+        internal IReadOnlyList<string> Choices => choices;
+
         internal override int ButtonWidth => SystemInformation.VerticalScrollBarWidth;
 
         internal override IEditingControl OpenEditor(string text, bool dropDown, bool selectAll)

@@ -20,6 +20,8 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
         private Rectangle position;
         private RangeCheckState rangeCheckState;
         private Font font;
+        private readonly Func<IEnumerable<string>> choicesProvider;
+        private readonly VariableManagerBase.ValueConversionModeChangedEventHandler conversionModeChanged;
         private bool disposed;
 
         /// <summary>
@@ -29,17 +31,25 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
         public VariableVisualization(VariableManagerBase variableManager, IEnumerable<string> choices = null)
         {
             this.variableManager = variableManager ?? throw new ArgumentNullException(nameof(variableManager));
-            var choiceList = choices?.ToList();
-            if (choiceList != null && choiceList.Count > 0)
-            {
-                CurrentControlRenderer = new ComboBoxVisualization(this, choiceList);
-            }
-            else
-            {
-                CurrentControlRenderer = new AlphaNumericTextBoxVisualization(this);
-            }
-
+            CurrentControlRenderer = CreateRenderer(choices?.ToList());
             variableManager.DisplayStringChanged += OnDisplayStringChanged;
+        }
+
+        /// <summary>
+        /// Creates the visualization of a variable whose choices are asked for again whenever the
+        /// variable or the conversion mode changes (combo box while there are choices, otherwise a
+        /// text box with a spin button).
+        /// </summary>
+        public VariableVisualization(VariableManagerBase variableManager, Func<IEnumerable<string>> choicesProvider)
+            : this(variableManager, choicesProvider?.Invoke())
+        {
+            this.choicesProvider = choicesProvider;
+            if (choicesProvider != null)
+            {
+                conversionModeChanged = mode => UpdateRenderer();
+                variableManager.VariableChanged += OnVariableChanged;
+                variableManager.ValueConversionModeChanged += conversionModeChanged;
+            }
         }
 
         public event EventHandler BeginValueChangeByUserInput;
@@ -49,7 +59,7 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
         public event EventHandler EndValueChangeByUserInput;
 
         /// <summary>The renderer of the visualization: text box with spin button, or combo box.</summary>
-        public ControlRenderer CurrentControlRenderer { get; }
+        public ControlRenderer CurrentControlRenderer { get; private set; }
 
         /// <summary>The host window (the cell), which also parents the editing controls.</summary>
         public IParentWindow ParentWindow { get; set; }
@@ -205,6 +215,11 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
             CurrentControlRenderer.CancelPress();
             (EditingControl as IEditingControl)?.DeleteControl();
             variableManager.DisplayStringChanged -= OnDisplayStringChanged;
+            if (choicesProvider != null)
+            {
+                variableManager.VariableChanged -= OnVariableChanged;
+                variableManager.ValueConversionModeChanged -= conversionModeChanged;
+            }
         }
 
         /// <summary>Writes a text entered by the user, as one value change with begin and end.</summary>
@@ -294,6 +309,41 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
             }
 
             Invalidate();
+        }
+
+        private ControlRenderer CreateRenderer(IReadOnlyList<string> choices)
+        {
+            if (choices != null && choices.Count > 0)
+            {
+                return new ComboBoxVisualization(this, choices);
+            }
+
+            return new AlphaNumericTextBoxVisualization(this);
+        }
+
+        /// <summary>Switches between combo box and text box when the choices of the variable change.</summary>
+        private void UpdateRenderer()
+        {
+            var choices = choicesProvider()?.ToList();
+            bool sameKind = choices != null && choices.Count > 0
+                ? CurrentControlRenderer is ComboBoxVisualization combo && combo.Choices.SequenceEqual(choices)
+                : CurrentControlRenderer is AlphaNumericTextBoxVisualization;
+            if (sameKind)
+            {
+                return;
+            }
+
+            CurrentControlRenderer.CancelPress();
+            (EditingControl as IEditingControl)?.DeleteControl();
+            var alignment = CurrentControlRenderer.TextAlignment;
+            CurrentControlRenderer = CreateRenderer(choices);
+            CurrentControlRenderer.TextAlignment = alignment;
+            Invalidate();
+        }
+
+        private void OnVariableChanged(object sender, EventArgs e)
+        {
+            UpdateRenderer();
         }
 
         private void OnDisplayStringChanged(string newString)
