@@ -149,11 +149,10 @@ namespace torneTec.Common.VariableAccessLib
         /// <summary>Creates the editing/drawing visualization of the variable (enumeration texts as choices).</summary>
         public IVariableVisualization CreateVariableVisualization()
         {
-            var variable = this.Variable;
-            var choices = variable != null && variable.EnumerationValues.Count > 0 && this.valueConversionMode == ValueConversionMode.Converted
-                ? variable.EnumerationValues.Values.ToList()
-                : null;
-            return new VariableVisualization(this, choices);
+            // The choices are asked again whenever the variable or the conversion mode changes.
+            return new VariableVisualization(this, () => this.Variable != null && this.Variable.EnumerationValues.Count > 0 && this.valueConversionMode == ValueConversionMode.Converted
+                ? this.Variable.EnumerationValues.Values.ToList()
+                : null);
         }
 
         public virtual bool IsAdditionalWriteVariableSupported(VariableAdapter variableAdapter) => true;

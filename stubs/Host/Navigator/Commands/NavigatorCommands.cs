@@ -110,8 +110,20 @@ namespace torneTec.Visualization.Instruments.Navigator.Commands
             {
                 return false;
             }
-            return SupportedVariableCharacteristicsMode != SupportedVariableCharacteristicsMode.CustomVariableCharacteristics
-                || CustomVariableCharacteristics.Contains(variable.VariableCharacteristics);
+            if (!VariableManager.VariableIsSupported(variable))
+            {
+                return false;
+            }
+            if (SupportedVariableCharacteristicsMode != SupportedVariableCharacteristicsMode.CustomVariableCharacteristics)
+            {
+                return true;
+            }
+            // The list names kinds, and the capabilities "readable" (every variable) and
+            // "writeable" (every variable that is not read-only).
+            var list = CustomVariableCharacteristics;
+            return list.Contains(variable.VariableCharacteristics)
+                || list.Contains(VaVariableCharacteristicsConstants.vcReadable)
+                || (list.Contains(VaVariableCharacteristicsConstants.vcWriteable) && !variable.Readonly);
         }
 
         public override void Execute()
