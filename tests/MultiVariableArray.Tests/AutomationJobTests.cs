@@ -1,0 +1,170 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using torneTec.Common.Automation.Enums;
+using torneTec.Visualization.Automation;
+using Xunit;
+
+namespace MultiVariableArray.Tests
+{
+    /// <summary>
+    /// Jobs 46-48: the COM-style automation API called through its interfaces as a script does,
+    /// and the UI Automation tree the host asks the instrument for.
+    /// </summary>
+    public class AutomationJobTests
+    {
+        // Job 47: a value set through IViRow reaches the variable, with the begin/changed/end events.
+        [Fact]
+        public void RowValueSetThroughIViRowReachesTheVariableAndFiresTheEvents()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+                IViRow row = instrument.Rows.Item(1);
+                var log = new List<string>();
+                host.Instrument.BeginValueChange += (i, r) => log.Add("begin " + (r == row) + (i == instrument));
+                host.Instrument.ValueChanged += (i, r) => log.Add("changed " + (r == row));
+                host.Instrument.EndValueChange += (i, r) => log.Add("end " + (r == row));
+
+                row.Value = 42.5;
+
+                Assert.Equal(42.5, host.Platform.Read("Model/Engine/Torque"));
+                Assert.Equal(42.5, Convert.ToDouble(row.Value));
+                Assert.Null(host.Platform.Read("Model/Engine/Speed"));
+                Assert.Equal(new[] { "begin TrueTrue", "changed True", "end True" }, log);
+
+                // The same value again: begin and end only.
+                log.Clear();
+                row.Value = 42.5;
+                Assert.Equal(new[] { "begin TrueTrue", "end True" }, log);
+            }
+        }
+
+        // Job 47: rows and columns added through the interfaces and read back; every row gets a cell per column.
+        [Fact]
+        public void RowsAndColumnsAddedThroughTheInterfacesAreReadBack()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+                IViColumns columns = instrument.Columns;
+                int columnCount = columns.Count;
+
+                IViRow added = instrument.Rows.Add();
+                IViColumn minMax = columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
+                IViColumn rangeCheck = columns.Add(VariableArrayColumnTypeConstants.RangeCheckCell);
+
+                Assert.Equal(2, instrument.Rows.Count);
+                Assert.Same(added, instrument.Rows.Item(1));
+                Assert.Equal(columnCount + 2, columns.Count);
+                Assert.Same(minMax, columns.Item(columnCount));
+                Assert.Equal(VariableArrayColumnTypeConstants.MinMaxCell, minMax.ColumnType);
+                Assert.Equal(VariableArrayColumnTypeConstants.RangeCheckCell, columns.Item(columnCount + 1).ColumnType);
+                foreach (IViRow row in new[] { instrument.Rows.Item(0), added })
+                {
+                    Assert.Equal(columnCount + 2, row.Cells.Count);
+                    Assert.Equal(VariableArrayCellTypeConstants.vactMinMax, ((IViMinMaxCell)row.Cells.Item(columnCount)).CellType);
+                    Assert.Equal(VariableArrayCellTypeConstants.vactRangeCheck, ((IViRangeCheckCell)row.Cells.Item(columnCount + 1)).CellType);
+                }
+
+                // Enumerations walk the same objects.
+                var enumerated = new List<object>();
+                foreach (object column in columns)
+                {
+                    enumerated.Add(column);
+                }
+
+                Assert.Equal(columnCount + 2, enumerated.Count);
+                Assert.Same(rangeCheck, enumerated[columnCount + 1]);
+            }
+        }
+
+        // Job 47: a value cell's type changed through IViRow; the LED cell's states edited through IViLedStates.
+        [Fact]
+        public void ChangeCellTypeGivesAnLedCellWhoseStatesAreEditedThroughTheInterfaces()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                IViRow row = ((IViVariableArrayInstrument)host.Instrument).Rows.Item(0);
+
+                object changed = row.ChangeCellType(2, VariableArrayValueCellTypeConstants.vavcLED);
+
+                IViMultistateLedCell led = Assert.IsAssignableFrom<IViMultistateLedCell>(row.Cells.Item(2));
+                Assert.Same(changed, led);
+                Assert.Equal(VariableArrayCellTypeConstants.vactLED, led.CellType);
+
+                IViLedStates states = led.LedStates;
+                int before = states.Count;
+                IViLedState state = states.Add();
+                state.Text = "High";
+                state.Color = ColorTranslator.ToOle(Color.Red);
+                state.RangeMinSource = 50;
+                state.RangeMaxSource = 100;
+                Assert.Equal(before + 1, states.Count);
+                Assert.Same(state, states.Item(before));
+                Assert.Equal("High", states.Item(before).Text);
+                Assert.Equal(ColorTranslator.ToOle(Color.Red), state.Color);
+                Assert.Equal(50, state.RangeMinSource);
+
+                IViDefaultLedState defaultState = led.DefaultState;
+                defaultState.Text = "Off";
+                defaultState.Color = ColorTranslator.ToOle(Color.Gray);
+                Assert.Equal("Off", led.DefaultState.Text);
+                Assert.Equal(ColorTranslator.ToOle(Color.Gray), led.DefaultState.Color);
+
+                state.Remove();
+                Assert.Equal(before, states.Count);
+                states.Add();
+                states.Clear();
+                Assert.Equal(0, states.Count);
+
+                // Only a value column's cell changes its type.
+                Assert.Throws<ArgumentException>(() => row.ChangeCellType(1, VariableArrayValueCellTypeConstants.vavcBar));
+            }
+        }
+
+        // Job 46: appearance set and read back through IViVariableArrayInstrument and IViAlternatingColors.
+        [Fact]
+        public void AppearanceSetThroughTheInstrumentInterfaceReachesTheTable()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+
+                IViAlternatingColors colors = instrument.AlternatingColors;
+                colors.Enabled = true;
+                colors.FirstBackgroundColor = ColorTranslator.ToOle(Color.Yellow);
+                colors.SecondForegroundColor = ColorTranslator.ToOle(Color.Blue);
+                instrument.SeperatorColor = ColorTranslator.ToOle(Color.Green);
+                instrument.ColumnHeaderHeight = 30;
+                instrument.RowHeaderWidth = 25;
+                instrument.QuickSortEnabled = true;
+                instrument.Name = "Array1";
+                instrument.Description = "Engine values";
+                instrument.ToolTip = "tip";
+                instrument.CustomData = "data";
+
+                Assert.True(instrument.AlternatingColors.Enabled);
+                Assert.Equal(Color.Yellow.ToArgb(), host.Instrument.AlternatingRowColors.FirstBackgroundColor.ToArgb());
+                Assert.Equal(ColorTranslator.ToOle(Color.Blue), instrument.AlternatingColors.SecondForegroundColor);
+                Assert.Equal(Color.Green.ToArgb(), host.Instrument.SeperatorColor.ToArgb());
+                Assert.Equal(30, instrument.ColumnHeaderHeight);
+                Assert.Equal(30, host.Instrument.ColumnHeaderHeight);
+                Assert.Equal(25, instrument.RowHeaderWidth);
+                Assert.True(instrument.QuickSortEnabled);
+                Assert.Equal("Array1", host.Instrument.Name);
+                Assert.Equal("Engine values", instrument.Description);
+                Assert.Equal("tip", instrument.ToolTip);
+                Assert.Equal("data", instrument.CustomData);
+                Assert.Equal("VariableArrayInstrument", instrument.TypeName);
+
+                // Sizes are clamped to 0..10000.
+                instrument.ColumnHeaderHeight = -5;
+                instrument.RowHeaderWidth = 20000;
+                Assert.Equal(0, instrument.ColumnHeaderHeight);
+                Assert.Equal(10000, instrument.RowHeaderWidth);
+            }
+        }
+    }
+}
