@@ -166,5 +166,96 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(10000, instrument.RowHeaderWidth);
             }
         }
+
+        // Job 46: selection, z-order, size optimisation and delete through IViVariableArrayInstrument.
+        [Fact]
+        public void InstrumentCommandsThroughTheInterfaceActOnTheLayout()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                IViVariableArrayInstrument first = host.Instrument;
+                var other = new torneTec.Visualization.Instruments.MultiVariableArray.VariableArrayInstrument();
+                host.Window.AddInstrument(other, new Rectangle(20, 20, 200, 100));
+                IViVariableArrayInstrument second = other;
+
+                first.Select();
+                second.SelectMulti();
+                Assert.True(first.Selected && second.Selected);
+                first.Deselect();
+                Assert.False(first.Selected);
+                second.Select();
+                first.Select();
+                Assert.False(second.Selected);
+
+                first.MoveToTop();
+                Assert.Same(host.Instrument, host.Window.Instruments[1]);
+                first.MoveDown();
+                Assert.Same(host.Instrument, host.Window.Instruments[0]);
+
+                // Two rows need far less than the 300 pixels the instrument has.
+                int height = host.Instrument.ClientPosition.Height;
+                first.OptimizeInstrumentHeight();
+                Assert.InRange(host.Instrument.ClientPosition.Height, 20, height - 100);
+                first.Redraw();
+
+                first.Delete();
+                Assert.True(host.Instrument.IsDeleted);
+                Assert.Throws<COMException>(() => first.Rows);
+                Assert.Throws<COMException>(() => first.Name);
+                Assert.Throws<COMException>(() => first.Delete());
+
+                // Connect adds a row for a known path and refuses an unknown one.
+                second.Connect("Model/Engine/Torque");
+                Assert.Equal(1, second.Rows.Count);
+                second.Rows.Item(0).Value = 7.0;
+                Assert.Equal(7.0, host.Platform.Read("Model/Engine/Torque"));
+                Assert.Throws<ArgumentException>(() => second.Connect("Model/Nothing"));
+            }
+        }
+
+        // Job 47: IViRow colours, selection, main variable, connection and order.
+        [Fact]
+        public void RowMembersThroughIViRowActOnTheRow()
+        {
+            using (TestHost host = new TestHost("Model/A", "Model/B", "Model/C"))
+            {
+                IViRows rows = ((IViVariableArrayInstrument)host.Instrument).Rows;
+                IViRow a = rows.Item(0);
+                IViRow b = rows.Item(1);
+                IViRow c = rows.Item(2);
+
+                a.UseCustomColor = true;
+                a.BackgroundColor = ColorTranslator.ToOle(Color.Orange);
+                a.ForegroundColor = -5;
+                Assert.True(a.UseCustomColor);
+                Assert.Equal(Color.Orange.ToArgb(), host.Row(0).BackgroundColor.ToArgb());
+                Assert.Equal(0, a.ForegroundColor);
+
+                var selections = new List<bool>();
+                host.Instrument.RowSelectionStateChanged += (i, r, selected) => selections.Add(r == b && selected);
+                host.Row(1).Select();
+                Assert.True(b.IsSelected);
+                Assert.False(a.IsSelected);
+                Assert.Contains(true, selections);
+
+                // The main variable is switched by path; the connection reads back that path.
+                host.Platform.AddVariable("Model/D", min: 0, max: 10, unit: "A");
+                b.MainVariable = "Model/D";
+                b.Value = 3.0;
+                Assert.Equal(3.0, host.Platform.Read("Model/D"));
+                Assert.Null(host.Platform.Read("Model/B"));
+                Assert.Equal("Model/D", b.Connection?.ToString());
+                Assert.True(b.IsMainVariableValid);
+
+                c.MoveUp();
+                Assert.Equal(new[] { a, c, b }, new[] { rows.Item(0), rows.Item(1), rows.Item(2) });
+                a.MoveToBottom();
+                Assert.Same(a, rows.Item(2));
+                a.MoveToTop();
+                Assert.Same(a, rows.Item(0));
+                a.MoveDown();
+                Assert.Same(a, rows.Item(1));
+            }
+        }
     }
 }
