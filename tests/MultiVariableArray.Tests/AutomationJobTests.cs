@@ -257,5 +257,135 @@ namespace MultiVariableArray.Tests
                 Assert.Same(a, rows.Item(1));
             }
         }
+
+        // Jobs 46/47: a script holding a deleted row, column or instrument gets the COMException; a bad index the IndexOutOfRangeException.
+        [Fact]
+        public void CallsOnDeletedObjectsThrowCOMExceptionAndBadIndexesIndexOutOfRange()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+                IViRows rows = instrument.Rows;
+                IViColumns columns = instrument.Columns;
+
+                Assert.Throws<IndexOutOfRangeException>(() => rows.Item(2));
+                Assert.Throws<IndexOutOfRangeException>(() => columns.Item(-1));
+                Assert.Throws<IndexOutOfRangeException>(() => rows.Item(0).Cells.Item(columns.Count));
+
+                IViRow row = rows.Item(0);
+                IViCells cells = row.Cells;
+                row.Delete();
+                Assert.Equal(1, rows.Count);
+                Assert.Throws<COMException>(() => row.Value);
+                Assert.Throws<COMException>(() => row.Value = 1.0);
+                Assert.Throws<COMException>(() => row.Delete());
+                Assert.Throws<COMException>(() => cells.Count);
+
+                IViColumn label = columns.Item(1);
+                IViColumn replacement = label.ChangeType(VariableArrayColumnTypeConstants.RangeCheckCell);
+                Assert.Equal(VariableArrayColumnTypeConstants.RangeCheckCell, columns.Item(1).ColumnType);
+                Assert.Same(replacement, columns.Item(1));
+                Assert.Throws<COMException>(() => label.Width);
+                replacement.Delete();
+                Assert.Throws<COMException>(() => replacement.MoveUp());
+
+                IViRow kept = rows.Item(0);
+                IViMultistateLedCell led = (IViMultistateLedCell)kept.ChangeCellType(1, VariableArrayValueCellTypeConstants.vavcLED);
+                IViLedState state = led.LedStates.Add();
+                var header = (IViHeaderWithVarInfo)instrument.Header;
+                instrument.Delete();
+                Assert.Throws<COMException>(() => rows.Count);
+                Assert.Throws<COMException>(() => columns.Add(VariableArrayColumnTypeConstants.LabelCell));
+                Assert.Throws<COMException>(() => kept.Value);
+                Assert.Throws<COMException>(() => state.Text = "x");
+                Assert.Throws<COMException>(() => instrument.AlternatingColors);
+                Assert.Throws<COMException>(() => header.Visible);
+            }
+        }
+
+        // Job 47: IViColumn width, header text, maximise and order.
+        [Fact]
+        public void ColumnMembersThroughIViColumnActOnTheTable()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                IViColumns columns = ((IViVariableArrayInstrument)host.Instrument).Columns;
+                IViColumn indicator = columns.Item(0);
+                IViColumn label = columns.Item(1);
+                IViColumn value = columns.Item(2);
+
+                label.Width = 90;
+                Assert.Equal(90, label.Width);
+                Assert.Equal(90, host.Instrument.VariableRowArray.Columns[1].Width);
+
+                var header = (IViColumnHeader)value.Header;
+                header.Text = "Reading";
+                Assert.Equal("Reading", ((IViColumnHeader)columns.Item(2).Header).Text);
+
+                // Maximising fills the grid's free width with that column.
+                value.MaximizeColumnWidth();
+                var array = host.Instrument.VariableRowArray;
+                Assert.Equal(array.Bounds.Width - array.Header.RowHeader.Width + 1, array.ContentBoundsRight - array.ContentBoundsLeft);
+
+                value.MoveToTop();
+                Assert.Same(value, columns.Item(0));
+                Assert.Same(indicator, columns.Item(1));
+                value.MoveDown();
+                Assert.Same(value, columns.Item(1));
+                label.MoveUp();
+                Assert.Same(label, columns.Item(1));
+                indicator.MoveToBottom();
+                Assert.Same(indicator, columns.Item(columns.Count - 1));
+            }
+        }
+
+        // Job 46: the header wrapper drives the instrument header.
+        [Fact]
+        public void HeaderWrapperDrivesTheInstrumentHeader()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                var header = (IViHeaderWithVarInfo)((IViVariableArrayInstrument)host.Instrument).Header;
+                header.UseCustomHeaderSettings = true;
+                header.Visible = true;
+                header.DisplayVariableInfo = false;
+                header.CustomHeaderText = "Engine";
+
+                Assert.True(host.Instrument.UseCustomHeaderVisibility);
+                Assert.True(host.Instrument.Header.Configuration.Visible);
+                Assert.False(host.Instrument.Header.Lines.Item(1).Configuration.Visible);
+                Assert.Equal("Engine", header.CustomHeaderText);
+                Assert.Contains("Engine:", HeaderTexts(host));
+                Assert.True(host.Instrument.Header.Bounds.Height > 0);
+
+                header.Visible = false;
+                Assert.False(host.Instrument.HeaderVisible);
+                Assert.False(host.Instrument.Header.Configuration.Visible);
+                Assert.Equal(0, host.Instrument.Header.Bounds.Height);
+            }
+        }
+
+        private static List<string> HeaderTexts(TestHost host)
+        {
+            var texts = new List<string>();
+            foreach (var line in host.Instrument.Header.Lines.All)
+            {
+                foreach (var area in line.Areas.All)
+                {
+                    foreach (var areaLine in area.Lines.All)
+                    {
+                        foreach (var cell in areaLine.Cells.All)
+                        {
+                            if (cell is torneTec.Visualization.Instruments.Header.ITextCell text)
+                            {
+                                texts.Add(text.Text);
+                            }
+                        }
+                    }
+                }
+            }
+
+            return texts;
+        }
     }
 }
