@@ -1,7 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Linq;
 using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Automation;
+using System.Windows.Automation.Provider;
 using torneTec.Common.Automation.Enums;
 using torneTec.Visualization.Automation;
 using Xunit;
@@ -386,6 +390,132 @@ namespace MultiVariableArray.Tests
             }
 
             return texts;
+        }
+
+        // Job 48: the host asks the instrument for its UI Automation provider and walks the tree.
+        [Fact]
+        public void HostAutomationProviderNavigatesTheTableTree()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                host.Instrument.Name = "Array1";
+                host.Platform.GetVariable("Model/Engine/Torque").Value = 12.5;
+
+                var root = Assert.IsAssignableFrom<IRawElementProviderFragmentRoot>(host.Window.GetUIAutomationProvider(host.Instrument));
+                Assert.Same(root, host.Window.GetUIAutomationProvider(host.Instrument));
+                Assert.Same(root, root.FragmentRoot);
+                Assert.Equal("Array1", NameOf(root));
+                Assert.Equal(new[] { "Header", "Grid" }, Children(root).Select(NameOf));
+
+                IRawElementProviderFragment grid = Children(root)[1];
+                Assert.Same(root, grid.Navigate(NavigateDirection.Parent));
+                Assert.Equal(new[] { "Column Header Collection", "Row Collection" }, Children(grid).Select(NameOf));
+
+                List<IRawElementProviderFragment> columnHeaders = Children(Children(grid)[0]);
+                Assert.Equal("HeaderRootCell", NameOf(columnHeaders[0]));
+                Assert.Equal(
+                    Enumerable.Range(0, host.Instrument.VariableRowArray.Columns.Count).Select(i => "Column Header " + i),
+                    columnHeaders.Skip(1).Select(c => (string)c.GetPropertyValue(AutomationElementIdentifiers.AutomationIdProperty.Id)));
+
+                List<IRawElementProviderFragment> rows = Children(Children(grid)[1]);
+                Assert.Equal(new[] { "Row 0", "Row 1" }, rows.Select(NameOf));
+                var value = (IValueProvider)rows[1].GetPatternProvider(10002);
+                Assert.True(value.IsReadOnly);
+                Assert.Contains("12.5", value.Value);
+
+                List<IRawElementProviderFragment> cells = Children(rows[1]);
+                Assert.Equal("Header", NameOf(cells[0]));
+                Assert.Equal(new[] { "Indicator", "Label", "Alphanumeric", "Label" }, cells.Skip(1).Select(c => NameOf(c).Split(' ')[0]));
+                Assert.Contains("Torque", NameOf(cells[2]));
+                Assert.Same(rows[1], cells[3].Navigate(NavigateDirection.Parent));
+
+                // Bounds nest: the instrument holds the header and the grid, the grid its rows; a row's
+                // header and cells lie side by side on the row's line; the second row lies below the first.
+                Rect rootBounds = root.BoundingRectangle;
+                Rect gridBounds = grid.BoundingRectangle;
+                Assert.False(gridBounds.IsEmpty);
+                Assert.True(rootBounds.Contains(gridBounds));
+                Assert.True(rootBounds.Contains(Children(root)[0].BoundingRectangle));
+                Assert.True(gridBounds.Contains(rows[1].BoundingRectangle));
+                Assert.True(rows[1].BoundingRectangle.Top >= rows[0].BoundingRectangle.Bottom);
+                double left = double.MinValue;
+                foreach (IRawElementProviderFragment cell in cells)
+                {
+                    Rect bounds = cell.BoundingRectangle;
+                    Assert.Equal(rows[1].BoundingRectangle.Top, bounds.Top);
+                    Assert.Equal(rows[1].BoundingRectangle.Height, bounds.Height);
+                    Assert.True(bounds.Width > 0 && bounds.Left < rows[1].BoundingRectangle.Right, NameOf(cell));
+                    Assert.True(bounds.Left >= left);
+                    left = bounds.Right;
+                }
+
+                Rectangle screen = host.Instrument.VariableRowArray.RectangleToScreen(host.Instrument.VariableRowArray.ClientRectangle);
+                Assert.Equal(new Rect(screen.X, screen.Y, screen.Width, screen.Height), gridBounds);
+
+                // While the value cell is edited, its text box holds the editing control's provider.
+                IRawElementProviderFragment textBox = Children(cells[3])[0];
+                Assert.Empty(Children(textBox));
+                host.Instrument.VariableRowArray.Refresh();
+                ((torneTec.Visualization.Instruments.MultiVariableArray.AlphanumericValueCell)host.Row(1).Cells[2]).StartEditing();
+                IRawElementProviderFragment editing = Assert.Single(Children(textBox));
+                Assert.Equal("EditingControl", NameOf(editing));
+                Assert.NotNull(editing.HostRawElementProvider);
+                var editor = (System.Windows.Forms.Control)host.Instrument.VariableRowArray.ActiveEditingControl;
+                Rectangle editorOnScreen = editor.Parent.RectangleToScreen(editor.Bounds);
+                Assert.Equal(new Rect(editorOnScreen.X, editorOnScreen.Y, editorOnScreen.Width, editorOnScreen.Height), editing.BoundingRectangle);
+                Assert.True(cells[3].BoundingRectangle.Contains(editing.BoundingRectangle.TopLeft));
+            }
+        }
+
+        // Job 48: each kind of cell answers with its own provider and parts.
+        [Fact]
+        public void EachCellKindHasItsProviderInTheTree()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+                instrument.Columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
+                instrument.Columns.Add(VariableArrayColumnTypeConstants.RangeCheckCell);
+                IViRow row = instrument.Rows.Item(0);
+                var root = (IRawElementProviderFragment)host.Window.GetUIAutomationProvider(host.Instrument);
+                var expected = new Dictionary<VariableArrayValueCellTypeConstants, string>
+                {
+                    [VariableArrayValueCellTypeConstants.vavcAlphanumericInput] = "Alphanumeric[TextBox|UpButton|DownButton]",
+                    [VariableArrayValueCellTypeConstants.vavcBitfield] = "Bitfield[Bit 0|Bit 1|Bit 2|Bit 3|Bit 4|Bit 5|Bit 6]",
+                    [VariableArrayValueCellTypeConstants.vavcLED] = "LED[LED|Text]",
+                    [VariableArrayValueCellTypeConstants.vavcBar] = "Bar[]",
+                    [VariableArrayValueCellTypeConstants.vavcSlider] = "Slider[Slide]",
+                    [VariableArrayValueCellTypeConstants.vavcCheckButton] = "Check Button[Button]",
+                    [VariableArrayValueCellTypeConstants.vavcPushButton] = "Push Button[Button]",
+                    [VariableArrayValueCellTypeConstants.vavcOnOffButton] = "OnOff Button[Button]",
+                    [VariableArrayValueCellTypeConstants.vavcDisplay] = "Display[]",
+                };
+                foreach (KeyValuePair<VariableArrayValueCellTypeConstants, string> kind in expected)
+                {
+                    row.ChangeCellType(2, kind.Key);
+                    IRawElementProviderFragment rowProvider = Children(Children(Children(root)[1])[1])[0];
+                    List<string> cells = Children(rowProvider).Select(c => NameOf(c) + "[" + string.Join("|", Children(c).Select(NameOf)) + "]").ToList();
+
+                    // 0..100 takes 7 bits.
+                    Assert.Equal(new[] { "Header[]", "Indicator[]", "Label - Engine/Speed[]", kind.Value, "Label - V[]", "MinMax[]", "RangeCheck[]" }, cells);
+                }
+            }
+        }
+
+        private static string NameOf(IRawElementProviderSimple provider)
+        {
+            return (string)provider.GetPropertyValue(AutomationElementIdentifiers.NameProperty.Id);
+        }
+
+        private static List<IRawElementProviderFragment> Children(IRawElementProviderFragment parent)
+        {
+            var children = new List<IRawElementProviderFragment>();
+            for (IRawElementProviderFragment child = parent.Navigate(NavigateDirection.FirstChild); child != null; child = child.Navigate(NavigateDirection.NextSibling))
+            {
+                children.Add(child);
+            }
+
+            return children;
         }
     }
 }

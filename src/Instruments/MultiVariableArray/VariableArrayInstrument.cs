@@ -2922,15 +2922,15 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         /// <summary>
         /// This method overwrites the method of Instrument class.
-        /// No automation provider is registered for this instrument.
+        /// Returns the provider the grid window also answers UI Automation requests with.
         /// </summary>
         /// <param name="parent">The instrument container provider.</param>
         /// <returns>
-        /// Always <c>null</c>.
+        /// The instrument's UI Automation root provider.
         /// </returns>
         public override InstrumentCoreProvider GetUIAutomationProvider(IRawElementProviderFragmentRoot parent)
         {
-            return null;
+            return this.VariableRowArray?.UIAutomationProvider;
         }
 
         /// <summary>

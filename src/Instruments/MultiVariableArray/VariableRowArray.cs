@@ -13,13 +13,19 @@ public class VariableRowArray : MultiVarArray
     private const long UiaRootObjectId = -25;
 
     private readonly IVariableManagerFactory varMgrFactory;
-    private IRawElementProviderSimple uiaProvider;
+    private VariableArrayInstrumentProvider uiaProvider;
 
     public VariableRowArray(IVariableManagerFactory factory, Common.IControlColorProvider initColProv, IGlobalFontAccess initFontProv, IModifiedReciever modifiedReceiver, IRequiredExtentReceiver extentReceiver)
         : base(initColProv, initFontProv, modifiedReceiver, extentReceiver)
     {
         varMgrFactory = factory;
     }
+
+    /// <summary>
+    /// The instrument's UI Automation root, built once: the answer to the window's UIA request
+    /// and to the host's GetUIAutomationProvider.
+    /// </summary>
+    internal VariableArrayInstrumentProvider UIAutomationProvider => uiaProvider ??= new VariableArrayInstrumentProvider(Instrument, this);
 
     // For deserialization
     protected VariableRowArray(SerializationInfo info, StreamingContext context) : base(info, context)

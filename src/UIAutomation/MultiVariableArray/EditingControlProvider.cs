@@ -91,9 +91,9 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
                     return (Rectangle)EditingControl.Invoke(new Func<Rectangle>(GetBounds));
                 }
 
-                // Bounds are in parent coordinates, so RectangleToScreen maps them to screen
-                // coordinates.
-                return EditingControl.RectangleToScreen(EditingControl.Bounds);
+                // Bounds are in parent coordinates, so the parent's RectangleToScreen maps them to
+                // screen coordinates.
+                return EditingControl.Parent.RectangleToScreen(EditingControl.Bounds);
             }
 
             return Rectangle.Empty;

@@ -11,7 +11,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
     /// Root of the automation tree for one instrument. Its children are the header and then the
     /// grid.
     /// </summary>
-    public class VariableArrayInstrumentProvider : BaseProvider, IRawElementProviderFragmentRoot
+    public class VariableArrayInstrumentProvider : InstrumentCoreProvider, IRawElementProviderFragmentRoot
     {
 
         public override Rect BoundingRectangle => GetBounds();
