@@ -1,6 +1,7 @@
 // Stand-in for the host framework: marshals automation calls onto the UI (STA) thread that created
 // the invoker. Calls made on that thread run directly.
 using System;
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace torneTec.Common.Automation
@@ -75,7 +76,7 @@ namespace torneTec.Common.Automation
                 this.ownerContext.Send(state => error = RunDirectly(action), null);
                 if (error != null)
                 {
-                    throw error;
+                    ExceptionDispatchInfo.Capture(error).Throw();
                 }
             }
             else
@@ -83,7 +84,7 @@ namespace torneTec.Common.Automation
                 Exception error = RunDirectly(action);
                 if (error != null)
                 {
-                    throw error;
+                    ExceptionDispatchInfo.Capture(error).Throw();
                 }
             }
         }

@@ -50,6 +50,7 @@ namespace torneTec.Visualization.Common
             from.CopyTo(items, 0);
             foreach (ToolStripItem item in items)
             {
+                from.Remove(item);
                 to.Add(item);
             }
         }
