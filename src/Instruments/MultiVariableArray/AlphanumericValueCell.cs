@@ -320,6 +320,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // whatever the hit area.
             this.mouseDown = false;
             ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseUp(LocalMouseEventArgs(e));
+            base.OnMouseUp(e);
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Visual Studio")]

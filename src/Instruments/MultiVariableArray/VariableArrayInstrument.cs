@@ -3588,6 +3588,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                     break;
 
                 case "Visualization.VariableArray.PasteValue":
+                    handled = true;
                     if (this.VariableRowArray.SelectedCell?.Row is VariableRow row && row.VariableManager is IValueAccessAsString valueAccessAsString && Clipboard.ContainsText())
                     {
                         valueAccessAsString.Value = Clipboard.GetText();

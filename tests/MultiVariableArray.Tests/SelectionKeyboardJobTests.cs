@@ -1,0 +1,679 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using torneTec.Visualization.Automation;
+using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.Layouter;
+using Xunit;
+
+namespace MultiVariableArray.Tests
+{
+    /// <summary>
+    /// Jobs 34-38 and 52: mouse selection, the command strings, editing and configuring the
+    /// focused element, scrolling.
+    /// </summary>
+    public class SelectionKeyboardJobTests
+    {
+        private const string Cmd = "Visualization.VariableArray.";
+
+        private static readonly string[] FourRows = { "M/A", "M/B", "M/C", "M/D" };
+
+        // ---- Job 34: mouse selection ----
+
+        [Fact]
+        public void ClickSelectsTheRowFocusesTheCellAndReportsEachRowChange()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                List<string> events = RecordRowSelection(host);
+
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+                Click(grid, CellPoint(grid, 2, 1), MouseButtons.Left, Keys.None);
+
+                Assert.Equal(new[] { 2 }, Selected(host));
+                Assert.Equal((2, 1), Focus(grid));
+                // The last connected row was selected; each change is reported once, per row.
+                Assert.Equal(new[] { "3:False", "0:True", "0:False", "2:True" }, events);
+            }
+        }
+
+        [Fact]
+        public void ShiftClickSelectsTheRangeFromTheLastClickedRow()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.None);
+
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.Shift);
+                Assert.Equal(new[] { 0, 1, 2 }, Selected(host));
+
+                Click(grid, CellPoint(grid, 3, 2), MouseButtons.Left, Keys.Shift);
+                Assert.Equal(new[] { 2, 3 }, Selected(host));
+                Assert.Equal((3, 2), Focus(grid));
+            }
+        }
+
+        [Fact]
+        public void CtrlClickTogglesARowOnRelease()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.Control);
+                Assert.Equal(new[] { 0, 2 }, Selected(host));
+
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.Control);
+                Assert.Equal(new[] { 2 }, Selected(host));
+
+                // The Ctrl-added row is the anchor of a following Shift range.
+                Click(grid, CellPoint(grid, 3, 2), MouseButtons.Left, Keys.Shift);
+                Assert.Equal(new[] { 2, 3 }, Selected(host));
+            }
+        }
+
+        [Fact]
+        public void RightClickSelectsAnUnselectedRowButKeepsAMultiSelection()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Press(grid, CellPoint(grid, 1, 2), MouseButtons.Right, Keys.None);
+                Assert.Equal(new[] { 1 }, Selected(host));
+                Assert.Equal((1, 2), Focus(grid));
+
+                Click(grid, CellPoint(grid, 3, 2), MouseButtons.Left, Keys.Shift);
+                Press(grid, CellPoint(grid, 2, 0), MouseButtons.Right, Keys.None);
+                Assert.Equal(new[] { 1, 2, 3 }, Selected(host));
+                Assert.Equal((2, 0), Focus(grid));
+            }
+        }
+
+        [Fact]
+        public void RowHeaderClickSelectsTheRowAndFocusesItsHeader()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, RowHeaderPoint(grid, 3), MouseButtons.Left, Keys.None);
+
+                Assert.Equal(new[] { 3 }, Selected(host));
+                Assert.Equal((3, -1), Focus(grid));
+            }
+        }
+
+        [Fact]
+        public void RootCellClickSelectsAllRowsWithoutRowEvents()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                List<string> events = RecordRowSelection(host);
+
+                Click(grid, Center(grid.Header.RootCell.Bounds), MouseButtons.Left, Keys.None);
+
+                Assert.Equal(new[] { 0, 1, 2, 3 }, Selected(host));
+                Assert.Empty(events);
+            }
+        }
+
+        [Fact]
+        public void SelectionChangeRefreshesTheHeaderAndReportsObjectChanged()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                int objectChanged = 0;
+                int variableSelection = 0;
+                host.Instrument.ObjectChanged += (s, e) => objectChanged++;
+                host.Instrument.VariableSelectionChanged += (s, e) => variableSelection++;
+
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+
+                Assert.True(variableSelection > 0);
+                Assert.True(objectChanged > 0);
+                Assert.Equal(host.Row(1).VariableManager.DisplayName, HeaderPart(host, "headerCellVariableName"));
+                Assert.Equal("0..100", HeaderPart(host, "headerCellRange"));
+
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.Control);
+                Assert.Equal(string.Empty, HeaderPart(host, "headerCellRange"));
+            }
+        }
+
+        // ---- Jobs 35 and 52: command strings ----
+
+        [Fact]
+        public void SelectionCommandsMoveSelectionAndFocus()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+
+                Assert.True(host.Window.SendCommand(host.Instrument, Cmd + "SelectionOneDown"));
+                Assert.Equal(new[] { 1 }, Selected(host));
+                Assert.Equal((1, 2), Focus(grid));
+
+                Send(host, "SelectionOneRight");
+                Assert.Equal((1, 3), Focus(grid));
+                Send(host, "SelectionOneRight");
+                Assert.Equal((1, 3), Focus(grid));
+                Send(host, "SelectionCellFirst");
+                Assert.Equal((1, 0), Focus(grid));
+                Send(host, "SelectionOneLeft");
+                Assert.Equal((1, 0), Focus(grid));
+                Send(host, "SelectionCellLast");
+                Assert.Equal((1, 3), Focus(grid));
+                Send(host, "SelectionEnd");
+                Assert.Equal(new[] { 3 }, Selected(host));
+                Assert.Equal((3, 3), Focus(grid));
+                Send(host, "SelectionOneDown");
+                Assert.Equal((3, 3), Focus(grid));
+                Send(host, "SelectionOneUp");
+                Assert.Equal(new[] { 2 }, Selected(host));
+                Send(host, "SelectionHome");
+                Assert.Equal(new[] { 0 }, Selected(host));
+                Assert.Equal((0, 0), Focus(grid));
+            }
+        }
+
+        [Fact]
+        public void AddCommandsGrowAndShrinkTheRangeFromTheAnchor()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+
+                Send(host, "SelectionAddOneDown");
+                Send(host, "SelectionAddOneDown");
+                Assert.Equal(new[] { 1, 2, 3 }, Selected(host));
+
+                Send(host, "SelectionAddOneUp");
+                Send(host, "SelectionAddOneUp");
+                Send(host, "SelectionAddOneUp");
+                Assert.Equal(new[] { 0, 1 }, Selected(host));
+                Assert.Equal((0, 2), Focus(grid));
+            }
+        }
+
+        [Fact]
+        public void PreSelectionMovesWithoutSelectingUntilPreSelectToggles()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+
+                Send(host, "SelectionPreOneDown");
+                Send(host, "SelectionPreOneDown");
+                Assert.Equal(new[] { 0 }, Selected(host));
+                Assert.Equal((2, 2), Focus(grid));
+                Assert.True(host.Row(2).IsPreSelected);
+                Assert.False(host.Row(1).IsPreSelected);
+
+                Send(host, "SelectionPreSelect");
+                Assert.Equal(new[] { 0, 2 }, Selected(host));
+
+                Send(host, "SelectionPreSelect");
+                Assert.Equal(new[] { 0 }, Selected(host));
+                Assert.True(host.Row(2).IsPreSelected);
+
+                Send(host, "SelectionPreOneUp");
+                Assert.True(host.Row(1).IsPreSelected);
+                Assert.False(host.Row(2).IsPreSelected);
+            }
+        }
+
+        [Fact]
+        public void SelectAllRowsCommandSetsFlagsAndFocusesTheFirstCell()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.None);
+                List<string> events = RecordRowSelection(host);
+
+                Send(host, "SelectionAllRows");
+
+                Assert.Equal(new[] { 0, 1, 2, 3 }, Selected(host));
+                Assert.Equal((0, 0), Focus(grid));
+                Assert.Empty(events);
+            }
+        }
+
+        [Fact]
+        public void MoveRowCommandsMoveTheSelectedBlockOneStep()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.Shift);
+
+                Send(host, "SelectionMoveRowDown");
+                Assert.Equal(new[] { "M/A", "M/D", "M/B", "M/C" }, Paths(host));
+                Assert.Equal(new[] { 2, 3 }, Selected(host));
+
+                Send(host, "SelectionMoveRowDown");
+                Assert.Equal(new[] { "M/A", "M/D", "M/B", "M/C" }, Paths(host));
+
+                Send(host, "SelectionMoveRowUp");
+                Send(host, "SelectionMoveRowUp");
+                Send(host, "SelectionMoveRowUp");
+                Assert.Equal(new[] { "M/B", "M/C", "M/A", "M/D" }, Paths(host));
+                Assert.True(host.Window.IsModified);
+            }
+        }
+
+        [Fact]
+        public void AllArrayCommandsAreEnabledAndHandledByTheInstrument()
+        {
+            string[] names =
+            {
+                "SelectionOneUp", "IndicatorReset", "SortByCurColUp", "SelectionOneDown", "SortByCurColDown", "SelectionOneLeft",
+                "SelectionAllRows", "ComboboxDropdown", "ConfigureColumns", "SelectionOneRight", "SelectionAddOneUp", "SelectionPreOneUp",
+                "SelectionCellLast", "SelectionPageDown", "SelectionAddOneDown", "SelectionPreOneDown", "ToggleValueCellType",
+                "SelectionPreSelect", "SelectionCellFirst", "SelectionMoveRowUp", "SelectionHome", "ConfigureCell", "SelectionEnd",
+                "EditingStart", "SelectionPageUp", "SelectionMoveRowDown", "BitsToggle", "PasteValue", "RowDelete", "ButtonPress",
+            };
+
+            using (TestHost host = new TestHost(FourRows))
+            {
+                Click(host.Instrument.VariableRowArray, CellPoint(host.Instrument.VariableRowArray, 1, 0), MouseButtons.Left, Keys.None);
+
+                foreach (string name in names)
+                {
+                    Assert.Equal(CommandIDSupportedType.CommandIDIsSupported, host.Instrument.IsCommandIDSupported(Cmd + name));
+                }
+
+                Assert.Equal(CommandIDSupportedType.CommandIDSupportProhibition, host.Instrument.IsCommandIDSupported(Cmd + "Unknown"));
+                Assert.Equal(CommandIDSupportedType.CommandIDIsSupported, host.Instrument.IsCommandIDSupported("Visualization.Instruments.IncrementSmall"));
+                Assert.All(names.Where(n => n != "BitsToggle"), name => Assert.True(host.Window.SendCommand(host.Instrument, Cmd + name), name));
+                Assert.False(host.Window.SendCommand(host.Instrument, Cmd + "Unknown"));
+            }
+        }
+
+        [Fact]
+        public void KeyboardContextStacksSelectionOverMiscOnlyWithRows()
+        {
+            using (TestHost host = new TestHost())
+            {
+                Assert.Equal("VariableArray_Misc", host.Instrument.KeyboardContext.Name);
+
+                host.Connect(host.Platform.AddVariable("M/A"));
+
+                Assert.Equal("VariableArray_Selection", host.Instrument.KeyboardContext.Name);
+                Assert.Equal("VariableArray_Misc", host.Instrument.KeyboardContext.Parent.Name);
+            }
+        }
+
+        // ---- Job 36: edit, press, paste, increment ----
+
+        [Fact]
+        public void IncrementCommandsStepTheFirstSelectedRowWithBeginValueEnd()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                host.Platform.Write("M/B", 50.0);
+                host.Platform.Write("M/C", 50.0);
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.Shift);
+                List<string> events = new List<string>();
+                host.Instrument.BeginValueChange += (i, r) => events.Add("begin");
+                host.Instrument.ValueChanged += (i, r) => events.Add("value");
+                host.Instrument.EndValueChange += (i, r) => events.Add("end");
+
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.Instruments.IncrementSmall"));
+                Assert.Equal(51.0, host.Platform.Read("M/B"));
+                Assert.Equal(50.0, host.Platform.Read("M/C"));
+                Assert.Equal(new[] { "begin", "value", "end" }, events);
+
+                host.Window.SendCommand(host.Instrument, "Visualization.Instruments.IncrementBig");
+                host.Window.SendCommand(host.Instrument, "Visualization.Instruments.DecrementSmall");
+                host.Window.SendCommand(host.Instrument, "Visualization.Instruments.DecrementBig");
+                host.Window.SendCommand(host.Instrument, "Visualization.Instruments.DecrementBig");
+                Assert.Equal(40.0, host.Platform.Read("M/B"));
+            }
+        }
+
+        [Fact]
+        public void IncrementWithoutSelectionIsHandledAndWritesNothing()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                host.Platform.Write("M/A", 5.0);
+
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.Instruments.IncrementSmall"));
+                Assert.Equal(5.0, host.Platform.Read("M/A"));
+            }
+        }
+
+        [Fact]
+        public void PasteValueWritesTheClipboardTextToTheFocusedRowAndIsHandled()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.None);
+                Clipboard.SetText("12.5");
+
+                Assert.True(host.Window.SendCommand(host.Instrument, Cmd + "PasteValue"));
+                Assert.Equal(12.5, host.Platform.Read("M/C"));
+                Assert.False(host.Instrument.IsDeleted);
+            }
+        }
+
+        [Fact]
+        public void EditingStartOpensTheEditorOfTheFocusedValueCell()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+
+                Send(host, "EditingStart");
+
+                Assert.True(grid.IsCurrentlyEditing);
+                Assert.NotNull(grid.ActiveEditingControl);
+            }
+        }
+
+        [Fact]
+        public void TypingADigitStartsEditingInTheCellThatWantsIt()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 0), MouseButtons.Left, Keys.None);
+
+                // PreFilterMessage turns the key into its character with user32's ToAscii, which
+                // Mono does not have; this starts where it hands the character on.
+                grid.StartEditing('7', Keys.None);
+
+                Assert.True(grid.IsCurrentlyEditing);
+                Assert.Equal((1, 2), Focus(grid));
+                Assert.Equal("7", ((Control)grid.ActiveEditingControl).Text);
+            }
+        }
+
+        [Fact]
+        public void KeysGoToTheOpenEditorAndOtherwiseToTheGrid()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+
+                bool terminate = false;
+                host.Instrument.PerformPreFilterMessage(Message.Create(grid.Handle, 0x0100, (IntPtr)(int)Keys.F5, IntPtr.Zero), ref terminate);
+                Assert.False(terminate);
+
+                Send(host, "EditingStart");
+                Control editor = (Control)grid.ActiveEditingControl;
+                editor.Text = string.Empty;
+                host.Instrument.PerformPreFilterMessage(Message.Create(editor.Handle, 0x0102, (IntPtr)'5', IntPtr.Zero), ref terminate);
+
+                Assert.True(terminate);
+                Assert.Equal("5", editor.Text);
+            }
+        }
+
+        // ---- Job 37: configure the focused element (reduced: Full is false) ----
+
+        [Fact]
+        public void ConfigureCommandsAndRowHeaderDoubleClickOpenNoDialogWithoutFullFeatures()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                int dialogs = 0;
+                EventHandler shown = (s, e) => { dialogs++; ((Form)s).Close(); };
+                ConnectableInstrument.ConfigurationDialogShown += shown;
+
+                try
+                {
+                    Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                    Assert.True(host.Row(1)[2].IsConfigurable());
+                    Assert.True(host.Window.SendCommand(host.Instrument, Cmd + "ConfigureCell"));
+                    Assert.True(host.Window.SendCommand(host.Instrument, Cmd + "ConfigureColumns"));
+                    Invoke(grid, "OnMouseDoubleClick", new MouseEventArgs(MouseButtons.Left, 2, RowHeaderPoint(grid, 1).X, RowHeaderPoint(grid, 1).Y, 0));
+                }
+                finally
+                {
+                    ConnectableInstrument.ConfigurationDialogShown -= shown;
+                }
+
+                Assert.Equal(0, dialogs);
+                Assert.Empty(Application.OpenForms.OfType<Form>().Where(f => f != host.Window));
+            }
+        }
+
+        [Fact]
+        public void FullFeatureCommandsChangeNothingWithoutFullFeatures()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Type cellType = host.Row(1)[2].GetType();
+                int objectChanged = 0;
+                host.Instrument.ObjectChanged += (s, e) => objectChanged++;
+
+                Send(host, "SortByCurColDown");
+                Send(host, "ToggleValueCellType");
+                Send(host, "RowDelete");
+
+                Assert.Equal(FourRows, Paths(host));
+                Assert.Equal(cellType, host.Row(1)[2].GetType());
+                Assert.Equal(1, objectChanged);
+            }
+        }
+
+        // ---- Job 38: scrolling ----
+
+        [Fact]
+        public void SelectionEndScrollsTheFocusedCellIntoView()
+        {
+            using (TestHost host = new TestHost(ManyRows(30)))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+                Assert.True(grid.VerticalScrollBar.Visible);
+                Assert.Equal(0, grid.VerticalScrollBar.Value);
+
+                Send(host, "SelectionEnd");
+
+                Rectangle visible = grid.RemoveScrollOffset(host.Row(29)[3].Bounds);
+                Assert.True(grid.VerticalScrollBar.Value > 0);
+                Assert.True(visible.Bottom <= grid.ClientSize.Height, visible.ToString());
+                Assert.True(visible.Top >= grid.Header.RootCell.Bottom);
+
+                Send(host, "SelectionHome");
+                Assert.Equal(0, grid.VerticalScrollBar.Value);
+            }
+        }
+
+        [Fact]
+        public void PageDownMovesByTheVisibleRowsAndScrolls()
+        {
+            using (TestHost host = new TestHost(ManyRows(30)))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+                grid.GetIndicesOfFirstAndLastVisibleRow(out int first, out int last);
+
+                Send(host, "SelectionPageDown");
+                Assert.Equal((last - first, 2), Focus(grid));
+                Assert.Equal(new[] { last - first }, Selected(host));
+
+                Send(host, "SelectionPageDown");
+                Assert.True(grid.VerticalScrollBar.Value > 0);
+
+                Send(host, "SelectionPageUp");
+                Send(host, "SelectionPageUp");
+                Assert.Equal((0, 2), Focus(grid));
+                Assert.Equal(0, grid.VerticalScrollBar.Value);
+            }
+        }
+
+        [Fact]
+        public void MouseWheelOverTheInstrumentScrollsTheGrid()
+        {
+            using (TestHost host = new TestHost(ManyRows(30)))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Point point = new Point(host.Instrument.ClientPosition.Left + 50, host.Instrument.ClientPosition.Top + 100);
+
+                Invoke(host.Window, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, -120));
+                Assert.Equal(120, grid.VerticalScrollBar.Value);
+
+                Invoke(host.Window, "OnMouseWheel", new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 360));
+                Assert.Equal(0, grid.VerticalScrollBar.Value);
+            }
+        }
+
+        [Fact]
+        public void MouseWheelIsNotTakenWithoutAVerticalScrollBar()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                Point inside = new Point(host.Instrument.ClientPosition.Left + 50, host.Instrument.ClientPosition.Top + 100);
+
+                Assert.False(host.Instrument.HandleMouseWheel(inside));
+            }
+        }
+
+        [Fact]
+        public void ScrollingClosesTheEditor()
+        {
+            using (TestHost host = new TestHost(ManyRows(30)))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Send(host, "EditingStart");
+                Assert.True(grid.IsCurrentlyEditing);
+
+                grid.VerticalScrollBar.Value = 40;
+
+                Assert.False(grid.IsCurrentlyEditing);
+                Assert.Null(grid.ActiveEditingControl);
+            }
+        }
+
+        private static void Send(TestHost host, string name)
+        {
+            Assert.True(host.Window.SendCommand(host.Instrument, Cmd + name), name);
+        }
+
+        private static string[] ManyRows(int count)
+        {
+            return Enumerable.Range(0, count).Select(i => "M/V" + i).ToArray();
+        }
+
+        private static string[] Paths(TestHost host)
+        {
+            return Enumerable.Range(0, host.Instrument.Rows.Count).Select(i => host.Row(i).VariableManager.GetVariableInfo().Path).ToArray();
+        }
+
+        private static (int, int) Focus(MultiVarArray grid)
+        {
+            return (grid.GetIndexOfFocusedRow(), grid.GetIndexOfFocusedCol());
+        }
+
+        private static List<string> RecordRowSelection(TestHost host)
+        {
+            List<string> events = new List<string>();
+            host.Instrument.RowSelectionStateChanged += (instrument, row, selected) => events.Add(host.Instrument.Rows.IndexOf((VariableRow)row) + ":" + selected);
+            return events;
+        }
+
+        private static string HeaderPart(TestHost host, string field)
+        {
+            object part = typeof(VariableArrayInstrument).GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(host.Instrument);
+            return (string)part.GetType().GetProperty("Text").GetValue(part);
+        }
+
+        private static Point Center(Rectangle bounds)
+        {
+            return new Point(bounds.Left + (bounds.Width / 2), bounds.Top + (bounds.Height / 2));
+        }
+
+        private static Point RowHeaderPoint(MultiVarArray grid, int row)
+        {
+            Rectangle bounds = grid.Rows[row].Header.Bounds;
+            bounds.Offset(0, -grid.VerticalScrollValue);
+            return Center(bounds);
+        }
+
+        /// <summary>Presses a button on the grid window (no release), with the modifiers held.</summary>
+        private static void Press(Control grid, Point point, MouseButtons button, Keys modifiers)
+        {
+            using (HoldKeys(modifiers))
+            {
+                Invoke(grid, "OnMouseDown", new MouseEventArgs(button, 1, point.X, point.Y, 0));
+            }
+        }
+
+        private static int[] Selected(TestHost host)
+        {
+            return Enumerable.Range(0, host.Instrument.Rows.Count).Where(i => host.Row(i).IsSelected).ToArray();
+        }
+
+        /// <summary>The centre of a cell in the grid window's coordinates.</summary>
+        private static Point CellPoint(MultiVarArray grid, int row, int column)
+        {
+            Rectangle bounds = grid.RemoveScrollOffset(grid.Rows[row][column].Bounds);
+            return new Point(bounds.Left + (bounds.Width / 2), bounds.Top + (bounds.Height / 2));
+        }
+
+        /// <summary>Presses and releases a button on the grid window, as the window gets it, with the modifiers held.</summary>
+        private static void Click(Control grid, Point point, MouseButtons button, Keys modifiers)
+        {
+            using (HoldKeys(modifiers))
+            {
+                Invoke(grid, "OnMouseDown", new MouseEventArgs(button, 1, point.X, point.Y, 0));
+                Invoke(grid, "OnMouseUp", new MouseEventArgs(button, 1, point.X, point.Y, 0));
+            }
+        }
+
+        private static void Invoke(Control control, string handler, EventArgs e)
+        {
+            typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+        }
+
+        /// <summary>
+        /// Holds modifier keys: marks them pressed in Mono's X11 key state table, which Control.ModifierKeys reads.
+        /// </summary>
+        private static IDisposable HoldKeys(Keys modifiers)
+        {
+            object keyboard = typeof(Control).Assembly.GetType("System.Windows.Forms.XplatUIX11").GetField("Keyboard", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
+            byte[] table = (byte[])keyboard.GetType().GetField("key_state_table", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(keyboard);
+            int[] keys = new[] { (Keys.Shift, 0x10), (Keys.Control, 0x11), (Keys.Alt, 0x12) }.Where(k => (modifiers & k.Item1) != 0).Select(k => k.Item2).ToArray();
+
+            foreach (int key in keys)
+            {
+                table[key] = 0x80;
+            }
+
+            return new Release(() => Array.ForEach(keys, key => table[key] = 0));
+        }
+
+        private sealed class Release : IDisposable
+        {
+            private readonly Action action;
+
+            public Release(Action action) => this.action = action;
+
+            public void Dispose() => this.action();
+        }
+    }
+}
