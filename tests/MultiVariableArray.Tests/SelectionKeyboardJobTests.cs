@@ -427,6 +427,42 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        [Fact]
+        public void ComboboxDropdownAndButtonPressOpenTheEditorOfAnAlphanumericCell()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.Control);
+
+                Send(host, "ComboboxDropdown");
+                Assert.True(grid.IsCurrentlyEditing);
+                Assert.Equal(new[] { 2 }, Selected(host));
+
+                grid.ActiveEditingControl = null;
+                Send(host, "ButtonPress");
+                Assert.True(grid.IsCurrentlyEditing);
+            }
+        }
+
+        [Fact]
+        public void BitsToggleOpensNoDialogForAReadOnlyRow()
+        {
+            using (TestHost host = new TestHost())
+            {
+                host.Connect(host.Platform.AddVariable("M/R", readOnly: true));
+                host.Platform.Write("M/R", 3.0);
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+
+                Send(host, "BitsToggle");
+
+                Assert.Equal(3.0, host.Platform.Read("M/R"));
+                Assert.Empty(Application.OpenForms.OfType<Form>().Where(f => f != host.Window));
+            }
+        }
+
         // ---- Job 37: configure the focused element (reduced: Full is false) ----
 
         [Fact]
@@ -566,6 +602,93 @@ namespace MultiVariableArray.Tests
 
                 Assert.False(grid.IsCurrentlyEditing);
                 Assert.Null(grid.ActiveEditingControl);
+            }
+        }
+
+        [Fact]
+        public void ScrollBarsFollowTheContentAndScrollToAFocusedColumn()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Assert.False(grid.VerticalScrollBar.Visible);
+                Assert.False(grid.HorizontalScrollBar.Visible);
+
+                grid.Columns[1].Width = 600;
+                Assert.True(grid.HorizontalScrollBar.Visible);
+                Assert.False(grid.VerticalScrollBar.Visible);
+
+                Click(grid, CellPoint(grid, 1, 0), MouseButtons.Left, Keys.None);
+                Send(host, "SelectionCellLast");
+
+                Rectangle visible = grid.RemoveScrollOffset(host.Row(1)[3].Bounds);
+                Assert.True(grid.HorizontalScrollBar.Value > 0, "horizontal " + grid.HorizontalScrollBar.Value);
+                Assert.True(visible.Right <= grid.ClientSize.Width, visible.ToString());
+
+                host.Connect(ManyRows(26).Select(p => host.Platform.AddVariable(p)).ToArray());
+                Assert.True(grid.VerticalScrollBar.Visible);
+                Assert.Equal(host.Row(29).Bottom - host.Row(0).Top, grid.VerticalScrollBar.Maximum);
+            }
+        }
+
+        [Fact]
+        public void DragOverTheBottomEdgeDoesNotAutoScrollWithoutFullFeatures()
+        {
+            using (TestHost host = new TestHost(ManyRows(30)))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Rectangle client = host.Instrument.ClientPosition;
+                int scrollDistance = 0;
+                Assert.Equal(VariableArrayInstrument.ScrollArea.Bottom, host.Instrument.GetAutoScrollValue(client.Height - 5, ref scrollDistance));
+
+                Point screen = host.Window.PointToScreen(new Point(client.Left + 50, client.Bottom - 5));
+                DragEventArgs drag = new DragEventArgs(new DataObject("Text", "x"), 1, screen.X, screen.Y, DragDropEffects.All, DragDropEffects.None);
+                Invoke(host.Window, "OnDragEnter", drag);
+                Invoke(host.Window, "OnDragOver", drag);
+                DateTime end = DateTime.Now.AddMilliseconds(300);
+                while (DateTime.Now < end)
+                {
+                    Application.DoEvents();
+                }
+
+                Assert.Equal(0, grid.VerticalScrollBar.Value);
+            }
+        }
+
+        // ---- Hit tests ----
+
+        [Fact]
+        public void HitTestOfAnAlphanumericCellAsksItsVisualizationForTheSpinButton()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                host.Window.Refresh();
+                grid.Refresh();
+                Rectangle cell = grid.RemoveScrollOffset(host.Row(1)[2].Bounds);
+                Point button = host.Window.PointToClient(grid.PointToScreen(new Point(cell.Right - 9, cell.Top + (cell.Height / 2))));
+                Point text = host.Window.PointToClient(grid.PointToScreen(new Point(cell.Left + 12, cell.Top + (cell.Height / 2))));
+
+                Assert.Equal(InstrRegionType.Widget, host.Instrument.QueryHitPointEx(button));
+                Assert.Equal(InstrRegionType.Content, host.Instrument.QueryHitPointEx(text));
+            }
+        }
+
+        [Fact]
+        public void WindowMessagesOfTheGridAreSentBackOnlyFromOutsideItsClientArea()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                int moves = 0;
+                grid.MouseMove += (s, e) => moves++;
+                Point inside = CellPoint(grid, 1, 1);
+
+                host.Instrument.PerformWindowMessage(Message.Create(grid.Handle, 0x0200, IntPtr.Zero, (IntPtr)((inside.Y << 16) | inside.X)));
+                Assert.Equal(0, moves);
+
+                host.Instrument.PerformWindowMessage(Message.Create(grid.Handle, 0x0200, IntPtr.Zero, (IntPtr)((inside.Y << 16) | (grid.Width + 5))));
+                Assert.Equal(1, moves);
             }
         }
 

@@ -337,9 +337,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             InstrRegionType retVal = base.QueryHitPointEx(point);
 
-            // Only hits inside the grid area are refined by the visualization, using the
+            // Only content hits are refined by the visualization, using the
             // scroll-free point.
-            if (retVal == InstrRegionType.XGrid)
+            if (retVal == InstrRegionType.Content)
             {
                 RemoveScrollOffset(ref point);
                 retVal = this.fundamentalsMouseInputReceiver.QueryHitPointEx(point);

@@ -1985,24 +1985,26 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       // changed.
       int oldvalueVert = this.VerticalScrollBar.Value;
       int tmpvalueVert = this.VerticalScrollBar.Value + yMove;
-      if (!this.VerticalScrollBar.Visible)
-      {
-        return;
-      }
 
       // The scroll value is limited to Maximum - LargeChange, the last position where a full page
       // is still inside the content. For example, Maximum 1000 and LargeChange 400 limit the value
-      // to 0..600.
-      this.VerticalScrollBar.Value = Math.Max(
-        0,
-        Math.Min(Math.Max(0, tmpvalueVert), this.VerticalScrollBar.Maximum - this.VerticalScrollBar.LargeChange));
+      // to 0..600. Each bar is moved only while it is visible.
+      if (this.VerticalScrollBar.Visible)
+      {
+        this.VerticalScrollBar.Value = Math.Max(
+          0,
+          Math.Min(Math.Max(0, tmpvalueVert), this.VerticalScrollBar.Maximum - this.VerticalScrollBar.LargeChange));
+      }
 
       int oldvalue = this.HorizontalScrollBar.Value;
       int tmpvalue = this.HorizontalScrollBar.Value + xMove;
 
-      this.HorizontalScrollBar.Value = Math.Max(
-        0,
-        Math.Min(Math.Max(0, tmpvalue), this.HorizontalScrollBar.Maximum - this.HorizontalScrollBar.LargeChange));
+      if (this.HorizontalScrollBar.Visible)
+      {
+        this.HorizontalScrollBar.Value = Math.Max(
+          0,
+          Math.Min(Math.Max(0, tmpvalue), this.HorizontalScrollBar.Maximum - this.HorizontalScrollBar.LargeChange));
+      }
 
       if (this.VerticalScrollBar.Value != oldvalueVert || this.HorizontalScrollBar.Value != oldvalue)
       {

@@ -3993,7 +3993,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
                 // Outside the grid's client region the message goes straight to its own window,
                 // and the instrument does nothing more with it.
-                if (this.VariableRowArray.QueryHitPointEx(pos) != InstrRegionType.InstrRegionClient)
+                if (this.VariableRowArray.QueryHitPointEx(pos) == InstrRegionType.Void)
                 {
                     // Send a copy of msg directly to its window.
                     // This prevents that the VariableVisualization changes its value if mouse moves while dragging.
