@@ -8,6 +8,7 @@ using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.Layouter;
+using torneTec.Visualization.Navigator;
 using Xunit;
 
 namespace MultiVariableArray.Tests
@@ -144,6 +145,27 @@ namespace MultiVariableArray.Tests
 
                 Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.Control);
                 Assert.Equal(string.Empty, HeaderPart(host, "headerCellRange"));
+            }
+        }
+
+        [Fact]
+        public void NavigatorAndPropertyGridSelectRows()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                host.Instrument.Deselect();
+                INavigatorInfos rows = host.Window.GetNavigatorInfo(host.Instrument).Children;
+
+                rows[1].Select();
+                rows[3].AddToSelection();
+                Assert.Equal(new[] { 1, 3 }, Selected(host));
+                Assert.True(host.Instrument.IsSelected());
+
+                Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
+                host.Instrument.Rows.SelectionChanged(new[] { 2, 3 });
+                Assert.Equal(new[] { 2, 3 }, Selected(host));
+                Assert.Equal((3, 2), Focus(grid));
             }
         }
 
@@ -413,9 +435,12 @@ namespace MultiVariableArray.Tests
                 VariableRowArray grid = host.Instrument.VariableRowArray;
                 Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
 
+                List<Keys> gridKeys = new List<Keys>();
+                grid.KeyDown += (s, e) => gridKeys.Add(e.KeyCode);
                 bool terminate = false;
                 host.Instrument.PerformPreFilterMessage(Message.Create(grid.Handle, 0x0100, (IntPtr)(int)Keys.F5, IntPtr.Zero), ref terminate);
                 Assert.False(terminate);
+                Assert.Equal(Keys.F5, Assert.Single(gridKeys));
 
                 Send(host, "EditingStart");
                 Control editor = (Control)grid.ActiveEditingControl;
@@ -460,6 +485,49 @@ namespace MultiVariableArray.Tests
 
                 Assert.Equal(3.0, host.Platform.Read("M/R"));
                 Assert.Empty(Application.OpenForms.OfType<Form>().Where(f => f != host.Window));
+            }
+        }
+
+        [Fact]
+        public void CtrlEditingKeysGoToTheEditorOtherCtrlKeysDoNot()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Send(host, "EditingStart");
+                IntPtr editor = ((Control)grid.ActiveEditingControl).Handle;
+
+                using (HoldKeys(Keys.Control))
+                {
+                    bool terminate = false;
+                    host.Instrument.PerformPreFilterMessage(Message.Create(editor, 0x0100, (IntPtr)(int)Keys.A, IntPtr.Zero), ref terminate);
+                    Assert.True(terminate);
+
+                    terminate = false;
+                    host.Instrument.PerformPreFilterMessage(Message.Create(editor, 0x0100, (IntPtr)(int)Keys.Up, IntPtr.Zero), ref terminate);
+                    Assert.False(terminate);
+                }
+            }
+        }
+
+        [Fact]
+        public void TheFocusedElementIsOfferedToThePropertyGrid()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
+                Click(grid, CellPoint(grid, 3, 2), MouseButtons.Left, Keys.Control);
+
+                Assert.Equal(new[] { host.Row(1)[2], host.Row(3)[2] }, host.Instrument.SelectedCells);
+                Assert.Same(grid.Columns[2].Header, host.Instrument.SelectedColumn);
+                Assert.Equal(2, host.Instrument.SelectedVariableManager.Count());
+                Assert.Contains("SelectedCells", PropertyNames(host));
+
+                Send(host, "SelectionCellFirst");
+                Assert.DoesNotContain("SelectedCells", PropertyNames(host));
+                Assert.Contains("SelectedRows", PropertyNames(host));
             }
         }
 
@@ -717,6 +785,11 @@ namespace MultiVariableArray.Tests
             List<string> events = new List<string>();
             host.Instrument.RowSelectionStateChanged += (instrument, row, selected) => events.Add(host.Instrument.Rows.IndexOf((VariableRow)row) + ":" + selected);
             return events;
+        }
+
+        private static string[] PropertyNames(TestHost host)
+        {
+            return System.ComponentModel.TypeDescriptor.GetConverter(host.Instrument).GetProperties(host.Instrument).Cast<System.ComponentModel.PropertyDescriptor>().Select(p => p.Name).ToArray();
         }
 
         private static string HeaderPart(TestHost host, string field)
