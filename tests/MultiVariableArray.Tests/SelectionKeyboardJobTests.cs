@@ -138,8 +138,9 @@ namespace MultiVariableArray.Tests
 
                 Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
 
+                // Changes are held from button down to up and reported once.
                 Assert.True(variableSelection > 0);
-                Assert.True(objectChanged > 0);
+                Assert.Equal(1, objectChanged);
                 Assert.Equal(host.Row(1).VariableManager.DisplayName, HeaderPart(host, "headerCellVariableName"));
                 Assert.Equal("0..100", HeaderPart(host, "headerCellRange"));
 
@@ -372,10 +373,14 @@ namespace MultiVariableArray.Tests
         {
             using (TestHost host = new TestHost(FourRows))
             {
-                host.Platform.Write("M/A", 5.0);
+                host.Platform.Write("M/D", 5.0);
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                Click(grid, CellPoint(grid, 3, 2), MouseButtons.Left, Keys.None);
+                Click(grid, CellPoint(grid, 3, 2), MouseButtons.Left, Keys.Control);
+                Assert.Empty(Selected(host));
 
                 Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.Instruments.IncrementSmall"));
-                Assert.Equal(5.0, host.Platform.Read("M/A"));
+                Assert.Equal(5.0, host.Platform.Read("M/D"));
             }
         }
 
@@ -387,10 +392,12 @@ namespace MultiVariableArray.Tests
                 VariableRowArray grid = host.Instrument.VariableRowArray;
                 Click(grid, CellPoint(grid, 2, 2), MouseButtons.Left, Keys.None);
                 Clipboard.SetText("12.5");
+                int events = 0;
+                host.Instrument.ValueChanged += (i, r) => events++;
 
                 Assert.True(host.Window.SendCommand(host.Instrument, Cmd + "PasteValue"));
                 Assert.Equal(12.5, host.Platform.Read("M/C"));
-                Assert.False(host.Instrument.IsDeleted);
+                Assert.Equal(0, events);
             }
         }
 
