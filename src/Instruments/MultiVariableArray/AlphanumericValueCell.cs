@@ -320,6 +320,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // whatever the hit area.
             this.mouseDown = false;
             ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseUp(LocalMouseEventArgs(e));
+            base.OnMouseUp(e);
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Visual Studio")]
@@ -336,9 +337,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             InstrRegionType retVal = base.QueryHitPointEx(point);
 
-            // Only hits inside the grid area are refined by the visualization, using the
+            // Only content hits are refined by the visualization, using the
             // scroll-free point.
-            if (retVal == InstrRegionType.XGrid)
+            if (retVal == InstrRegionType.Content)
             {
                 RemoveScrollOffset(ref point);
                 retVal = this.fundamentalsMouseInputReceiver.QueryHitPointEx(point);
