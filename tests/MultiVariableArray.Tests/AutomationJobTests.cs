@@ -171,6 +171,59 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // Job 47: the cell interfaces: min/max tracking and reset, range check with its event, bar range, button settings.
+        [Fact]
+        public void CellInterfacesReadAndSetTheirCellsSettings()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+                instrument.Columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
+                instrument.Columns.Add(VariableArrayColumnTypeConstants.RangeCheckCell);
+                IViRow row = instrument.Rows.Item(0);
+                var minMax = (IViMinMaxCell)row.Cells.Item(4);
+                var rangeCheck = (IViRangeCheckCell)row.Cells.Item(5);
+                int exceeded = 0;
+                host.Instrument.RangeExceeded += (i, r) => exceeded += r == row ? 1 : 100;
+
+                rangeCheck.UseVariableRange = false;
+                rangeCheck.RangeMinSource = 20;
+                rangeCheck.RangeMaxSource = 40;
+                row.Value = 30.0;
+                row.Value = 10.0;
+                Assert.Equal(10, minMax.Min);
+                Assert.Equal(30, minMax.Max);
+                Assert.Equal(20, rangeCheck.RangeMinSource);
+                Assert.Equal(40, rangeCheck.RangeMaxConverted);
+                Assert.Equal(1, exceeded);
+                minMax.Reset();
+                Assert.Equal(10, minMax.Min);
+                Assert.Equal(10, minMax.Max);
+
+                // A bar takes its own range only while it does not use the variable's.
+                var bar = (IViBarCell)row.ChangeCellType(2, VariableArrayValueCellTypeConstants.vavcBar);
+                bar.MaxSource = 50;
+                Assert.Equal(100, bar.MaxSource);
+                bar.UseVariableRange = false;
+                bar.MaxSource = 50;
+                Assert.Equal(50, bar.MaxSource);
+
+                var button = (IViCheckButton)row.ChangeCellType(2, VariableArrayValueCellTypeConstants.vavcCheckButton);
+                button.Text = "Run";
+                button.OnValueSource = 80;
+                button.DisplayValue = true;
+                Assert.Equal("Run", button.Text);
+                Assert.Equal(80, button.OnValueSource);
+                Assert.True(button.DisplayValue);
+
+                // The row's host objects answer through their COM interfaces.
+                Assert.NotNull(row.ConnectionAssignment);
+                Assert.NotNull(row.CustomValueConversion);
+                Assert.NotNull(row.DisplaySettings);
+                Assert.NotNull(row.AdditionalWriteVariables);
+            }
+        }
+
         // Job 46: selection, z-order, size optimisation and delete through IViVariableArrayInstrument.
         [Fact]
         public void InstrumentCommandsThroughTheInterfaceActOnTheLayout()

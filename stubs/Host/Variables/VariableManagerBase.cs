@@ -22,7 +22,7 @@ namespace torneTec.Common.VariableAccessLib
     [Serializable]
     public abstract class VariableManagerBase : ISerializable, IVariableAdapterEvents, IVariableManagerEvents,
         IValueAccessAsDouble, IValueAccessAsString, IValueAccessAsObject, IValueAccessAsBitmask, ISupportsDragObjects,
-        IConnectionAssignmentInternal, ICustomValueConversionInternal, IViDisplaySettingsAndFormats, IViValueAdjustmentAndIncrements,
+        IConnectionAssignmentInternal, ICustomValueConversionInternal, IViConnectionAssignment, IViCustomValueConversion, IViDisplaySettingsAndFormats, IViValueAdjustmentAndIncrements,
         ISupportsMainVariableInternal, IVariableVisualizationProvider
     {
         public delegate void ValueConversionModeChangedEventHandler(ValueConversionMode newMode);
