@@ -224,6 +224,60 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // Jobs 46/47: a script on another thread is served on the UI thread, errors included.
+        [Fact]
+        public void CallsFromAScriptThreadRunOnTheUIThread()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                IViVariableArrayInstrument instrument = host.Instrument;
+                IViRow deleted = instrument.Rows.Item(0);
+                deleted.Delete();
+                int uiThread = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                int readOn = 0;
+                host.Instrument.ValueChanged += (i, r) => readOn = System.Threading.Thread.CurrentThread.ManagedThreadId;
+                var results = new List<object>();
+                Exception failure = null;
+                var script = new System.Threading.Thread(() =>
+                {
+                    try
+                    {
+                        instrument.Name = "Scripted";
+                        instrument.Rows.Item(0).Value = 8.0;
+                        instrument.AlternatingColors.Enabled = true;
+                        ((IViHeaderWithVarInfo)instrument.Header).CustomHeaderText = "Script";
+                        results.Add(instrument.Columns.Item(1).Width);
+                        results.Add(((IViColumnHeader)instrument.Columns.Item(2).Header).Text);
+                        results.Add(instrument.Rows.Item(0).Cells.Count);
+                        results.Add(Record.Exception(() => deleted.Value));
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
+                });
+                script.Start();
+                DateTime until = DateTime.Now.AddSeconds(20);
+                while (script.IsAlive && DateTime.Now < until)
+                {
+                    System.Windows.Forms.Application.DoEvents();
+                    System.Threading.Thread.Sleep(5);
+                }
+
+                Assert.False(script.IsAlive);
+                Assert.Null(failure);
+                Assert.Equal("Scripted", host.Instrument.Name);
+                Assert.Equal(8.0, host.Platform.Read("Model/Engine/Torque"));
+                Assert.Equal(uiThread, readOn);
+                Assert.True(host.Instrument.AlternatingRowColors.Enabled);
+                Assert.Equal("Script", host.Instrument.CustomHeaderText);
+                Assert.Equal(host.Instrument.VariableRowArray.Columns[1].Width, results[0]);
+                Assert.Equal(host.Instrument.VariableRowArray.Columns[2].Header.Text, results[1]);
+                Assert.Equal(host.Instrument.VariableRowArray.Columns.Count, results[2]);
+                Assert.IsType<COMException>(results[3]);
+            }
+        }
+
         // Job 46: selection, z-order, size optimisation and delete through IViVariableArrayInstrument.
         [Fact]
         public void InstrumentCommandsThroughTheInterfaceActOnTheLayout()
