@@ -81,6 +81,27 @@ namespace MultiVariableArray.Tests
 
                 Assert.Equal(columnCount + 2, enumerated.Count);
                 Assert.Same(rangeCheck, enumerated[columnCount + 1]);
+
+                var rowList = new List<object>();
+                foreach (object row in instrument.Rows)
+                {
+                    rowList.Add(row);
+                }
+
+                var cellList = new List<object>();
+                foreach (object cell in added.Cells)
+                {
+                    cellList.Add(cell);
+                }
+
+                Assert.Equal(new object[] { instrument.Rows.Item(0), added }, rowList);
+                Assert.Equal(columnCount + 2, cellList.Count);
+                Assert.Same(added.Cells.Item(columnCount), cellList[columnCount]);
+
+                // Clearing drops every row; a script's old row objects are then invalid.
+                instrument.Rows.Clear();
+                Assert.Equal(0, instrument.Rows.Count);
+                Assert.Throws<COMException>(() => added.Value);
             }
         }
 
