@@ -310,9 +310,14 @@ namespace MultiVariableArray.Tests
                 host.Window.AddInstrument(other, new Rectangle(20, 20, 200, 100));
                 IViVariableArrayInstrument second = other;
 
+                Assert.Same(host.Window, first.Parent);
+                Assert.Equal(host.Window.LayoutName, first.LayoutName);
+                Assert.NotEqual(first.UniqueID, second.UniqueID);
+
                 first.Select();
                 second.SelectMulti();
                 Assert.True(first.Selected && second.Selected);
+                Assert.True(first.IsMainItem);
                 first.Deselect();
                 Assert.False(first.Selected);
                 second.Select();
@@ -605,10 +610,12 @@ namespace MultiVariableArray.Tests
                 instrument.Columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
                 instrument.Columns.Add(VariableArrayColumnTypeConstants.RangeCheckCell);
                 IViRow row = instrument.Rows.Item(0);
+                row.Value = 40.0;
                 var root = (IRawElementProviderFragment)host.Window.GetUIAutomationProvider(host.Instrument);
                 var expected = new Dictionary<VariableArrayValueCellTypeConstants, string>
                 {
                     [VariableArrayValueCellTypeConstants.vavcAlphanumericInput] = "Alphanumeric[TextBox|UpButton|DownButton]",
+                    // 0..100 takes 7 bits.
                     [VariableArrayValueCellTypeConstants.vavcBitfield] = "Bitfield[Bit 0|Bit 1|Bit 2|Bit 3|Bit 4|Bit 5|Bit 6]",
                     [VariableArrayValueCellTypeConstants.vavcLED] = "LED[LED|Text]",
                     [VariableArrayValueCellTypeConstants.vavcBar] = "Bar[]",
@@ -623,9 +630,16 @@ namespace MultiVariableArray.Tests
                     row.ChangeCellType(2, kind.Key);
                     IRawElementProviderFragment rowProvider = Children(Children(Children(root)[1])[1])[0];
                     List<string> cells = Children(rowProvider).Select(c => NameOf(c) + "[" + string.Join("|", Children(c).Select(NameOf)) + "]").ToList();
-
-                    // 0..100 takes 7 bits.
                     Assert.Equal(new[] { "Header[]", "Indicator[]", "Label - Engine/Speed[]", kind.Value, "Label - V[]", "MinMax[]", "RangeCheck[]" }, cells);
+
+                    // Once painted, the value cell's parts lie inside the cell.
+                    host.Instrument.VariableRowArray.Refresh();
+                    IRawElementProviderFragment valueCell = Children(rowProvider)[3];
+                    foreach (IRawElementProviderFragment part in Children(valueCell))
+                    {
+                        Rect bounds = part.BoundingRectangle;
+                        Assert.True(!bounds.IsEmpty && bounds.Width > 0 && valueCell.BoundingRectangle.Contains(bounds), kind.Key + " " + NameOf(part) + " " + bounds + " in " + valueCell.BoundingRectangle);
+                    }
                 }
             }
         }
