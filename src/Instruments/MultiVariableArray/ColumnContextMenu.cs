@@ -129,7 +129,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // m_toolStripMenuItemDeleteColumn
             // 
             this.toolStripMenuItemDeleteColumn.Name = "toolStripMenuItemDeleteColumn";
-            resources.ApplyResources(this.toolStripMenuItemDeleteColumn, "toolStripMenuItemDeleteColumn");
+            resources.ApplyResources(this.toolStripMenuItemDeleteColumn, "m_toolStripMenuItemDeleteColumn");
             // 
             // m_toolStripMenuItemColumn
             // 
@@ -236,7 +236,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // m_toolStripMenuItemAddUnitDisplayModeCol
             // 
             this.toolStripMenuItemAddUnitDisplayModeCol.Name = "toolStripMenuItemAddUnitDisplayModeCol";
-            resources.ApplyResources(this.toolStripMenuItemAddUnitDisplayModeCol, "m_toolStripMenuItemAddUnitDisplaymodeCol");
+            resources.ApplyResources(this.toolStripMenuItemAddUnitDisplayModeCol, "m_toolStripMenuItemAddUnitDisplayModeCol");
             // 
             // m_toolStripMenuItemAddLabelCol
             // 

@@ -104,8 +104,8 @@ public abstract class GridCell : CellBase
     }
 
     /// <summary>
-    /// Menu order is: row top items, cell-specific items or a separator, row and column items, then
-    /// row bottom items.
+    /// Menu order is: row top items, cell-specific items or a separator, the "Cell" options
+    /// submenu, row and column items, then row bottom items.
     /// </summary>
     public override ContextMenuStrip GetContextMenu()
     {
@@ -136,6 +136,7 @@ public abstract class GridCell : CellBase
         {
             rowCxtBtm.Items.Add(new ToolStripSeparator());
         }
+        rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, optionsMenu, false);
         rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, base.GetContextMenu(), false);
         rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, GetContextMenuBottom(), true);
         return rowCxtBtm;
