@@ -116,6 +116,160 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- Job 25: sort rows ----------------------------------------------------------------
+
+        [Fact]
+        public void WithoutFullFeaturesHeaderClicksAndSortCommandsLeaveTheOrder()
+        {
+            using (TestHost host = new TestHost("A", "B", "C"))
+            {
+                host.Platform.Write("A", 1.0);
+                host.Platform.Write("C", 3.0);
+                Rectangle header = host.Instrument.VariableRowArray.Columns[2].Header.Bounds;
+                Point content = new Point(header.Left + header.Width / 2, header.Top + header.Height / 2);
+                Assert.True(host.Instrument.VariableRowArray.QuickSortingEnabled);
+
+                Mouse(host, "OnMouseDown", MouseButtons.Left, content.X, content.Y);
+                Mouse(host, "OnMouseUp", MouseButtons.Left, content.X, content.Y);
+                Assert.True(host.Window.SendCommand(host.Instrument, Command + "SortByCurColUp"));
+                Assert.True(host.Window.SendCommand(host.Instrument, Command + "SortByCurColDown"));
+
+                Assert.Equal(new[] { "A", "B", "C" }, Paths(host));
+            }
+        }
+
+        [Fact]
+        public void SortingAValueColumnPutsNumbersFirstLargestFirstThenTextAndTiesByName()
+        {
+            using (TestHost host = new TestHost())
+            {
+                foreach (string text in new[] { "B", "D" })
+                {
+                    host.Platform.AddVariable(text).VariableCharacteristics = VaVariableCharacteristicsConstants.vcString;
+                }
+
+                host.Connect(new[] { "E", "B", "A", "D", "C" }.Select(p => host.Platform.GetVariable(p) ?? host.Platform.AddVariable(p)).ToArray());
+                host.Platform.Write("A", 5.0);
+                host.Platform.Write("E", 5.0);
+                host.Platform.Write("C", 20.0);
+                host.Platform.Write("B", "beta");
+                host.Platform.Write("D", "alpha");
+
+                host.Instrument.Rows.SortByColumnAscending(2);
+                Assert.Equal(new[] { "C", "A", "E", "D", "B" }, Paths(host));
+
+                host.Instrument.Rows.SortByColumnDescending(2);
+                Assert.Equal(new[] { "B", "D", "E", "A", "C" }, Paths(host));
+
+                host.Instrument.Rows.SortByColumnAscending(1); // label column: by the variable name
+                Assert.Equal(new[] { "A", "B", "C", "D", "E" }, Paths(host));
+            }
+        }
+
+        // ---- Job 26: add, insert, delete, move, retype columns; header text ------------------
+
+        [Fact]
+        public void AutomationAddsRetypesMovesAndDeletesColumnsWithTheirCells()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                IViColumns columns = ((IViVariableArrayInstrument)host.Instrument).Columns;
+
+                IViColumn added = columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
+                Assert.Equal(5, columns.Count);
+                Assert.Same(grid.Columns[4], added);
+                Assert.All(host.Instrument.Rows, row => Assert.IsType<MinMaxCell>(row[4]));
+                Assert.Equal("MinMax", ((IViColumnHeader)added.Header).Text);
+
+                IViColumn retyped = added.ChangeType(VariableArrayColumnTypeConstants.RangeCheckCell);
+                Assert.Equal(VariableArrayColumnTypeConstants.RangeCheckCell, retyped.ColumnType);
+                Assert.Same(grid.Columns[4], retyped);
+                Assert.All(host.Instrument.Rows, row => Assert.IsType<RangeCheckCell>(row[4]));
+
+                ((IViColumnHeader)retyped.Header).Text = "Limits";
+                retyped.MoveToTop();
+                Assert.Equal("Limits", grid.Columns[0].Header.Text);
+                Assert.All(host.Instrument.Rows, row => Assert.IsType<RangeCheckCell>(row[0]));
+                Assert.All(host.Instrument.Rows, row => Assert.IsType<IndicatorCell>(row[1]));
+                retyped.MoveDown();
+                Assert.Same(retyped, grid.Columns[1]);
+
+                columns.Item(0).Delete();
+                Assert.Equal(new[] { "Limits", "Variable", "Value", "Unit" }, grid.Columns.Select(c => c.Header.Text));
+                Assert.All(host.Instrument.Rows, row => Assert.Equal(4, row.Count));
+                Assert.Equal(grid.Columns.Select(c => c.Left), grid.Columns.Select(c => c.Header.Left));
+            }
+        }
+
+        [Fact]
+        public void WithoutFullFeaturesTheColumnMenuIsOfferedDisabled()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(CellPoint(host, 0, 1));
+
+                ToolStripMenuItem column = Find(menu.Items, "toolStripMenuItemColumn");
+                Assert.False(column.Enabled);
+                Assert.Equal(new[] { "toolStripMenuItemDeleteColumn", "toolStripMenuItemAdd", "toolStripMenuItemConfigure" }, column.DropDownItems.Cast<ToolStripItem>().Select(i => i.Name));
+                Assert.Equal(16, Find(menu.Items, "toolStripMenuItemAdd").DropDownItems.OfType<ToolStripMenuItem>().Count());
+                Assert.False(Find(menu.Items, "toolStripMenuItemOptimize").Enabled);
+            }
+        }
+
+        // ---- Job 27: the configure-columns dialog --------------------------------------------
+
+        [Fact]
+        public void TheConfigureColumnsDialogActsOnTheColumnsAtOnce()
+        {
+            using (TestHost host = new TestHost("A"))
+            using (ConfigureColumnsDialog dialog = new ConfigureColumnsDialog(host.Instrument.VariableRowArray))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                dialog.Show(host.Window);
+                ListBox types = Field<ListBox>(dialog, "listColumnTypes");
+                ListBox current = Field<ListBox>(dialog, "listCurrentConfig");
+
+                Assert.Equal(13, types.Items.Count); // Indicator, Label, MinMax, RangeCheck, 9 value cell types
+                Assert.Equal(grid.Columns.Select(c => c.Description), current.Items.Cast<string>());
+                Assert.False(Field<Button>(dialog, "buttonAppend").Enabled);
+
+                types.SelectedItem = types.Items.Cast<ColumnTypeWrapper>().Single(t => t.TypeOfColumn == ColumnTypes.MinMax);
+                Field<Button>(dialog, "buttonAppend").PerformClick();
+                Assert.IsType<MinMaxColumn>(grid.Columns[4]);
+                Assert.Equal(4, current.SelectedIndex);
+
+                current.SelectedIndex = 1;
+                types.SelectedItem = types.Items.Cast<ColumnTypeWrapper>().Single(t => t.TypeOfColumn == ColumnTypes.RangeCheck);
+                Field<Button>(dialog, "buttonInsert").PerformClick();
+                Assert.IsType<RangeCheckColumn>(grid.Columns[1]);
+
+                Field<Button>(dialog, "buttonUp").PerformClick();
+                Assert.IsType<RangeCheckColumn>(grid.Columns[0]);
+                Assert.False(Field<Button>(dialog, "buttonUp").Enabled);
+                Field<Button>(dialog, "buttonDown").PerformClick();
+                Field<Button>(dialog, "buttonDown").PerformClick();
+                Assert.IsType<RangeCheckColumn>(grid.Columns[2]);
+                Assert.IsType<RangeCheckCell>(host.Row(0)[2]);
+
+                Field<Button>(dialog, "buttonDelete").PerformClick();
+                Assert.Equal(5, grid.Columns.Count);
+                Assert.DoesNotContain(grid.Columns, c => c is RangeCheckColumn);
+                Assert.Equal(grid.Columns.Select(c => c.Description), current.Items.Cast<string>());
+                Assert.Equal(5, host.Row(0).Count);
+            }
+        }
+
+        [Fact]
+        public void WithoutFullFeaturesTheConfigureColumnsCommandOpensNoDialog()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                Assert.True(host.Window.SendCommand(host.Instrument, Command + "ConfigureColumns"));
+                Assert.Empty(Application.OpenForms.OfType<ConfigureColumnsDialog>());
+            }
+        }
+
         // ---- helpers ------------------------------------------------------------------------
 
         private static IReadOnlyList<INavigatorInfo> Children(TestHost host)
@@ -157,6 +311,11 @@ namespace MultiVariableArray.Tests
             }
 
             return null;
+        }
+
+        private static T Field<T>(object owner, string name)
+        {
+            return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
         }
 
         /// <summary>Hands a mouse event to the grid window, as Windows does (grid coordinates).</summary>
