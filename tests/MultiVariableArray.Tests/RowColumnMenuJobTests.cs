@@ -270,6 +270,66 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- Job 28: resize columns and headers --------------------------------------------
+
+        [Fact]
+        public void DraggingEdgesResizesColumnsAndHeadersAndDoubleClickFitsTheColumn()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                ColumnBase value = grid.Columns[2];
+                int middle = value.Header.Top + value.Header.Height / 2;
+
+                Drag(host, new Point(value.Right - 2, middle), new Point(value.Left + 150, middle)); // header right edge
+                Assert.Equal(150, value.Width);
+                Assert.Equal(value.Right, grid.Columns[3].Left);
+
+                GridCell unit = host.Row(0)[3];
+                Drag(host, new Point(unit.Left + 1, unit.Top + 5), new Point(value.Left + 100, unit.Top + 5)); // cell left edge
+                Assert.Equal(100, value.Width);
+
+                Drag(host, new Point(5, grid.Header.RootCell.Bottom - 1), new Point(5, 35)); // root cell bottom
+                Assert.Equal(35, grid.Header.ColumnHeader.Height);
+                Assert.Equal(35, host.Row(0).Top);
+
+                Drag(host, new Point(grid.Header.RootCell.Right - 2, 10), new Point(50, 10)); // root cell right
+                Assert.Equal(50, grid.Header.RowHeader.Width);
+                Assert.Equal(50, grid.Columns[0].Left);
+
+                Mouse(host, "OnMouseDoubleClick", MouseButtons.Left, value.Right - 2, middle, 2);
+                Assert.Equal(host.Instrument.Rows.Max(r => r[2].PreferredWidth), value.Width);
+
+                ((IViColumn)value).Width = 20000;
+                Assert.Equal(10000, value.Width); // automation clamps to 0..10000
+
+                Mouse(host, "OnMouseDoubleClick", MouseButtons.Left, 10, 10, 2); // root cell: Full only
+                Assert.Equal(50, grid.Header.RowHeader.Width);
+                ToolStripMenuItem maximize = Find(host.Instrument.GetContextMenu(WindowPoint(host, value.Header.Bounds)).Items, "toolStripMenuItemMaximizeWidth");
+                Assert.False(maximize.Enabled);
+            }
+        }
+
+        // ---- Job 29: optimize the instrument size --------------------------------------------
+
+        [Fact]
+        public void OptimizingTheInstrumentFitsItsGridToTheTable()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                IViVariableArrayInstrument instrument = host.Instrument;
+
+                instrument.OptimizeInstrumentWidth();
+                instrument.OptimizeInstrumentHeight();
+
+                Assert.Equal(grid.ContentBoundsRight - 1, grid.Width); // the code leaves the last pixel out
+                Assert.Equal(host.Row(1).Bottom, grid.Height);
+                Assert.Equal(new Point(10, 10), host.Instrument.ClientPosition.Location);
+                Assert.True(host.Instrument.ClientPosition.Height < 300);
+            }
+        }
+
         // ---- helpers ------------------------------------------------------------------------
 
         private static IReadOnlyList<INavigatorInfo> Children(TestHost host)
@@ -316,6 +376,13 @@ namespace MultiVariableArray.Tests
         private static T Field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(owner);
+        }
+
+        private static void Drag(TestHost host, Point from, Point to)
+        {
+            Mouse(host, "OnMouseDown", MouseButtons.Left, from.X, from.Y);
+            Mouse(host, "OnMouseMove", MouseButtons.Left, to.X, to.Y);
+            Mouse(host, "OnMouseUp", MouseButtons.Left, to.X, to.Y);
         }
 
         /// <summary>Hands a mouse event to the grid window, as Windows does (grid coordinates).</summary>
