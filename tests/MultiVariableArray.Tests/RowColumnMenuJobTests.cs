@@ -116,6 +116,28 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        [Fact]
+        public void TheShiftSelectionRangeGrowsAndShrinksFromItsAnchorAndMovesAsABlock()
+        {
+            using (TestHost host = new TestHost("A", "B", "C", "D"))
+            {
+                GridCell cell = host.Row(1)[2];
+                Mouse(host, "OnMouseDown", MouseButtons.Left, cell.Left + 20, cell.Top + 5); // a click anchors the range
+                Mouse(host, "OnMouseUp", MouseButtons.Left, cell.Left + 20, cell.Top + 5);
+
+                host.Window.SendCommand(host.Instrument, Command + "SelectionAddOneDown");
+                host.Window.SendCommand(host.Instrument, Command + "SelectionAddOneDown");
+                Assert.Equal(new[] { 1, 2, 3 }, SelectedIndices(host));
+                host.Window.SendCommand(host.Instrument, Command + "SelectionAddOneUp");
+                Assert.Equal(new[] { 1, 2 }, SelectedIndices(host));
+
+                host.Window.SendCommand(host.Instrument, Command + "SelectionMoveRowUp");
+                host.Window.SendCommand(host.Instrument, Command + "SelectionMoveRowUp"); // a block at the top stays
+                Assert.Equal(new[] { "B", "C", "A", "D" }, Paths(host));
+                Assert.Equal(new[] { 0, 1 }, SelectedIndices(host));
+            }
+        }
+
         // ---- Job 25: sort rows ----------------------------------------------------------------
 
         [Fact]
@@ -297,6 +319,11 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(50, grid.Header.RowHeader.Width);
                 Assert.Equal(50, grid.Columns[0].Left);
 
+                ColumnBase last = grid.Columns[3];
+                int width = last.Width;
+                Drag(host, new Point(last.Right + 1, host.Row(0).Top + 5), new Point(last.Right + 31, host.Row(0).Top + 5)); // beyond the last column
+                Assert.Equal(width + 31, last.Width); // the edge follows the pointer
+
                 Mouse(host, "OnMouseDoubleClick", MouseButtons.Left, value.Right - 2, middle, 2);
                 Assert.Equal(host.Instrument.Rows.Max(r => r[2].PreferredWidth), value.Width);
 
@@ -330,6 +357,160 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- Job 30: the instrument menu ------------------------------------------------------
+
+        [Fact]
+        public void TheInstrumentMenuAddsADisabledRowsItemAndTheColumnMenuAtTheAppendPosition()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(new Point(grid.Left + 100, grid.Top + 200)); // below the rows
+
+                ToolStripItem rows = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.ContextMenu_Rows);
+                Assert.False(rows.Enabled);
+                Assert.Null(Find(menu.Items, "toolStripMenuItemCell"));
+                Assert.False(Find(menu.Items, "toolStripMenuItemDeleteColumn").Enabled); // nothing to delete at the append position
+            }
+        }
+
+        [Fact]
+        public void TheKeyboardMenuIsTheFocusedCellsMenuAtThatCell()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                GridCell cell = host.Row(1)[1];
+                cell.IsFocused = true;
+
+                ContextMenuStrip menu = host.Instrument.GetContextMenuAndPosition(out Point point);
+
+                Assert.Equal(WindowPoint(host, new Rectangle(cell.Left, cell.Top, 0, 0)), point);
+                Assert.NotNull(Find(menu.Items, "toolStripMenuItemCell"));
+            }
+        }
+
+        // ---- Job 31: the grid-cell menu ------------------------------------------------------
+
+        [Fact]
+        public void AMinMaxCellsMenuHoldsTheRowCellColumnItemsInOrderAndResetRestartsTheRange()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                ((IViVariableArrayInstrument)host.Instrument).Columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
+                MinMaxCell cell = (MinMaxCell)host.Row(0)[4];
+                foreach (double value in new[] { 5.0, 1.0, 9.0, 7.0 })
+                {
+                    host.Platform.Write("A", value);
+                }
+
+                Assert.Equal(1.0, cell.Min);
+                Assert.Equal(9.0, cell.Max);
+
+                Mouse(host, "OnMouseDown", MouseButtons.Right, cell.Left + 10, cell.Top + 5);
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(CellPoint(host, 0, 4));
+                string[] names = menu.Items.Cast<ToolStripItem>().Select(i => i.Name).ToArray();
+                int reset = Array.IndexOf(names, "resetMinMax");
+                Assert.IsType<ToolStripSeparator>(menu.Items[reset - 1]); // after the row's top items
+                Assert.Equal(new[] { "resetMinMax", "toolStripMenuItemCell", "toolStripMenuItemRows", "toolStripMenuItemColumn", "toolStripMenuItemOptimize" }, names.Skip(reset).Take(5));
+                Assert.False(Find(menu.Items, "toolStripMenuItemCell").Enabled);
+                Assert.Equal("Variable properties", menu.Items[menu.Items.Count - 1].Text);
+
+                Find(menu.Items, "resetMinMax").PerformClick();
+
+                Assert.Equal(7.0, cell.Min);
+                Assert.Equal(7.0, cell.Max);
+            }
+        }
+
+        [Fact]
+        public void ALabelCellsMenuPutsASeparatorWhereCellItemsWouldBe()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(CellPoint(host, 0, 1));
+                int cellItem = menu.Items.IndexOf(Find(menu.Items, "toolStripMenuItemCell"));
+
+                Assert.IsType<ToolStripSeparator>(menu.Items[cellItem - 1]);
+                Assert.Equal("Copy value", menu.Items[cellItem - 2].Text);
+            }
+        }
+
+        // ---- Job 32: the column-header and root menus ---------------------------------------
+
+        [Fact]
+        public void TheValueHeaderMenuChangesTheCellTypeOfTheWholeColumn()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                ColHeaderCell header = host.Instrument.VariableRowArray.Columns[2].Header;
+                Mouse(host, "OnMouseDown", MouseButtons.Right, header.Left + 10, header.Top + 5);
+                Assert.True(header.IsFocused);
+                Assert.DoesNotContain(host.Instrument.Rows, r => r.IsSelected);
+
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(WindowPoint(host, header.Bounds));
+                ToolStripMenuItem cellType = Find(menu.Items, "toolStripMenuItemCellType");
+                Assert.True(Find(menu.Items, "toolStripMenuItemAlphaNumericInput").Checked);
+                Assert.Equal(9, cellType.DropDownItems.Count);
+                Assert.False(Find(menu.Items, "toolStripMenuItemMaximizeWidth").Enabled);
+
+                Find(menu.Items, "toolStripMenuItemBar").PerformClick();
+
+                Assert.All(host.Instrument.Rows, r => Assert.IsType<BarValueCell>(r[2]));
+                Assert.Null(Find(host.Instrument.GetContextMenu(WindowPoint(host, host.Instrument.VariableRowArray.Columns[1].Header.Bounds)).Items, "toolStripMenuItemCellType"));
+            }
+        }
+
+        [Fact]
+        public void TheRootCellMenuIsTheColumnMenuAtTheAppendPosition()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(WindowPoint(host, host.Instrument.VariableRowArray.Header.RootCell.Bounds));
+
+                Assert.Null(Find(menu.Items, "toolStripMenuItemCell"));
+                Assert.Null(Find(menu.Items, "toolStripMenuItemMaximizeWidth"));
+                Assert.False(Find(menu.Items, "toolStripMenuItemDeleteColumn").Enabled);
+            }
+        }
+
+        // ---- Job 33: the row and multiple-selection menus, highlighting ---------------------
+
+        [Fact]
+        public void AMultipleSelectionMenuHoldsVariableCopyRowsAndColumnItems()
+        {
+            using (TestHost host = new TestHost("A", "B", "C"))
+            {
+                Select(host, 0, 2);
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(CellPoint(host, 1, 2)); // the point does not matter
+
+                ToolStripMenuItem rows = Find(menu.Items, "toolStripMenuItemRows");
+                Assert.Equal("Rows", rows.Text);
+                Assert.False(rows.Enabled);
+                Assert.Empty(rows.DropDownItems);
+                Assert.Contains(menu.Items.Cast<ToolStripItem>(), i => i.Text == "Copy value");
+                Assert.False(Find(menu.Items, "toolStripMenuItemDeleteColumn").Enabled);
+                Assert.Null(Find(menu.Items, "toolStripMenuItemCell"));
+
+                Select(host, 1);
+                Assert.Equal("Row", ((ToolStripMenuItem)host.Row(1).GetContextMenu().Items[0]).Text);
+            }
+        }
+
+        [Fact]
+        public void ARowsCustomColorsAreUsedOnlyWhileHighlighted()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                IViRow row = host.Row(0);
+                Color normal = host.Row(0).BackgroundColor;
+                row.BackgroundColor = ColorTranslator.ToOle(Color.Orange);
+
+                Assert.Equal(normal, host.Row(0).BackgroundColor);
+                host.Row(0).UseCustomColors = true;
+                Assert.Equal(Color.Orange.ToArgb(), host.Row(0).BackgroundColor.ToArgb());
+            }
+        }
+
         // ---- helpers ------------------------------------------------------------------------
 
         private static IReadOnlyList<INavigatorInfo> Children(TestHost host)
@@ -340,6 +521,11 @@ namespace MultiVariableArray.Tests
         private static string[] Paths(TestHost host)
         {
             return host.Instrument.Rows.Cast<VariableRow>().Select(r => r.VariableManager.DisplayName).ToArray();
+        }
+
+        private static int[] SelectedIndices(TestHost host)
+        {
+            return Enumerable.Range(0, host.Instrument.Rows.Count).Where(i => host.Instrument.Rows[i].IsSelected).ToArray();
         }
 
         private static void Select(TestHost host, params int[] indices)
