@@ -303,13 +303,21 @@ namespace MultiVariableArray.Tests
                 ColumnBase value = grid.Columns[2];
                 int middle = value.Header.Top + value.Header.Height / 2;
 
+                host.Window.IsModified = false;
                 Drag(host, new Point(value.Right - 2, middle), new Point(value.Left + 150, middle)); // header right edge
                 Assert.Equal(150, value.Width);
                 Assert.Equal(value.Right, grid.Columns[3].Left);
+                Assert.True(host.Window.IsModified);
 
+                int changes = 0;
+                host.Instrument.ObjectChanged += (sender, e) => changes++;
                 GridCell unit = host.Row(0)[3];
-                Drag(host, new Point(unit.Left + 1, unit.Top + 5), new Point(value.Left + 100, unit.Top + 5)); // cell left edge
+                Mouse(host, "OnMouseDown", MouseButtons.Left, unit.Left + 1, unit.Top + 5); // cell left edge
+                Mouse(host, "OnMouseMove", MouseButtons.Left, value.Left + 100, unit.Top + 5);
                 Assert.Equal(100, value.Width);
+                Assert.Equal(0, changes); // the focus change is held back until the button is released
+                Mouse(host, "OnMouseUp", MouseButtons.Left, value.Left + 100, unit.Top + 5);
+                Assert.Equal(1, changes);
 
                 Drag(host, new Point(5, grid.Header.RootCell.Bottom - 1), new Point(5, 35)); // root cell bottom
                 Assert.Equal(35, grid.Header.ColumnHeader.Height);
