@@ -210,6 +210,7 @@ namespace MultiVariableArray.Tests
                 Assert.All(host.Instrument.Rows, row => Assert.IsType<RangeCheckCell>(row[4]));
 
                 ((IViColumnHeader)retyped.Header).Text = "Limits";
+                ((IViColumnHeader)retyped.Header).Text = null; // ignored
                 retyped.MoveToTop();
                 Assert.Equal("Limits", grid.Columns[0].Header.Text);
                 Assert.All(host.Instrument.Rows, row => Assert.IsType<RangeCheckCell>(row[0]));
@@ -514,8 +515,10 @@ namespace MultiVariableArray.Tests
                 row.BackgroundColor = ColorTranslator.ToOle(Color.Orange);
 
                 Assert.Equal(normal, host.Row(0).BackgroundColor);
-                host.Row(0).UseCustomColors = true;
-                Assert.Equal(Color.Orange.ToArgb(), host.Row(0).BackgroundColor.ToArgb());
+                row.UseCustomColor = true;
+                Assert.Equal(ColorTranslator.ToOle(Color.Orange), row.BackgroundColor);
+                row.ForegroundColor = 0x1FFFFFF;
+                Assert.Equal(0xFFFFFF, row.ForegroundColor); // OLE colours are clamped
             }
         }
 
