@@ -263,21 +263,23 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(4, current.SelectedIndex);
 
                 current.SelectedIndex = 1;
-                types.SelectedItem = types.Items.Cast<ColumnTypeWrapper>().Single(t => t.TypeOfColumn == ColumnTypes.RangeCheck);
+                types.SelectedItem = types.Items.Cast<ColumnTypeWrapper>().Single(t => t.TypeOfColumn == ColumnTypes.Value && t.TypeOfValueCell == ValueCellTypes.Slider);
                 Field<Button>(dialog, "buttonInsert").PerformClick();
-                Assert.IsType<RangeCheckColumn>(grid.Columns[1]);
+                ColumnBase slider = grid.Columns[1];
+                Assert.IsType<SliderValueCell>(host.Row(0)[1]);
+                Assert.Equal(torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.ValueColumn, slider.Header.Text);
 
                 Field<Button>(dialog, "buttonUp").PerformClick();
-                Assert.IsType<RangeCheckColumn>(grid.Columns[0]);
+                Assert.Same(slider, grid.Columns[0]);
                 Assert.False(Field<Button>(dialog, "buttonUp").Enabled);
                 Field<Button>(dialog, "buttonDown").PerformClick();
                 Field<Button>(dialog, "buttonDown").PerformClick();
-                Assert.IsType<RangeCheckColumn>(grid.Columns[2]);
-                Assert.IsType<RangeCheckCell>(host.Row(0)[2]);
+                Assert.Same(slider, grid.Columns[2]);
+                Assert.IsType<SliderValueCell>(host.Row(0)[2]);
 
                 Field<Button>(dialog, "buttonDelete").PerformClick();
                 Assert.Equal(5, grid.Columns.Count);
-                Assert.DoesNotContain(grid.Columns, c => c is RangeCheckColumn);
+                Assert.DoesNotContain(slider, grid.Columns);
                 Assert.Equal(grid.Columns.Select(c => c.Description), current.Items.Cast<string>());
                 Assert.Equal(5, host.Row(0).Count);
             }
