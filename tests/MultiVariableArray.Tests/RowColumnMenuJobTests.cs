@@ -348,6 +348,24 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        [Fact]
+        public void AChangeHeldBackDuringAPressIsReportedWhenTheButtonIsReleasedOutsideTheGrid()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                int changes = 0;
+                host.Instrument.ObjectChanged += (sender, e) => changes++;
+                GridCell cell = host.Row(0)[2];
+
+                Mouse(host, "OnMouseDown", MouseButtons.Left, cell.Left + 20, cell.Top + 5); // focuses the cell
+                Mouse(host, "OnMouseUp", MouseButtons.Left, -40, cell.Top + 5);
+                Assert.Equal(1, changes);
+
+                host.Window.SendCommand(host.Instrument, Command + "SelectionOneDown");
+                Assert.True(changes > 1); // later changes are reported at once again
+            }
+        }
+
         // ---- Job 29: optimize the instrument size --------------------------------------------
 
         [Fact]

@@ -2284,15 +2284,14 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     {
       base.OnMouseUp(e);
       torneTec.Visualization.Common.IInstrumentMouseInputReceiver rec = this.FindMouseInputReceiver(e.Location);
-      if (rec == null)
+      if (rec != null)
       {
-        return;
+        var pt = rec.TransformMouseCoordinates(e.Location);
+        var args = new System.Windows.Forms.MouseEventArgs(e.Button, e.Clicks, pt.X, pt.Y, e.Delta);
+        rec.OnMouseUp(args);
       }
 
-      var pt = rec.TransformMouseCoordinates(e.Location);
-      var args = new System.Windows.Forms.MouseEventArgs(e.Button, e.Clicks, pt.X, pt.Y, e.Delta);
-      rec.OnMouseUp(args);
-
+      // Cleared also when the button is released outside every element, as OnMouseDown set it.
       if (this.Instrument != null)
       {
         this.Instrument.PreventObjectChangedEvent = false;
