@@ -10,6 +10,7 @@ using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.Navigator;
 using Xunit;
+using Resources = torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources;
 
 namespace MultiVariableArray.Tests
 {
@@ -267,7 +268,7 @@ namespace MultiVariableArray.Tests
                 Field<Button>(dialog, "buttonInsert").PerformClick();
                 ColumnBase slider = grid.Columns[1];
                 Assert.IsType<SliderValueCell>(host.Row(0)[1]);
-                Assert.Equal(torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.ValueColumn, slider.Header.Text);
+                Assert.Equal(Resources.ValueColumn, slider.Header.Text);
 
                 Field<Button>(dialog, "buttonUp").PerformClick();
                 Assert.Same(slider, grid.Columns[0]);
@@ -396,7 +397,7 @@ namespace MultiVariableArray.Tests
                 MultiVarArray grid = host.Instrument.VariableRowArray;
                 ContextMenuStrip menu = host.Instrument.GetContextMenu(new Point(grid.Left + 100, grid.Top + 200)); // below the rows
 
-                ToolStripItem rows = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.ContextMenu_Rows);
+                ToolStripItem rows = menu.Items.Cast<ToolStripItem>().Single(i => i.Text == Resources.ContextMenu_Rows);
                 Assert.False(rows.Enabled);
                 Assert.Null(Find(menu.Items, "toolStripMenuItemCell"));
                 Assert.False(Find(menu.Items, "toolStripMenuItemDeleteColumn").Enabled); // nothing to delete at the append position
@@ -521,7 +522,8 @@ namespace MultiVariableArray.Tests
                 Assert.Null(Find(menu.Items, "toolStripMenuItemCell"));
 
                 Select(host, 1);
-                Assert.Equal("Row", ((ToolStripMenuItem)host.Row(1).GetContextMenu().Items[0]).Text);
+                ContextMenuStrip rowMenu = host.Instrument.GetContextMenu(WindowPoint(host, host.Row(1).Header.Bounds));
+                Assert.Equal("Row", Find(rowMenu.Items, "toolStripMenuItemRows").Text); // one row selected
             }
         }
 
