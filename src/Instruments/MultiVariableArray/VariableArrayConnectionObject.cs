@@ -680,9 +680,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 {
                     try
                     {
-                        // Repeats the expansion already done at the top of the method.
+                        // Repeats the expansion already done at the top of the method and, as
+                        // the append does, keeps only the supported variables.
                         variables = this.ExtractVariablesFromArrayType(variables);
-                        variables = variables.ToEnumerable().ExtractVariableInfos(true, true).ToVariableInfos();
+                        variables = variables.ToEnumerable().ExtractVariableInfos(true, true).Where(this.VariableIsSupported).ToVariableInfos();
                         this.OnStartConnectionModification(ConnectionModificationType.SetNames);
                         using (new UpdateLock(this.Instrument.VariableRowArray))
                         {

@@ -1,0 +1,197 @@
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.DragAndDrop;
+using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.Navigator;
+using Xunit;
+
+namespace MultiVariableArray.Tests
+{
+    /// <summary>
+    /// Jobs 39-43: connecting variables by drag & drop, additional write variables, dragging rows,
+    /// connection export/import and the value and row events.
+    /// </summary>
+    public class ConnectionJobTests
+    {
+        private const int LeftButton = 1;
+        private const int RightButton = 2;
+
+        // ---- job 39: connect variables (append / insert / replace) ----
+
+        [Fact]
+        public void ConnectedRowsWriteThroughToThePlatform()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                Assert.Equal(2, host.Instrument.Rows.Count);
+
+                ((IValueAccessAsDouble)host.Row(1).VariableManager).Value = 42.5;
+
+                Assert.Equal(42.5, host.Platform.Read("Model/Engine/Torque"));
+                Assert.Null(host.Platform.Read("Model/Engine/Speed"));
+            }
+        }
+
+        [Fact]
+        public void DropOnEmptySpaceAppendsOneRowPerVariable()
+        {
+            using (TestHost host = new TestHost("A/Row0"))
+            {
+                var data = VariableDragData.Create(Add(host, "B/Speed"), Add(host, "B/Torque"));
+
+                DragDropEffects effect = Drop(host, host.ConnectionObject, data, EmptyPoint(host), LeftButton);
+
+                Assert.Equal(DragDropEffects.Move, effect);
+                Assert.Equal(new[] { "A/Row0", "B/Speed", "B/Torque" }, Paths(host));
+                Assert.True(host.Row(2).IsSelected);
+            }
+        }
+
+        [Theory]
+        [InlineData(true, new[] { "A/Row0", "B/New1", "B/New2", "A/Row1" })]
+        [InlineData(false, new[] { "A/Row0", "A/Row1", "B/New1", "B/New2" })]
+        public void DropOnRowInsertsBeforeOrAfterIt(bool upperHalf, string[] expected)
+        {
+            using (TestHost host = new TestHost("A/Row0", "A/Row1"))
+            {
+                var data = VariableDragData.Create(Add(host, "B/New1"), Add(host, "B/New2"));
+
+                Drop(host, host.ConnectionObject, data, RowPoint(host, 1, upperHalf), LeftButton);
+
+                Assert.Equal(expected, Paths(host));
+                Assert.Equal(new[] { "B/New1", "B/New2" }, host.Instrument.Rows.Cast<VariableRow>().Where(r => r.IsSelected).Select(r => Path(r)));
+            }
+        }
+
+        [Fact]
+        public void RightDragMenuAppendsInsertsAndReplaces()
+        {
+            using (TestHost host = new TestHost("A/Row0", "A/Row1"))
+            {
+                var data = VariableDragData.Create(Add(host, "B/New"));
+
+                ContextMenuStrip overRow = RightDropMenu(host, data, RowPoint(host, 1, false));
+                ContextMenuStrip overEmpty = RightDropMenu(host, data, EmptyPoint(host));
+                ContextMenuStrip twoOverRow = RightDropMenu(host, VariableDragData.Create(Add(host, "B/X"), Add(host, "B/Y")), RowPoint(host, 0, true));
+
+                Assert.Equal(new[] { "Append", "Insert", "Replace", "Connect additional write variable" }, Texts(overRow));
+                Assert.Equal(new[] { "Append", "Connect additional write variable" }, Texts(overEmpty));
+                Assert.Equal(new[] { "Append", "Insert", "Connect additional write variable" }, Texts(twoOverRow));
+
+                overRow.Items[1].PerformClick();
+                Assert.Equal(new[] { "A/Row0", "B/New", "A/Row1" }, Paths(host));
+
+                overRow.Items[2].PerformClick();
+                Assert.Equal(new[] { "A/Row0", "B/New", "B/New" }, Paths(host));
+
+                overEmpty.Items[0].PerformClick();
+                Assert.Equal(new[] { "A/Row0", "B/New", "B/New", "B/New" }, Paths(host));
+            }
+        }
+
+        [Fact]
+        public void UnsupportedVariablesAreRefused()
+        {
+            using (TestHost host = new TestHost("A/Row0"))
+            {
+                PlatformVariable bus = host.Platform.Add(new PlatformVariable("B/Bus") { VariableCharacteristics = VaVariableCharacteristicsConstants.vcBus });
+                PlatformVariable axis = host.Platform.Add(new PlatformVariable("B/Axis") { VariableCharacteristics = VaVariableCharacteristicsConstants.vcAxisVector });
+
+                Assert.Equal(DragDropEffects.None, Drop(host, host.ConnectionObject, VariableDragData.Create(bus, axis), EmptyPoint(host), LeftButton));
+                Drop(host, host.ConnectionObject, VariableDragData.Create(bus, Add(host, "B/Ok1"), axis), EmptyPoint(host), LeftButton);
+                Drop(host, host.ConnectionObject, VariableDragData.Create(bus, Add(host, "B/Ok2"), axis), RowPoint(host, 0, true), LeftButton);
+
+                Assert.Equal(new[] { "B/Ok2", "A/Row0", "B/Ok1" }, Paths(host));
+            }
+        }
+
+        /// <summary>A drop on a row's navigator entry replaces its variable only with the full feature set (off here).</summary>
+        [Fact]
+        public void NavigatorRowDropNeedsFullFeatures()
+        {
+            using (TestHost host = new TestHost("A/Row0", "A/Row1"))
+            {
+                INavigatorInfo rowEntry = host.Window.GetNavigatorInfo(host.Instrument).Children[1];
+                var data = VariableDragData.Create(Add(host, "B/New"));
+                var e = Args(host, data, Point.Empty, LeftButton);
+
+                rowEntry.OnDragEnter(e);
+                rowEntry.OnDragOver(e);
+                rowEntry.OnDragDrop(Args(host, data, Point.Empty, 0));
+
+                Assert.Equal(new[] { "A/Row0", "A/Row1" }, Paths(host));
+            }
+        }
+
+        // ---- helpers: the host's part of a drag & drop ----
+
+        private static PlatformVariable Add(TestHost host, string path) => host.Platform.AddVariable(path, min: 0, max: 100, unit: "V");
+
+        private static string Path(VariableRow row) => row.VariableManager.MainVariable.Path;
+
+        private static string[] Paths(TestHost host) => host.Instrument.Rows.Cast<VariableRow>().Select(Path).ToArray();
+
+        /// <summary>A point (layout window coordinates) in the upper or lower half of a row.</summary>
+        private static Point RowPoint(TestHost host, int index, bool upperHalf)
+        {
+            MultiVarArray grid = host.Instrument.VariableRowArray;
+            Row row = host.Instrument.Rows[index];
+            int top = grid.Top + row.Top - grid.VerticalScrollValue;
+            return new Point(grid.Left + 40, upperHalf ? top + 2 : top + row.Height - 3);
+        }
+
+        /// <summary>A point in the grid below the last row.</summary>
+        private static Point EmptyPoint(TestHost host)
+        {
+            MultiVarArray grid = host.Instrument.VariableRowArray;
+            return new Point(grid.Left + 40, grid.Bottom - 10);
+        }
+
+        private static string[] Texts(ToolStrip menu) => menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
+
+        /// <summary>
+        /// A drag with the right button: at the drop the host shows the instrument's drag & drop menu
+        /// with the connection object's items; the menu is built here the same way instead of shown.
+        /// </summary>
+        private static ContextMenuStrip RightDropMenu(TestHost host, IDataObject data, Point point)
+        {
+            host.ConnectionObject.DragEnter(Args(host, data, point, RightButton));
+            host.ConnectionObject.DragOver(Args(host, data, point, RightButton));
+            DragEventArgs drop = Args(host, data, point, 0);
+            ContextMenuStrip menu = host.Instrument.GetContextMenuDragDrop(point, drop);
+            host.ConnectionObject.FillDragDropContextMenu(ref menu, point, drop);
+            host.ConnectionObject.DragLeave(System.EventArgs.Empty);
+            return menu;
+        }
+
+        private static DragEventArgs Args(TestHost host, IDataObject data, Point point, int keyState)
+        {
+            Point screen = host.Window.PointToScreen(point);
+            return new DragEventArgs(data, keyState, screen.X, screen.Y, DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link, DragDropEffects.None);
+        }
+
+        /// <summary>
+        /// Enter, over and drop (the button released) at the point, as the layout window hands them on;
+        /// as in OLE drag & drop, a target that answers no effect gets a leave instead of the drop.
+        /// </summary>
+        private static DragDropEffects Drop(TestHost host, ConnectionObject target, IDataObject data, Point point, int keyState)
+        {
+            DragEventArgs over = Args(host, data, point, keyState);
+            target.DragEnter(over);
+            target.DragOver(over);
+            if (over.Effect == DragDropEffects.None)
+            {
+                target.DragLeave(System.EventArgs.Empty);
+                return DragDropEffects.None;
+            }
+
+            DragEventArgs drop = Args(host, data, point, 0);
+            target.DragDrop(drop);
+            return drop.Effect;
+        }
+    }
+}
