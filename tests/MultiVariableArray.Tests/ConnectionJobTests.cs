@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Instruments.MultiVariableArray;
@@ -127,7 +128,124 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- job 40: additional write variables ----
+
+        [Fact]
+        public void AdditionalWriteVariableTakesTheRowsWrites()
+        {
+            using (TestHost host = new TestHost("A/Main", "A/Other"))
+            {
+                PlatformVariable write = Add(host, "A/Write");
+                ContextMenuStrip menu = RightDropMenu(host, VariableDragData.Create(write), RowPoint(host, 0, true));
+                ToolStripItem item = menu.Items.Cast<ToolStripItem>().Last();
+
+                Assert.Equal("Connect additional write variable", item.Text);
+                Assert.True(item.Enabled);
+                item.PerformClick();
+
+                Assert.Equal(new[] { "A/Write" }, host.Row(0).VariableManager.AdditionalWriteConnections.Cast<VariableAdapter>().Select(a => a.Path));
+                Assert.Empty(host.Row(1).VariableManager.AdditionalWriteConnections);
+
+                ((IViRow)host.Row(0)).Value = 7.0;
+
+                Assert.Equal(7.0, host.Platform.Read("A/Write"));
+                Assert.Equal(7.0, host.Platform.Read("A/Main"));
+                Assert.Null(host.Platform.Read("A/Other"));
+            }
+        }
+
+        [Fact]
+        public void AdditionalWriteItemIsDisabledForReadOnlySameOrNoRow()
+        {
+            using (TestHost host = new TestHost("A/Main"))
+            {
+                PlatformVariable readOnly = host.Platform.AddVariable("A/ReadOnly", readOnly: true);
+                PlatformVariable main = host.Platform.GetVariable("A/Main");
+
+                foreach (var (variable, point) in new[] { (readOnly, RowPoint(host, 0, true)), (main, RowPoint(host, 0, true)), (Add(host, "A/Write"), EmptyPoint(host)) })
+                {
+                    ToolStripItem item = RightDropMenu(host, VariableDragData.Create(variable), point).Items.Cast<ToolStripItem>().Last();
+                    Assert.Equal("Connect additional write variable", item.Text);
+                    Assert.False(item.Enabled, variable.Path);
+                    item.PerformClick();
+                }
+
+                Assert.Empty(host.Row(0).VariableManager.AdditionalWriteConnections);
+            }
+        }
+
+        // ---- job 41: drag rows ----
+
+        [Fact]
+        public void RowsDraggedOntoARowMoveThere()
+        {
+            using (TestHost host = new TestHost("A/R0", "A/R1", "A/R2", "A/R3"))
+            {
+                var deleted = new List<object>();
+                host.Instrument.ConnectionDeleted += (sender, connection) => deleted.Add(connection);
+                var navigator = new NavigatorChildren();
+                host.Window.GetNavigatorInfo(host.Instrument).Children.SetNotificationSink(navigator);
+                var moved = new[] { ((INavigatorInfoAccess)host.Row(0)).NavigatorInfo, ((INavigatorInfoAccess)host.Row(1)).NavigatorInfo };
+                host.Row(0).Select();
+                host.Row(1).SelectMulti();
+
+                DragRows(host, RowPoint(host, 0, true), host.ConnectionObject, RowPoint(host, 2, false));
+
+                Assert.Equal(new[] { "A/R2", "A/R0", "A/R1", "A/R3" }, Paths(host));
+                Assert.Equal(new object[] { "A/R0", "A/R1" }, deleted);
+                Assert.Equal(moved, navigator.Removed.Distinct());
+                Assert.Equal(2, navigator.Removed.Count);
+            }
+        }
+
+        [Fact]
+        public void RowsDraggedOntoEmptySpaceMoveToTheEnd()
+        {
+            using (TestHost host = new TestHost("A/R0", "A/R1", "A/R2"))
+            {
+                host.Row(0).Select();
+
+                DragRows(host, RowPoint(host, 0, true), host.ConnectionObject, EmptyPoint(host));
+
+                Assert.Equal(new[] { "A/R1", "A/R2", "A/R0" }, Paths(host));
+            }
+        }
+
+        [Fact]
+        public void RowsDraggedToAnotherInstrumentMoveThere()
+        {
+            using (TestHost host = new TestHost("A/R0", "A/R1", "A/R2"))
+            {
+                host.Window.Width = 1100;
+                var target = new VariableArrayInstrument();
+                host.Window.AddInstrument(target, new Rectangle(530, 10, 500, 300));
+                var targetObject = (VariableArrayConnectionObject)target.ConnectionObject;
+                host.Row(1).Select();
+
+                DragRows(host, RowPoint(host, 1, true), targetObject, new Point(target.VariableRowArray.Left + 40, target.VariableRowArray.Bottom - 10));
+
+                Assert.Equal(new[] { "A/R0", "A/R2" }, Paths(host));
+                Assert.Equal(new[] { "A/R1" }, target.Rows.Cast<VariableRow>().Select(Path));
+            }
+        }
+
         // ---- helpers: the host's part of a drag & drop ----
+
+        /// <summary>The navigator view's side of the instrument's row entries.</summary>
+        private sealed class NavigatorChildren : INavigatorInfosCallback
+        {
+            public List<INavigatorInfo> Removed { get; } = new List<INavigatorInfo>();
+
+            public void OnChildAdded(INavigatorInfo child)
+            {
+            }
+
+            public void OnChildRemoved(INavigatorInfo child) => this.Removed.Add(child);
+
+            public void OnCollectionChanged()
+            {
+            }
+        }
 
         private static PlatformVariable Add(TestHost host, string path) => host.Platform.AddVariable(path, min: 0, max: 100, unit: "V");
 
@@ -149,6 +267,20 @@ namespace MultiVariableArray.Tests
         {
             MultiVarArray grid = host.Instrument.VariableRowArray;
             return new Point(grid.Left + 40, grid.Bottom - 10);
+        }
+
+        /// <summary>
+        /// A row drag as the host runs it: the hit test at the start point tells the instrument what is
+        /// dragged, its drag data providers fill the data object, the target gets enter/over/drop and the
+        /// source is told the resulting effect.
+        /// </summary>
+        private static DragDropEffects DragRows(TestHost host, Point from, ConnectionObject target, Point to)
+        {
+            host.Instrument.QueryHitPointEx(from);
+            ClipboardDataContainer data = ClipboardDataContainer.FromProvider(host.Instrument.GetContextRelatedDragDataProvider(from).Single());
+            DragDropEffects effect = Drop(host, target, data, to, LeftButton);
+            data.NotifyDropEffect(effect);
+            return effect;
         }
 
         private static string[] Texts(ToolStrip menu) => menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();

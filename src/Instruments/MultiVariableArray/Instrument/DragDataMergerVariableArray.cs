@@ -42,10 +42,11 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Instrument
 
         public void NotifyDropEffect(DragDropEffects effect)
         {
-            // Only a move deletes the source rows; copy and none keep them.
+            // Only a move deletes the source rows; copy and none keep them. Rows that the drop has
+            // already removed (a move inside the same instrument) are not deleted again.
             if ((effect == DragDropEffects.Move) && (dragRows != null))
             {
-                foreach (var row in dragRows)
+                foreach (var row in dragRows.Where(row => row.Index >= 0))
                 {
                     row.Delete();
                 }
