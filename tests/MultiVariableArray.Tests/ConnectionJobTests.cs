@@ -6,6 +6,7 @@ using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.DragAndDrop;
+using torneTec.Visualization.Instruments.Messages;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.Navigator;
 using Xunit;
@@ -229,6 +230,78 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- job 42: connection export / import, save / load, sufficient connection ----
+
+        [Fact]
+        public void ExportedConnectionsReimportIntoANewInstrument()
+        {
+            using (TestHost source = new TestHost("A/R0", "A/R1"))
+            using (TestHost target = new TestHost("X/Old0", "X/Old1", "X/Old2", "X/Old3"))
+            {
+                source.Instrument.Rows.Add();
+                source.ConnectionObject.ConnectAsAdditionalWriteVariables(new IVaVariableInfo[] { Add(source, "A/W") }.ToVariableInfos(), source.Row(0).VariableManager);
+
+                List<ConnectionInfo> connected = source.ConnectionObject.ExportConnections(false);
+                List<ConnectionInfo> all = source.ConnectionObject.ExportConnections(true);
+
+                Assert.Equal(new[] { "Row0", "Row1" }, connected.Select(c => c.Key.Single()));
+                Assert.Equal(new[] { "Row0", "Row1", "Row2" }, all.Select(c => c.Key.Single()));
+                Assert.Equal(new[] { "A/R0", "A/R1", null }, all.Select(c => c.MainVariable?.Path));
+                Assert.Equal(new[] { "A/W" }, all[0].AdditionalWriteVariables.Select(v => v.Path));
+
+                target.ConnectionObject.ImportConnections(all, ConnectionImportType.Dynamic, false);
+
+                Assert.Equal(new[] { "A/R0", "A/R1", null }, Paths(target));
+                Assert.Equal(new[] { "A/W" }, target.Row(0).VariableManager.AdditionalWriteConnections.Cast<VariableAdapter>().Select(a => a.Path));
+            }
+        }
+
+        [Fact]
+        public void SavedLayoutLoadsItsConnections()
+        {
+            using (TestHost host = new TestHost("A/R0", "A/R1"))
+            {
+                host.ConnectionObject.ConnectAsAdditionalWriteVariables(new IVaVariableInfo[] { Add(host, "A/W") }.ToVariableInfos(), host.Row(1).VariableManager);
+
+                var loaded = (VariableArrayInstrument)host.Window.LoadInstrument(host.Window.SaveInstrument(host.Instrument));
+                var row = (VariableRow)loaded.Rows[1];
+                ((IViRow)row).Value = 3.0;
+
+                Assert.Equal(new[] { "A/R0", "A/R1" }, loaded.Rows.Cast<VariableRow>().Select(Path));
+                Assert.True(loaded.ConnectionObject.IsSufficientConnected());
+                Assert.Equal(3.0, host.Platform.Read("A/R1"));
+                Assert.Equal(3.0, host.Platform.Read("A/W"));
+            }
+        }
+
+        [Fact]
+        public void KeyBasedImportConnectsTheKeyedRowsAndWarnsOfTheRest()
+        {
+            using (TestHost host = new TestHost("A/R0", "A/R1", "A/R2"))
+            {
+                PlatformVariable bus = host.Platform.Add(new PlatformVariable("B/Bus") { VariableCharacteristics = VaVariableCharacteristicsConstants.vcBus });
+                int before = MessageHandler.Instance.Messages.Count;
+                var infos = new List<ConnectionInfo>
+                {
+                    Info("Row2", Add(host, "B/New2"), Add(host, "B/W2")),
+                    Info("Row0", bus),
+                    Info("Row1", null),
+                    Info("Row9", Add(host, "B/New9")),
+                    Info("XRow1", Add(host, "B/X")),
+                    Info("Row", Add(host, "B/Y")),
+                    new ConnectionInfo(Add(host, "B/Z"), new List<string>(), null),
+                };
+
+                host.ConnectionObject.ImportConnections(infos, ConnectionImportType.Keys, false);
+
+                Assert.Equal(new[] { "A/R0", "A/R1", "B/New2" }, Paths(host));
+                Assert.Equal(new[] { "B/W2" }, host.Row(2).VariableManager.AdditionalWriteConnections.Cast<VariableAdapter>().Select(a => a.Path));
+                Assert.Equal(
+                    new[] { "B/Bus", null, "Warning: Row 9 not found.", "Warning: Key XRow1 not found.", "Warning: Key Row not found.", "Warning: " },
+                    MessageHandler.Instance.Messages.Skip(before).Select(m => m is WarningConnectionImportFailed f ? f.Path : m.Text));
+            }
+        }
+
         // ---- helpers: the host's part of a drag & drop ----
 
         /// <summary>The navigator view's side of the instrument's row entries.</summary>
@@ -282,6 +355,8 @@ namespace MultiVariableArray.Tests
             data.NotifyDropEffect(effect);
             return effect;
         }
+
+        private static ConnectionInfo Info(string key, IVaVariableInfo main, params IVaVariableInfo[] additionalWrite) => new ConnectionInfo(main, new List<string> { key }, additionalWrite.ToList());
 
         private static string[] Texts(ToolStrip menu) => menu.Items.Cast<ToolStripItem>().Select(i => i.Text).ToArray();
 

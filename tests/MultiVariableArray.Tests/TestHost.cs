@@ -17,6 +17,7 @@ namespace MultiVariableArray.Tests
         {
             this.Platform = new VariablePlatform();
             this.Window = new LayoutWindow { Width = 640, Height = 400 };
+            this.Window.ClientComponents.Register<IVaVariableAccessManager>(new VariableAccessManager(this.Platform));
             this.Window.Show();
             this.Instrument = new VariableArrayInstrument();
             this.Window.AddInstrument(this.Instrument, new Rectangle(10, 10, 500, 300));

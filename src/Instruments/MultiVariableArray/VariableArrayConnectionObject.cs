@@ -1457,9 +1457,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                                                 {
                                                     // This path is also taken for a row with an invalid
                                                     // connection that is being kept, and then a warning
-                                                    // is reported for it as well.
+                                                    // is reported for it as well. A row exported
+                                                    // unconnected has no main variable (no path).
                                                     var set = ci.MainVariable as IVaDeviceVariableInfo;
-                                                    MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, set.Path));
+                                                    MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, set?.Path));
                                                 }
 
                                                 if (ci.AdditionalWriteVariables != null && ci.AdditionalWriteVariables.Count > 0)
