@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
+using torneTec.Common.DataTypes;
 using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
@@ -300,6 +301,95 @@ namespace MultiVariableArray.Tests
                     new[] { "B/Bus", null, "Warning: Row 9 not found.", "Warning: Key XRow1 not found.", "Warning: Key Row not found.", "Warning: " },
                     MessageHandler.Instance.Messages.Skip(before).Select(m => m is WarningConnectionImportFailed f ? f.Path : m.Text));
             }
+        }
+
+        [Theory]
+        [InlineData(false, new[] { "B/X", "B/Y" })]
+        [InlineData(true, new[] { "A/Invalid", "B/X", "B/Y" })]
+        public void DynamicImportReusesRowsByPositionAndCanKeepInvalidOnes(bool keepInvalid, string[] expected)
+        {
+            using (TestHost host = new TestHost())
+            {
+                PlatformVariable invalid = host.Platform.AddVariable("A/Invalid", BaseType.VarArray);
+                host.Connect(Add(host, "A/R0"), invalid, Add(host, "A/R2"));
+                Assert.True(host.Row(1).IsConnectionInvalid);
+
+                host.ConnectionObject.ImportConnections(new List<ConnectionInfo> { Info("Row0", Add(host, "B/X")), Info("Row1", Add(host, "B/Y")) }, ConnectionImportType.Dynamic, keepInvalid);
+
+                Assert.Equal(expected, Paths(host));
+                Assert.False(host.ConnectionObject.IgnoreConnectingAllowed);
+            }
+        }
+
+        [Fact]
+        public void SufficientlyConnectedOnlyWithRowsThatAreAllConnected()
+        {
+            using (TestHost host = new TestHost())
+            {
+                Assert.False(host.ConnectionObject.IsSufficientConnected());
+                host.Connect(Add(host, "A/R0"));
+                Assert.True(host.ConnectionObject.IsSufficientConnected());
+                host.Instrument.Rows.Add();
+                Assert.False(host.ConnectionObject.IsSufficientConnected());
+            }
+        }
+
+        // ---- job 43: value-change and row events ----
+
+        [Fact]
+        public void ValueAndRowEventsReachScriptHandlersInOrder()
+        {
+            using (TestHost host = new TestHost("A/R0", "A/R1"))
+            {
+                List<string> log = Subscribe(host.Instrument);
+
+                ((IViRow)host.Row(0)).Value = 50.0;
+                ((IViRow)host.Row(0)).Value = 150.0;
+                host.Row(0).Select();
+                host.Instrument.FireValueChanged(true);
+                host.Instrument.FireValueChanged(false);
+
+                Assert.Equal(
+                    new[]
+                    {
+                        "Begin A/R0", "Value A/R0", "End A/R0",
+                        "Begin A/R0", "Range A/R0", "Value A/R0", "End A/R0",
+                        "Deselected A/R1", "Selected A/R0",
+                        "Begin A/R0", "Value A/R0", "End A/R0",
+                        "Begin A/R0", "End A/R0",
+                    },
+                    log);
+            }
+        }
+
+        [Fact]
+        public void NoValueOrRangeEventWithoutAChangeAndAFailingHandlerStopsNoOther()
+        {
+            using (TestHost host = new TestHost("A/R0"))
+            {
+                host.Instrument.ValueChanged += (sender, row) => throw new System.InvalidOperationException("script error");
+                List<string> log = Subscribe(host.Instrument);
+                ((IViRow)host.Row(0)).Value = 150.0;
+                log.Clear();
+
+                ((IViRow)host.Row(0)).Value = 150.0;
+                ((IViRow)host.Row(0)).Value = 60.0;
+
+                Assert.Equal(new[] { "Begin A/R0", "End A/R0", "Begin A/R0", "Value A/R0", "End A/R0" }, log);
+            }
+        }
+
+        /// <summary>Subscribes the instrument's row events as a script does and logs "event path".</summary>
+        private static List<string> Subscribe(VariableArrayInstrument instrument)
+        {
+            var log = new List<string>();
+            string Name(IViRow row) => Path((VariableRow)row);
+            instrument.BeginValueChange += (sender, row) => log.Add("Begin " + Name(row));
+            instrument.ValueChanged += (sender, row) => log.Add("Value " + Name(row));
+            instrument.EndValueChange += (sender, row) => log.Add("End " + Name(row));
+            instrument.RangeExceeded += (sender, row) => log.Add("Range " + Name(row));
+            instrument.RowSelectionStateChanged += (sender, row, selected) => log.Add((selected ? "Selected " : "Deselected ") + Name(row));
+            return log;
         }
 
         // ---- helpers: the host's part of a drag & drop ----
