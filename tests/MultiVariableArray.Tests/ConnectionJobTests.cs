@@ -109,6 +109,33 @@ namespace MultiVariableArray.Tests
                 Drop(host, host.ConnectionObject, VariableDragData.Create(bus, Add(host, "B/Ok2"), axis), RowPoint(host, 0, true), LeftButton);
 
                 Assert.Equal(new[] { "B/Ok2", "A/Row0", "B/Ok1" }, Paths(host));
+
+                // The right-drag menu offers nothing to connect for them.
+                ContextMenuStrip menu = RightDropMenu(host, VariableDragData.Create(bus), RowPoint(host, 1, true));
+                Assert.Equal(new[] { "Append", "Insert", "Connect additional write variable" }, Texts(menu));
+                Assert.DoesNotContain(menu.Items.Cast<ToolStripItem>(), i => i.Enabled);
+
+                // A script connecting a row's main variable is refused these kinds too.
+                Assert.ThrowsAny<System.Exception>(() => ((IViRow)host.Row(1)).MainVariable = "B/Bus");
+                Assert.ThrowsAny<System.Exception>(() => ((IViRow)host.Row(1)).MainVariable = "B/Axis");
+                Assert.Equal("A/Row0", Path(host.Row(1)));
+            }
+        }
+
+        [Fact]
+        public void DroppedArrayGivesARowPerElement()
+        {
+            using (TestHost host = new TestHost())
+            {
+                var array = new PlatformVariable("B/Array");
+                for (int i = 0; i < 3; i++)
+                {
+                    array.AddElement(new PlatformVariable("B/Array[" + i + "]") { VariableCharacteristics = VaVariableCharacteristicsConstants.vcElement });
+                }
+
+                Drop(host, host.ConnectionObject, VariableDragData.Create(host.Platform.Add(array)), EmptyPoint(host), LeftButton);
+
+                Assert.Equal(new[] { "B/Array[0]", "B/Array[1]", "B/Array[2]" }, Paths(host));
             }
         }
 

@@ -176,7 +176,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (toFill != null)
             {
                 IVaVariableInfos vInfos = this.VarAccessManager.GetVariableDataObject(e.Data).VariableInfos;
-                vInfos = this.ExtractVariablesFromArrayType(vInfos);
+                // As for a drop, only the supported variables are offered.
+                vInfos = this.ExtractVariablesFromArrayType(vInfos).ToEnumerable().Where(this.VariableIsSupported).ToVariableInfos();
                 // The keyState passed is 0, so the check runs without mouse button bits.
                 if (!this.VariablesAreSupported(0, point.X, point.Y, vInfos))
                 {
