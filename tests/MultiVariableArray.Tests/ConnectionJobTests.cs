@@ -97,6 +97,26 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void RightDragMenuConnectsAnUnconnectedRowAndOffersNothingWhenInactive()
+        {
+            using (TestHost host = new TestHost("A/Row0"))
+            {
+                host.Instrument.Rows.Add();
+                var data = VariableDragData.Create(Add(host, "B/New"));
+
+                ContextMenuStrip menu = RightDropMenu(host, data, RowPoint(host, 1, true));
+                Assert.Equal(new[] { "Append", "Insert", "Connect", "Connect additional write variable" }, Texts(menu));
+                menu.Items[2].PerformClick();
+                Assert.Equal(new[] { "A/Row0", "B/New" }, Paths(host));
+
+                host.Instrument.SetActive(false);
+                menu = RightDropMenu(host, data, RowPoint(host, 0, true));
+                Assert.Equal(4, menu.Items.Count);
+                Assert.DoesNotContain(menu.Items.Cast<ToolStripItem>(), i => i.Enabled);
+            }
+        }
+
+        [Fact]
         public void UnsupportedVariablesAreRefused()
         {
             using (TestHost host = new TestHost("A/Row0"))
