@@ -180,7 +180,9 @@ namespace MultiVariableArray.Tests
                 VariableRowArray grid = host.Instrument.VariableRowArray;
                 Click(grid, CellPoint(grid, 0, 2), MouseButtons.Left, Keys.None);
 
-                Assert.True(host.Window.SendCommand(host.Instrument, Cmd + "SelectionOneDown"));
+                // The Down key goes through the host's key binding of the selection context.
+                Message down = Message.Create(grid.Handle, 0x0100, (IntPtr)Keys.Down, IntPtr.Zero);
+                Assert.True(host.Window.PreFilterMessage(ref down));
                 Assert.Equal(new[] { 1 }, Selected(host));
                 Assert.Equal((1, 2), Focus(grid));
 

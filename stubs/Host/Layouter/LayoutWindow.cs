@@ -7,6 +7,7 @@ using System.IO;
 using System.Linq;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
+using torneTec.Common.Keyboard;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.UIAutomation;
@@ -224,8 +225,64 @@ namespace torneTec.Visualization.Layouter
 
             bool terminate = false;
             instrument.PerformPreFilterMessage(m, ref terminate);
+
+            if (!terminate && (m.Msg == WindowMessageKeyDown || m.Msg == WindowMessageSysKeyDown))
+            {
+                // The host's key bindings: the first context of the instrument's chain that binds
+                // the key with the current modifiers gives the command.
+                Keys key = (Keys)(int)m.WParam | Control.ModifierKeys;
+
+                for (IKeyboardContext context = instrument.KeyboardContext; context is not null; context = context.Parent)
+                {
+                    if (KeyBindings.TryGetValue(context.Name + ":" + key, out string command))
+                    {
+                        this.SendCommand(instrument, command);
+                        break;
+                    }
+                }
+            }
+
             return terminate || m.Msg != WindowMessageKeyUp;
         }
+
+        /// <summary>The host's default key bindings, by keyboard context and key.</summary>
+        private static readonly Dictionary<string, string> KeyBindings = new Dictionary<string, string>
+        {
+            ["VariableArray_Selection:" + Keys.Up] = "Visualization.VariableArray.SelectionOneUp",
+            ["VariableArray_Selection:" + Keys.Down] = "Visualization.VariableArray.SelectionOneDown",
+            ["VariableArray_Selection:" + Keys.Left] = "Visualization.VariableArray.SelectionOneLeft",
+            ["VariableArray_Selection:" + Keys.Right] = "Visualization.VariableArray.SelectionOneRight",
+            ["VariableArray_Selection:" + (Keys.Up | Keys.Shift)] = "Visualization.VariableArray.SelectionAddOneUp",
+            ["VariableArray_Selection:" + (Keys.Down | Keys.Shift)] = "Visualization.VariableArray.SelectionAddOneDown",
+            ["VariableArray_Selection:" + (Keys.Up | Keys.Control)] = "Visualization.VariableArray.SelectionPreOneUp",
+            ["VariableArray_Selection:" + (Keys.Down | Keys.Control)] = "Visualization.VariableArray.SelectionPreOneDown",
+            ["VariableArray_Selection:" + (Keys.Space | Keys.Control)] = "Visualization.VariableArray.SelectionPreSelect",
+            ["VariableArray_Selection:" + Keys.Home] = "Visualization.VariableArray.SelectionCellFirst",
+            ["VariableArray_Selection:" + Keys.End] = "Visualization.VariableArray.SelectionCellLast",
+            ["VariableArray_Selection:" + (Keys.Home | Keys.Control)] = "Visualization.VariableArray.SelectionHome",
+            ["VariableArray_Selection:" + (Keys.End | Keys.Control)] = "Visualization.VariableArray.SelectionEnd",
+            ["VariableArray_Selection:" + Keys.PageUp] = "Visualization.VariableArray.SelectionPageUp",
+            ["VariableArray_Selection:" + Keys.PageDown] = "Visualization.VariableArray.SelectionPageDown",
+            ["VariableArray_Selection:" + (Keys.A | Keys.Control)] = "Visualization.VariableArray.SelectionAllRows",
+            ["VariableArray_Selection:" + (Keys.Up | Keys.Alt)] = "Visualization.VariableArray.SelectionMoveRowUp",
+            ["VariableArray_Selection:" + (Keys.Down | Keys.Alt)] = "Visualization.VariableArray.SelectionMoveRowDown",
+            ["VariableArray_Selection:" + Keys.Delete] = "Visualization.VariableArray.RowDelete",
+            ["VariableArray_Selection:" + Keys.F2] = "Visualization.VariableArray.EditingStart",
+            ["VariableArray_Selection:" + Keys.F4] = "Visualization.VariableArray.ComboboxDropdown",
+            ["VariableArray_Selection:" + Keys.Space] = "Visualization.VariableArray.ButtonPress",
+            ["VariableArray_Selection:" + (Keys.B | Keys.Control)] = "Visualization.VariableArray.BitsToggle",
+            ["VariableArray_Selection:" + (Keys.V | Keys.Control)] = "Visualization.VariableArray.PasteValue",
+            ["VariableArray_Selection:" + (Keys.Enter | Keys.Alt)] = "Visualization.VariableArray.ConfigureCell",
+            ["VariableArray_Selection:" + (Keys.T | Keys.Control)] = "Visualization.VariableArray.ToggleValueCellType",
+            ["VariableArray_Selection:" + (Keys.Up | Keys.Control | Keys.Shift)] = "Visualization.VariableArray.SortByCurColUp",
+            ["VariableArray_Selection:" + (Keys.Down | Keys.Control | Keys.Shift)] = "Visualization.VariableArray.SortByCurColDown",
+            ["VariableArray_Selection:" + (Keys.R | Keys.Control)] = "Visualization.VariableArray.IndicatorReset",
+            ["VariableArray_Selection:" + Keys.Add] = "Visualization.Instruments.IncrementSmall",
+            ["VariableArray_Selection:" + Keys.Subtract] = "Visualization.Instruments.DecrementSmall",
+            ["VariableArray_Selection:" + (Keys.Add | Keys.Control)] = "Visualization.Instruments.IncrementBig",
+            ["VariableArray_Selection:" + (Keys.Subtract | Keys.Control)] = "Visualization.Instruments.DecrementBig",
+            ["VariableArray_Misc:" + (Keys.L | Keys.Control)] = "Visualization.VariableArray.ConfigureColumns",
+        };
 
         void IInstrumentContainer.ReleaseCapturedInstrument(InstrumentRoot instrument)
         {
