@@ -426,9 +426,8 @@ namespace MultiVariableArray.Tests
                 VariableRowArray grid = host.Instrument.VariableRowArray;
                 Click(grid, CellPoint(grid, 1, 0), MouseButtons.Left, Keys.None);
 
-                // PreFilterMessage turns the key into its character with user32's ToAscii, which
-                // Mono does not have; this starts where it hands the character on.
-                grid.StartEditing('7', Keys.None);
+                Message seven = Message.Create(grid.Handle, 0x0100, (IntPtr)(int)Keys.D7, IntPtr.Zero);
+                Assert.True(host.Window.PreFilterMessage(ref seven));
 
                 Assert.True(grid.IsCurrentlyEditing);
                 Assert.Equal((1, 2), Focus(grid));
