@@ -51,6 +51,11 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(DragDropEffects.Move, effect);
                 Assert.Equal(new[] { "A/Row0", "B/Speed", "B/Torque" }, Paths(host));
                 Assert.True(host.Row(2).IsSelected);
+
+                // The column header is no row either.
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                Drop(host, host.ConnectionObject, VariableDragData.Create(Add(host, "B/Header")), new Point(grid.Left + 40, grid.Top + 5), LeftButton);
+                Assert.Equal(new[] { "A/Row0", "B/Speed", "B/Torque", "B/Header" }, Paths(host));
             }
         }
 
