@@ -176,7 +176,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (toFill != null)
             {
                 IVaVariableInfos vInfos = this.VarAccessManager.GetVariableDataObject(e.Data).VariableInfos;
-                vInfos = this.ExtractVariablesFromArrayType(vInfos);
+                // As for a drop, only the supported variables are offered.
+                vInfos = this.ExtractVariablesFromArrayType(vInfos).ToEnumerable().Where(this.VariableIsSupported).ToVariableInfos();
                 // The keyState passed is 0, so the check runs without mouse button bits.
                 if (!this.VariablesAreSupported(0, point.X, point.Y, vInfos))
                 {
@@ -680,9 +681,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 {
                     try
                     {
-                        // Repeats the expansion already done at the top of the method.
+                        // Repeats the expansion already done at the top of the method and, as
+                        // the append does, keeps only the supported variables.
                         variables = this.ExtractVariablesFromArrayType(variables);
-                        variables = variables.ToEnumerable().ExtractVariableInfos(true, true).ToVariableInfos();
+                        variables = variables.ToEnumerable().ExtractVariableInfos(true, true).Where(this.VariableIsSupported).ToVariableInfos();
                         this.OnStartConnectionModification(ConnectionModificationType.SetNames);
                         using (new UpdateLock(this.Instrument.VariableRowArray))
                         {
@@ -1456,9 +1458,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                                                 {
                                                     // This path is also taken for a row with an invalid
                                                     // connection that is being kept, and then a warning
-                                                    // is reported for it as well.
+                                                    // is reported for it as well. A row exported
+                                                    // unconnected has no main variable (no path).
                                                     var set = ci.MainVariable as IVaDeviceVariableInfo;
-                                                    MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, set.Path));
+                                                    MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, set?.Path));
                                                 }
 
                                                 if (ci.AdditionalWriteVariables != null && ci.AdditionalWriteVariables.Count > 0)
