@@ -5,8 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using torneTec.Common.Automation.Enums;
-using torneTec.Visualization.Automation;
 using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization.Automation;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.Navigator;
 using Xunit;
@@ -73,7 +73,6 @@ namespace MultiVariableArray.Tests
             using (TestHost host = new TestHost("A", "B"))
             {
                 Select(host, 0, 1);
-                host.Window.Select();
 
                 Assert.True(host.Window.SendCommand(host.Instrument, Command + "RowDelete"));
                 ToolStripMenuItem rowsItem = Find(host.Instrument.GetContextMenu(CellPoint(host, 0, 2)).Items, "toolStripMenuItemRows");
