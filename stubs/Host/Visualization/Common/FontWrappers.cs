@@ -21,6 +21,11 @@ namespace torneTec.Visualization.Common
         {
             this.Instrument = instrument;
             this.font = font;
+
+            if (instrument is not null)
+            {
+                instrument.PropertyChanged += this.Instrument_PropertyChanged;
+            }
         }
 
         public event EventHandler FontChanged;
@@ -41,6 +46,15 @@ namespace torneTec.Visualization.Common
                     this.font = value;
                     this.FontChanged?.Invoke(this, EventArgs.Empty);
                 }
+            }
+        }
+
+        /// <summary>Switching between the global and the instrument's own fonts changes the font in use.</summary>
+        private void Instrument_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "UseCustomFonts")
+            {
+                this.FontChanged?.Invoke(this, EventArgs.Empty);
             }
         }
     }
