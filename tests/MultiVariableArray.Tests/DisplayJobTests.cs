@@ -95,7 +95,7 @@ namespace MultiVariableArray.Tests
                     Assert.True(CountDark(bitmap, new Rectangle(grid.Columns[1].Left, row.Top, grid.Columns[1].Width, row.Height - 1)) > 10);
                     Assert.True(CountDark(bitmap, new Rectangle(grid.Columns[1].Left, 0, grid.Columns[1].Width, grid.Header.ColumnHeader.Height - 1)) > 10);
                     // Nothing is left unpainted.
-                    Assert.False(Enumerable.Range(0, bitmap.Width).Any(x => bitmap.GetPixel(x, grid.Height / 2) == Color.FromArgb(255, 255, 0, 255)));
+                    Assert.DoesNotContain(Enumerable.Range(0, bitmap.Width), x => bitmap.GetPixel(x, grid.Height / 2) == Color.FromArgb(255, 255, 0, 255));
                 }
 
                 host.Instrument.SetActive(false);
@@ -107,7 +107,7 @@ namespace MultiVariableArray.Tests
                     GridCell cell = grid.Rows[1].Cells[2];
                     Point mid = new Point(cell.Left + ((cell.Width - 1) / 2), cell.Top + ((cell.Height - 1) / 2));
                     Color crossColor = grid.ColorProvider.DisabledLeftUpUnSelected;
-                    Assert.True(Enumerable.Range(-1, 3).Any(dy => Same(crossColor, bitmap.GetPixel(mid.X, mid.Y + dy))));
+                    Assert.Contains(Enumerable.Range(-1, 3), dy => Same(crossColor, bitmap.GetPixel(mid.X, mid.Y + dy)));
                 }
             }
         }

@@ -122,15 +122,16 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 				case 1:
 					// The %VARIABLE% replacement must run before %BLOCK%, because it inserts a
 					// %BLOCK% token that the later step then wraps in braces.
-					this.label = this.label.Replace ("%VARIABLE%", "{%BLOCK%}/{%VARIABLE%}");
+					this.label = this.label.Replace ("%VARIABLE%", "%BLOCK%/{%VARIABLE%}");
 					this.label = this.label.Replace ("%UNIT%", "{%UNIT%}");
 					this.label = this.label.Replace ("%PATH%", "{%PATH%}");
 					this.label = this.label.Replace ("%BLOCK%", "{%BLOCK%}");
 					this.label = this.label.Replace ("%MODE%", "{%MODE%}");
 					this.label = this.label.Replace ("%ADDRESS%", "{%ADDRESS%}");
 					this.label = this.label.Replace ("%DATATYPE%", "{%DATATYPE%}");
-					this.label = this.label.Replace ("%DISPLAYMODE%", "{%DISPLAYMODE%}");
+					// %DISPLAYMODESOURCE% goes first, since %DISPLAYMODE% is a prefix of it.
 					this.label = this.label.Replace ("%DISPLAYMODESOURCE%", "{%DISPLAYMODESOURCE%}");
+					this.label = this.label.Replace ("%DISPLAYMODE%", "{%DISPLAYMODE%}");
 					break;			
 				case 2:
 					this.label = this.label.Replace("{%VARIABLE%}", "{%BLOCK%}/{%VARIABLE%}");

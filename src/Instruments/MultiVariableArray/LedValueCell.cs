@@ -55,7 +55,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     protected LedValueCell(SerializationInfo info, StreamingContext context) : base(info, context)
     {
       // Version 1 stored the default as a plain LedState, so its color, text and ShowText are
-      // copied into a new LedStateDefault. Version 2 and above store the LedStateDefault directly.
+      // copied into a new LedStateDefault in OnDeserialization (their setters repaint through the
+      // grid, which is not restored yet here). Version 2 and above store the LedStateDefault directly.
       int serVersion = info.GetInt32("LedValueCellVersion");
       this.ledStates = info.GetValue<LedStateList>("LedStates");
 
@@ -63,9 +64,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       // refresh fails on newVisibleState.Equals.
       if(serVersion == 1)
       {
-        LedState deSerializedState = info.GetValue<LedState>("DefaultState");
-        this.defaultState = new LedStateDefault(this){ Color = deSerializedState.Color, 
-          ShowText = deSerializedState.ShowText, Text = deSerializedState.Text};
+        this.version1DefaultState = info.GetValue<LedState>("DefaultState");
+        this.defaultState = new LedStateDefault(this);
       }
       else if(serVersion >= 2)
       {
@@ -367,6 +367,22 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       info.AddValue("DefaultState", this.defaultState);
     }
 
+    /// <summary>
+    /// Takes over the default state of a version 1 stream once the whole graph is restored.
+    /// </summary>
+    public override void OnDeserialization(object sender)
+    {
+      if (this.version1DefaultState is not null)
+      {
+        this.defaultState.Color = this.version1DefaultState.Color;
+        this.defaultState.ShowText = this.version1DefaultState.ShowText;
+        this.defaultState.Text = this.version1DefaultState.Text;
+        this.version1DefaultState = null;
+      }
+
+      base.OnDeserialization(sender);
+    }
+
     #endregion ISerializable
 
 
@@ -443,6 +459,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     #region Private
 
     private readonly LedStateDefault defaultState;
+    [NonSerialized]
+    private LedState version1DefaultState;
     private readonly LedStateList ledStates;
     private IDrawingItem visibleState;
 
