@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.Instruments.Header;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using Xunit;
@@ -92,6 +93,108 @@ namespace MultiVariableArray.Tests
                     loaded.Rows[1].Select();
                     Assert.Equal("Torque", ((ITextCell)loaded.Header.Lines.Item(0).Areas.Item(0).Lines.Item(0).Cells.Item(1)).Text);
                 }
+            }
+        }
+
+        [Fact]
+        public void Job44_EveryCellTypeReadsWhatItsWriterWrote()
+        {
+            ValueCellTypes[] types = { ValueCellTypes.Alphanumeric, ValueCellTypes.Bitfield, ValueCellTypes.LED, ValueCellTypes.Bar, ValueCellTypes.Slider, ValueCellTypes.CheckButton, ValueCellTypes.PushButton, ValueCellTypes.OnOffButton, ValueCellTypes.SelectionBox, ValueCellTypes.Display };
+
+            using (TestHost host = new TestHost(types.Select(t => "Model/" + t).ToArray()))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                grid.Columns.Add(ColumnTypes.RangeCheck);
+                grid.Columns.Add(ColumnTypes.MinMax);
+
+                for (int i = 0; i < types.Length; i++)
+                {
+                    ((ValueColumnElement)grid.Rows[i].Cells[2]).ChangeCellType(types[i], false);
+                    host.Platform.Write("Model/" + types[i], 5.0);
+                }
+
+                byte[] data = host.Window.SaveInstrument(host.Instrument);
+
+                using (Bitmap before = DisplayJobTests.RenderGrid(grid))
+                {
+                    host.Window.Controls.Remove(grid);
+                    VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
+
+                    Assert.Equal(grid.Rows.Cast<Row>().SelectMany(r => r.Cells.Select(c => c.GetType())), loaded.VariableRowArray.Rows.Cast<Row>().SelectMany(r => r.Cells.Select(c => c.GetType())));
+                    Assert.Equal(types.ToList(), loaded.VariableRowArray.Rows.Cast<Row>().Select(r => ((ValueColumnElement)r.Cells[2]).CellType).ToList());
+
+                    using (Bitmap after = DisplayJobTests.RenderGrid(loaded.VariableRowArray))
+                    {
+                        Assert.Equal(0, Enumerable.Range(0, before.Width).Sum(x => Enumerable.Range(0, before.Height).Count(y => before.GetPixel(x, y) != after.GetPixel(x, y))));
+                    }
+                }
+            }
+        }
+
+        [Theory]
+        [InlineData(ValueCellTypes.CheckButton, 1)]
+        [InlineData(ValueCellTypes.CheckButton, 2)]
+        [InlineData(ValueCellTypes.OnOffButton, 1)]
+        [InlineData(ValueCellTypes.OnOffButton, 2)]
+        [InlineData(ValueCellTypes.PushButton, 1)]
+        [InlineData(ValueCellTypes.PushButton, 2)]
+        [InlineData(ValueCellTypes.Bar, 1)]
+        [InlineData(ValueCellTypes.Bar, 2)]
+        public void Job44_OlderValueCellStreamsKeepTheirValues(ValueCellTypes type, int version)
+        {
+            using (TestHost host = new TestHost("Model/A"))
+            {
+                ValueColumnElement cell = (ValueColumnElement)((ValueColumnElement)host.Instrument.Rows[0].Cells[2]).ChangeCellType(type, false);
+                if (cell is LinearScaleValueCell scaleCell)
+                {
+                    scaleCell.UseWeakLimits = false;
+                }
+
+                SourceConvertedValuePair2 pair = ValuePair(cell);
+                pair.SourceValue = 4;
+                pair.ConvertedValue = 8;
+                string versionKey = cell is LinearScaleValueCell ? "LinearScaleValueCellVersion" : cell.GetType().Name + "Version";
+
+                byte[] data = SaveAsOlder(host.Instrument, cell.GetType(), (obj, values) =>
+                {
+                    values[versionKey] = version;
+
+                    if (obj is LinearScaleValueCell scale)
+                    {
+                        // Older scales kept the limits as plain numbers.
+                        values.Remove("CustomRange");
+                        values[version == 1 ? "Min" : "MinSource"] = version == 1 ? scale.Min.ConvertedValue : scale.Min.SourceValue;
+                        values[version == 1 ? "Max" : "MaxSource"] = version == 1 ? scale.Max.ConvertedValue : scale.Max.SourceValue;
+                        values["MinConverted"] = scale.Min.ConvertedValue;
+                        values["MaxConverted"] = scale.Max.ConvertedValue;
+                        return;
+                    }
+
+                    foreach (string key in values.Keys.Where(k => values[k] is SourceConvertedValuePair2).ToList())
+                    {
+                        SourceConvertedValuePair2 old = (SourceConvertedValuePair2)values[key];
+                        values.Remove(key);
+
+                        if (version == 1)
+                        {
+                            values[key] = old.ConvertedValue;
+                        }
+                        else
+                        {
+                            values[key + "Source"] = old.SourceValue;
+                            values[key + "Converted"] = old.ConvertedValue;
+                        }
+                    }
+                });
+
+                VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
+                ValueColumnElement loadedCell = (ValueColumnElement)loaded.Rows[0].Cells[2];
+                SourceConvertedValuePair2 loadedPair = ValuePair(loadedCell);
+
+                Assert.Equal(type, loadedCell.CellType);
+                Assert.Equal(8, loadedPair.ConvertedValue);
+                Assert.Equal(version == 1 ? 8 : 4, loadedPair.SourceValue);
+                DisplayJobTests.RenderGrid(loaded.VariableRowArray).Dispose();
             }
         }
 
@@ -304,6 +407,18 @@ namespace MultiVariableArray.Tests
                     Assert.Contains(Enumerable.Range(cell.Left, cell.Width).SelectMany(x => Enumerable.Range(cell.Top, cell.Height - 1).Select(y => bitmap.GetPixel(x, y))), c => DisplayJobTests.Same(Color.Lime, c));
                 }
             }
+        }
+
+        /// <summary>The value a button writes (the on value of a two-state button), or the minimum of a scale.</summary>
+        private static SourceConvertedValuePair2 ValuePair(ValueColumnElement cell)
+        {
+            return cell switch
+            {
+                CheckButtonValueCell check => check.OnValue,
+                OnOffButtonValueCell onOff => onOff.OnValue,
+                PushButtonValueCell push => push.Value,
+                _ => ((LinearScaleValueCell)cell).Min,
+            };
         }
 
         private static byte[] SaveAsOlder(VariableArrayInstrument instrument, Type type, Action<object, Dictionary<string, object>> rewrite)
