@@ -226,6 +226,14 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(host.Row(0).VariableManager.IncrementString, HeaderCell(instrument, 1, 0, 2).Text);
                 Assert.Equal("Engine speed", HeaderCell(instrument, 1, 1, 0).Text);
 
+                // The header follows the selected row's variable settings.
+                var manager = host.Row(0).VariableManager;
+                manager.ValueConversionMode = torneTec.Common.Automation.ValueConversionMode.Source;
+                Assert.Equal(string.Empty, HeaderCell(instrument, 0, 0, 2).Text);
+                Assert.Equal(manager.ConversionModeName, HeaderCell(instrument, 1, 0, 1).Text);
+                manager.SmallIncrement = 0.25;
+                Assert.Equal(manager.IncrementString, HeaderCell(instrument, 1, 0, 2).Text);
+
                 // Two selected rows: no variable info.
                 instrument.Rows[1].SelectMulti();
                 Assert.Equal(string.Empty, HeaderCell(instrument, 0, 0, 1).Text);
@@ -271,6 +279,14 @@ namespace MultiVariableArray.Tests
                 // Shown again, the variable-info choice made before hiding comes back.
                 instrument.HeaderVisible = true;
                 Assert.Equal(HeaderSettings.VisibleWithoutVariableSettings, instrument.HeaderSettings);
+
+                // The COM header object sets the same.
+                var comHeader = (torneTec.Visualization.Automation.IViHeaderWithVarInfo)((torneTec.Visualization.Automation.Internal.ISupportsHeaderInternal)instrument).Header;
+                comHeader.DisplayVariableInfo = true;
+                Assert.Equal(HeaderSettings.VisibleWithVariableSettings, instrument.HeaderSettings);
+                Assert.Equal(fullHeader, instrument.Header.Bounds.Height);
+                comHeader.CustomHeaderText = "Gearbox";
+                Assert.Equal("Gearbox:", HeaderCell(instrument, 0, 0, 0).Text);
 
                 // With the global settings the layout decides.
                 instrument.HeaderSettings = HeaderSettings.UseGlobalSettings;
@@ -327,8 +343,14 @@ namespace MultiVariableArray.Tests
 
                 instrument.SetActive(true);
                 Assert.True(grid.Enabled);
+
+                // Losing the main-item state closes an open editor.
+                grid.Rows[0].Cells[2].IsFocused = true;
+                grid.StartEditing();
+                Assert.True(grid.IsCurrentlyEditing);
                 instrument.Deselect();
                 Assert.False(grid.IsSelectedAsMainItem);
+                Assert.False(grid.IsCurrentlyEditing);
             }
         }
 
