@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using torneTec.Visualization.Automation;
 using torneTec.Visualization.Instruments.Header;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using Xunit;
@@ -142,7 +143,7 @@ namespace MultiVariableArray.Tests
                 host.Instrument.ResetModified();
                 colors.Enabled = true;
                 Assert.True(host.Instrument.IsModified);
-                host.Instrument.SeperatorColor = Color.Blue;
+                ((IViVariableArrayInstrument)host.Instrument).SeperatorColor = ColorTranslator.ToOle(Color.Blue);
 
                 Assert.Equal(Color.DarkRed, host.Instrument.Rows[1].ForegroundColor);
                 AssertRowColours(host.Instrument.VariableRowArray, Color.FromArgb(200, 230, 200), Color.FromArgb(180, 180, 250), Color.Blue);
@@ -154,7 +155,7 @@ namespace MultiVariableArray.Tests
                 AssertRowColours(loaded.VariableRowArray, Color.FromArgb(200, 230, 200), Color.FromArgb(180, 180, 250), Color.Blue);
 
                 // The COM view gives and takes OLE colours.
-                ((torneTec.Visualization.Automation.IViAlternatingColors)loaded.AlternatingRowColors).FirstBackgroundColor = ColorTranslator.ToOle(Color.Yellow);
+                ((IViAlternatingColors)loaded.AlternatingRowColors).FirstBackgroundColor = ColorTranslator.ToOle(Color.Yellow);
                 Assert.Equal(Color.Yellow.ToArgb(), loaded.Rows[2].BackgroundColor.ToArgb());
             }
         }
@@ -201,8 +202,13 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(numeric, grid.FontProvider.NumericOutputFont);
                 Assert.True(grid.Rows[0].Height >= numeric.Height, "row height refits to the numeric font");
 
-                host.Instrument.UseGlobalFont = true;
+                ((IViVariableArrayInstrument)host.Instrument).UseCustomFonts = false;
                 Assert.Equal(height, grid.Rows[0].Height);
+
+                // The layout's fonts reach the cells of an instrument that uses them.
+                host.Window.GlobalSettings.TextFont = big;
+                Assert.Equal(big, grid.FontProvider.LabelFont);
+                Assert.True(grid.Rows[0].Height >= big.Height, "row height refits to the layout's text font");
             }
         }
 
@@ -281,7 +287,7 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(HeaderSettings.VisibleWithoutVariableSettings, instrument.HeaderSettings);
 
                 // The COM header object sets the same.
-                var comHeader = (torneTec.Visualization.Automation.IViHeaderWithVarInfo)((torneTec.Visualization.Automation.Internal.ISupportsHeaderInternal)instrument).Header;
+                var comHeader = (IViHeaderWithVarInfo)((torneTec.Visualization.Automation.Internal.ISupportsHeaderInternal)instrument).Header;
                 comHeader.DisplayVariableInfo = true;
                 Assert.Equal(HeaderSettings.VisibleWithVariableSettings, instrument.HeaderSettings);
                 Assert.Equal(fullHeader, instrument.Header.Bounds.Height);

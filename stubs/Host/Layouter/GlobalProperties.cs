@@ -93,6 +93,9 @@ namespace torneTec.Visualization.Layouter
 
         public event Action<bool> DisplayVariableInfoChanged;
 
+        /// <summary>The layout's text or numeric output font changed.</summary>
+        public event EventHandler GlobalFontsChanged;
+
         public LayoutGlobalSettings Settings => this.settings;
 
         public Font TextFont => this.settings.TextFont;
@@ -115,6 +118,7 @@ namespace torneTec.Visualization.Layouter
             this.settings.HeaderCaptionFontChanged += this.Settings_HeaderCaptionFontChanged;
             this.settings.InstrumentHeaderVisibleChanged += this.Settings_InstrumentHeaderVisibleChanged;
             this.settings.DisplayVariableInfoChanged += this.Settings_DisplayVariableInfoChanged;
+            this.settings.FontsChanged += this.Settings_FontsChanged;
         }
 
         /// <summary>Stops passing on the layout's changes (the instrument is deleted).</summary>
@@ -123,6 +127,7 @@ namespace torneTec.Visualization.Layouter
             this.settings.HeaderCaptionFontChanged -= this.Settings_HeaderCaptionFontChanged;
             this.settings.InstrumentHeaderVisibleChanged -= this.Settings_InstrumentHeaderVisibleChanged;
             this.settings.DisplayVariableInfoChanged -= this.Settings_DisplayVariableInfoChanged;
+            this.settings.FontsChanged -= this.Settings_FontsChanged;
         }
 
         private void Settings_HeaderCaptionFontChanged()
@@ -138,6 +143,11 @@ namespace torneTec.Visualization.Layouter
         private void Settings_DisplayVariableInfoChanged(bool value)
         {
             this.DisplayVariableInfoChanged?.Invoke(value);
+        }
+
+        private void Settings_FontsChanged(object sender, EventArgs e)
+        {
+            this.GlobalFontsChanged?.Invoke(this, e);
         }
     }
 }

@@ -26,6 +26,11 @@ namespace torneTec.Visualization.Common
             {
                 instrument.PropertyChanged += this.Instrument_PropertyChanged;
             }
+
+            if (instrument is InstrumentCore core)
+            {
+                core.GlobalProperties.GlobalFontsChanged += this.GlobalProperties_GlobalFontsChanged;
+            }
         }
 
         public event EventHandler FontChanged;
@@ -46,6 +51,15 @@ namespace torneTec.Visualization.Common
                     this.font = value;
                     this.FontChanged?.Invoke(this, EventArgs.Empty);
                 }
+            }
+        }
+
+        /// <summary>While the instrument uses the layout's fonts, a change of them changes the font in use.</summary>
+        private void GlobalProperties_GlobalFontsChanged(object sender, EventArgs e)
+        {
+            if (this.Instrument is InstrumentCore core && !core.UseCustomFonts)
+            {
+                this.FontChanged?.Invoke(this, EventArgs.Empty);
             }
         }
 
