@@ -11,7 +11,7 @@ using torneTec.Visualization.Layouter;
 internal static class Program
 {
     [STAThread]
-    private static void Main()
+    private static void Main(string[] args)
     {
         Application.EnableVisualStyles();
         VariablePlatform platform = VariablePlatform.Default;
@@ -37,6 +37,16 @@ internal static class Program
             VariableArrayInstrument instrument = new VariableArrayInstrument();
             window.AddInstrument(instrument, new Rectangle(10, 10, 600, 280));
             instrument.ConnectionObject.ConnectWithVariables(new IVaVariableInfo[] { speed, enabled, flags, label, gear }.ToVariableInfos());
+
+            if (Array.IndexOf(args, "--save-load") >= 0)
+            {
+                // Saves the instrument with the layout and loads it back, as the host does when a
+                // layout is saved and opened again.
+                byte[] saved = window.SaveInstrument(instrument);
+                instrument.Delete();
+                window.LoadInstrument(saved);
+            }
+
             Application.Run(window);
         }
     }
