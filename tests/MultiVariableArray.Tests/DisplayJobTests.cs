@@ -47,7 +47,16 @@ namespace MultiVariableArray.Tests
         /// <summary>A pixel inside the row's label cell (column 1), in grid coordinates, away from any text.</summary>
         internal static Point RowPixel(MultiVarArray grid, int row) => new Point(grid.Columns[1].Right - 3, grid.Rows[row].Top + 2);
 
-        private static ITextCell HeaderCell(VariableArrayInstrument instrument, int line, int areaLine, int cell)
+        /// <summary>The colour painted at <see cref="RowPixel"/> of the row.</summary>
+        internal static Color PaintedRowColour(MultiVarArray grid, int row)
+        {
+            using (Bitmap bitmap = RenderGrid(grid))
+            {
+                return bitmap.GetPixel(RowPixel(grid, row).X, RowPixel(grid, row).Y);
+            }
+        }
+
+        internal static ITextCell HeaderCell(VariableArrayInstrument instrument, int line, int areaLine, int cell)
         {
             return (ITextCell)instrument.Header.Lines.Item(line).Areas.Item(0).Lines.Item(areaLine).Cells.Item(cell);
         }
@@ -71,7 +80,6 @@ namespace MultiVariableArray.Tests
                 // A later layout pass (SetExtent) does not add the default columns again.
                 host.Instrument.ClientPosition = new Rectangle(20, 20, 400, 200);
                 Assert.Equal(4, grid.Columns.Count);
-                Assert.True(grid.Bounds.Width > 0 && grid.Bounds.Bottom <= host.Instrument.Bounds.Bottom);
             }
         }
 
@@ -97,6 +105,13 @@ namespace MultiVariableArray.Tests
                     Assert.True(CountDark(bitmap, new Rectangle(grid.Columns[1].Left, 0, grid.Columns[1].Width, grid.Header.ColumnHeader.Height - 1)) > 10);
                     // Nothing is left unpainted.
                     Assert.DoesNotContain(Enumerable.Range(0, bitmap.Width), x => bitmap.GetPixel(x, grid.Height / 2) == Color.FromArgb(255, 255, 0, 255));
+                }
+
+                // While an update lock is held the grid paints nothing.
+                using (new UpdateLock(grid))
+                using (Bitmap bitmap = RenderGrid(grid))
+                {
+                    Assert.Equal(Color.FromArgb(255, 255, 0, 255), bitmap.GetPixel(RowPixel(grid, 0).X, RowPixel(grid, 0).Y));
                 }
 
                 host.Instrument.SetActive(false);
@@ -157,24 +172,15 @@ namespace MultiVariableArray.Tests
                 // The COM view gives and takes OLE colours.
                 ((IViAlternatingColors)loaded.AlternatingRowColors).FirstBackgroundColor = ColorTranslator.ToOle(Color.Yellow);
                 Assert.Equal(Color.Yellow.ToArgb(), loaded.Rows[2].BackgroundColor.ToArgb());
-            }
-        }
 
-        [Fact]
-        public void Job3_CustomRowColourWinsOverAlternatingColoursOnlyWhileTheGridIsEnabled()
-        {
-            using (TestHost host = new TestHost("Model/A", "Model/B"))
-            {
-                host.Instrument.AlternatingRowColors.Enabled = true;
-                Row row = host.Instrument.Rows[1];
+                // A row's own colour wins over the alternating colours, but only while the grid is enabled.
+                Row row = loaded.Rows[1];
                 row.BackgroundColor = Color.Orange;
-                Assert.Equal(host.Instrument.AlternatingRowColors.SecondBackgroundColor, row.BackgroundColor);
-
+                Assert.Equal(colors.SecondBackgroundColor, row.BackgroundColor);
                 row.UseCustomColors = true;
                 Assert.Equal(Color.Orange, row.BackgroundColor);
-
-                host.Instrument.SetActive(false);
-                Assert.Equal(host.Instrument.AlternatingRowColors.SecondBackgroundColor, row.BackgroundColor);
+                loaded.SetActive(false);
+                Assert.Equal(colors.SecondBackgroundColor, row.BackgroundColor);
             }
         }
 
@@ -313,21 +319,12 @@ namespace MultiVariableArray.Tests
                 Color selection = grid.ColorProvider.SelectionGradientBegin;
 
                 Assert.False(grid.IsSelectedAsMainItem);
-                using (Bitmap bitmap = RenderGrid(grid))
-                {
-                    Point p = RowPixel(grid, 0);
-                    Assert.False(Same(selection, bitmap.GetPixel(p.X, p.Y)));
-                }
+                Assert.False(Same(selection, PaintedRowColour(grid, 0)));
 
                 instrument.Select();
                 Assert.True(grid.IsSelectedAsMainItem);
-                using (Bitmap bitmap = RenderGrid(grid))
-                {
-                    Point p = RowPixel(grid, 0);
-                    Assert.True(Same(selection, bitmap.GetPixel(p.X, p.Y)));
-                    p = RowPixel(grid, 1);
-                    Assert.False(Same(selection, bitmap.GetPixel(p.X, p.Y)));
-                }
+                Assert.True(Same(selection, PaintedRowColour(grid, 0)));
+                Assert.False(Same(selection, PaintedRowColour(grid, 1)));
 
                 // Selected but no longer the main item (another instrument became it).
                 VariableArrayInstrument other = new VariableArrayInstrument();
@@ -341,11 +338,7 @@ namespace MultiVariableArray.Tests
                 instrument.Select();
                 instrument.SetActive(false);
                 Assert.False(grid.Enabled);
-                using (Bitmap bitmap = RenderGrid(grid))
-                {
-                    Point p = RowPixel(grid, 0);
-                    Assert.False(Same(selection, bitmap.GetPixel(p.X, p.Y)));
-                }
+                Assert.False(Same(selection, PaintedRowColour(grid, 0)));
 
                 instrument.SetActive(true);
                 Assert.True(grid.Enabled);

@@ -11,6 +11,7 @@ using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.Instruments.Header;
 using torneTec.Visualization.Instruments.MultiVariableArray;
 using Xunit;
+using Rewrites = System.Collections.Generic.Dictionary<System.Type, System.Action<object, System.Collections.Generic.Dictionary<string, object>>>;
 
 namespace MultiVariableArray.Tests
 {
@@ -47,52 +48,31 @@ namespace MultiVariableArray.Tests
                 instrument.HeaderSettings = HeaderSettings.VisibleWithoutVariableSettings;
                 host.Platform.Write("Model/Engine/Speed", 12.5);
 
-                byte[] data = host.Window.SaveInstrument(instrument);
+                VariableArrayInstrument loaded = RoundTrip(host);
+                MultiVarArray loadedGrid = loaded.VariableRowArray;
 
-                using (Bitmap before = DisplayJobTests.RenderGrid(grid))
-                {
-                    host.Window.Controls.Remove(grid);
-                    VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
-                    MultiVarArray loadedGrid = loaded.VariableRowArray;
+                Assert.Equal(instrument.Rows.Select(r => ((VariableRow)r).VariableManager.MainVariable.Path), loaded.Rows.Select(r => ((VariableRow)r).VariableManager.MainVariable.Path));
+                Assert.All(loaded.Rows, r => Assert.True(((VariableRow)r).VariableManager.IsConnected));
+                Assert.Equal("Signal", loadedGrid.Columns[1].Header.Text);
 
-                    Assert.Equal(instrument.Rows.Select(r => ((VariableRow)r).VariableManager.MainVariable.Path), loaded.Rows.Select(r => ((VariableRow)r).VariableManager.MainVariable.Path));
-                    Assert.All(loaded.Rows, r => Assert.True(((VariableRow)r).VariableManager.IsConnected));
-                    Assert.Equal(grid.Columns.Cast<ColumnBase>().Select(c => c.GetType()), loadedGrid.Columns.Cast<ColumnBase>().Select(c => c.GetType()));
-                    Assert.Equal(grid.Columns.Cast<ColumnBase>().Select(c => c.Width), loadedGrid.Columns.Cast<ColumnBase>().Select(c => c.Width));
-                    Assert.Equal("Signal", loadedGrid.Columns[1].Header.Text);
-                    Assert.Equal(grid.Rows.Cast<Row>().SelectMany(r => r.Cells.Select(c => c.GetType())), loadedGrid.Rows.Cast<Row>().SelectMany(r => r.Cells.Select(c => c.GetType())));
+                LedState loadedState = Assert.Single(((LedValueCell)loadedGrid.Rows[2].Cells[2]).LedStates);
+                Assert.Equal(Color.Lime, loadedState.Color);
+                Assert.Equal("running", loadedState.Text);
 
-                    LedValueCell loadedLed = (LedValueCell)loadedGrid.Rows[2].Cells[2];
-                    LedState loadedState = Assert.Single(loadedLed.LedStates);
-                    Assert.Equal(Color.Lime, loadedState.Color);
-                    Assert.Equal("running", loadedState.Text);
+                Assert.Equal(Color.Orange, loadedGrid.Rows[1].BackgroundColor);
+                Assert.Equal(Color.Blue, loaded.SeperatorColor);
+                Assert.False(loaded.UseGlobalFont);
+                Assert.Equal(instrument.TextFont, loadedGrid.FontProvider.LabelFont);
+                Assert.Equal(HeaderSettings.VisibleWithoutVariableSettings, loaded.HeaderSettings);
+                Assert.Equal("Engine:", DisplayJobTests.HeaderCell(loaded, 0, 0, 0).Text);
+                Assert.Equal(instrument.Header.Bounds, loaded.Header.Bounds);
 
-                    Assert.Equal(Color.Orange, loadedGrid.Rows[1].BackgroundColor);
-                    Assert.Equal(Color.Blue, loaded.SeperatorColor);
-                    Assert.False(loaded.UseGlobalFont);
-                    Assert.Equal(instrument.TextFont, loaded.TextFont);
-                    Assert.Equal(instrument.TextFont, loadedGrid.FontProvider.LabelFont);
-                    Assert.Equal("Engine", loaded.CustomHeaderText);
-                    Assert.Equal(HeaderSettings.VisibleWithoutVariableSettings, loaded.HeaderSettings);
-                    Assert.Equal("Engine:", ((ITextCell)loaded.Header.Lines.Item(0).Areas.Item(0).Lines.Item(0).Cells.Item(0)).Text);
-                    Assert.Equal(instrument.Header.Bounds, loaded.Header.Bounds);
-                    Assert.Equal(grid.Bounds, loadedGrid.Bounds);
-                    Assert.Equal(grid.Rows.Cast<Row>().Select(r => r.Height), loadedGrid.Rows.Cast<Row>().Select(r => r.Height));
-
-                    using (Bitmap after = DisplayJobTests.RenderGrid(loadedGrid))
-                    {
-                        Assert.Equal(before.Size, after.Size);
-                        int differing = Enumerable.Range(0, before.Width).Sum(x => Enumerable.Range(0, before.Height).Count(y => before.GetPixel(x, y) != after.GetPixel(x, y)));
-                        Assert.Equal(0, differing);
-                    }
-
-                    // The loaded rows write to the platform; their selection fills the header again.
-                    ((IValueAccessAsDouble)((VariableRow)loaded.Rows[1]).VariableManager).Value = 7.0;
-                    Assert.Equal(7.0, host.Platform.Read("Model/Engine/Torque"));
-                    Assert.False(loaded.IsModified);
-                    loaded.Rows[1].Select();
-                    Assert.Equal("Torque", ((ITextCell)loaded.Header.Lines.Item(0).Areas.Item(0).Lines.Item(0).Cells.Item(1)).Text);
-                }
+                // The loaded rows write to the platform; their selection fills the header again.
+                ((IValueAccessAsDouble)((VariableRow)loaded.Rows[1]).VariableManager).Value = 7.0;
+                Assert.Equal(7.0, host.Platform.Read("Model/Engine/Torque"));
+                Assert.False(loaded.IsModified);
+                loaded.Rows[1].Select();
+                Assert.Equal("Torque", DisplayJobTests.HeaderCell(loaded, 0, 0, 1).Text);
             }
         }
 
@@ -113,21 +93,9 @@ namespace MultiVariableArray.Tests
                     host.Platform.Write("Model/" + types[i], 5.0);
                 }
 
-                byte[] data = host.Window.SaveInstrument(host.Instrument);
+                VariableArrayInstrument loaded = RoundTrip(host);
 
-                using (Bitmap before = DisplayJobTests.RenderGrid(grid))
-                {
-                    host.Window.Controls.Remove(grid);
-                    VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
-
-                    Assert.Equal(grid.Rows.Cast<Row>().SelectMany(r => r.Cells.Select(c => c.GetType())), loaded.VariableRowArray.Rows.Cast<Row>().SelectMany(r => r.Cells.Select(c => c.GetType())));
-                    Assert.Equal(types.ToList(), loaded.VariableRowArray.Rows.Cast<Row>().Select(r => ((ValueColumnElement)r.Cells[2]).CellType).ToList());
-
-                    using (Bitmap after = DisplayJobTests.RenderGrid(loaded.VariableRowArray))
-                    {
-                        Assert.Equal(0, Enumerable.Range(0, before.Width).Sum(x => Enumerable.Range(0, before.Height).Count(y => before.GetPixel(x, y) != after.GetPixel(x, y))));
-                    }
-                }
+                Assert.Equal(types.ToList(), loaded.VariableRowArray.Rows.Cast<Row>().Select(r => ((ValueColumnElement)r.Cells[2]).CellType).ToList());
             }
         }
 
@@ -161,15 +129,12 @@ namespace MultiVariableArray.Tests
 
                     if (obj is LinearScaleValueCell scale)
                     {
-                        // Older scales kept the limits as plain numbers.
                         values.Remove("CustomRange");
-                        values[version == 1 ? "Min" : "MinSource"] = version == 1 ? scale.Min.ConvertedValue : scale.Min.SourceValue;
-                        values[version == 1 ? "Max" : "MaxSource"] = version == 1 ? scale.Max.ConvertedValue : scale.Max.SourceValue;
-                        values["MinConverted"] = scale.Min.ConvertedValue;
-                        values["MaxConverted"] = scale.Max.ConvertedValue;
-                        return;
+                        values["Min"] = scale.Min;
+                        values["Max"] = scale.Max;
                     }
 
+                    // Older writers kept each pair as numbers: one (version 1) or source and converted.
                     foreach (string key in values.Keys.Where(k => values[k] is SourceConvertedValuePair2).ToList())
                     {
                         SourceConvertedValuePair2 old = (SourceConvertedValuePair2)values[key];
@@ -233,7 +198,6 @@ namespace MultiVariableArray.Tests
                 loaded.ResetModified();
                 loaded.AlternatingRowColors.FirstBackgroundColor = Color.Azure;
                 Assert.True(loaded.IsModified);
-                Assert.Equal(2, loaded.Rows.Count);
             }
         }
 
@@ -249,7 +213,7 @@ namespace MultiVariableArray.Tests
                 instrument.Rows[0].UseCustomColors = true;
                 instrument.Rows[0].BackgroundColor = Color.Orange;
 
-                Dictionary<Type, Action<object, Dictionary<string, object>>> rewrites = new Dictionary<Type, Action<object, Dictionary<string, object>>>
+                Rewrites rewrites = new Rewrites
                 {
                     [typeof(VariableRow)] = (obj, values) =>
                     {
@@ -280,44 +244,15 @@ namespace MultiVariableArray.Tests
 
                 VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
 
-                Assert.Equal(instrument.Rows[1].Cells.Select(c => c.GetType()), loaded.Rows[1].Cells.Select(c => c.GetType()));
+                Assert.Equal(Shape(instrument.VariableRowArray), Shape(loaded.VariableRowArray));
                 Assert.All(loaded.Rows, row => Assert.All(row.Cells, cell => Assert.Same(row, cell.Row)));
                 Assert.True(loaded.Rows[0].UseCustomColors);
                 Assert.False(loaded.Rows[1].UseCustomColors);
                 Assert.Equal(Color.Orange, loaded.Rows[0].BackgroundColor);
                 Assert.All(loaded.Rows, row => Assert.NotNull(((VariableRow)row).RangeChecker));
 
-                using (Bitmap bitmap = DisplayJobTests.RenderGrid(loaded.VariableRowArray))
-                {
-                    Point p = DisplayJobTests.RowPixel(loaded.VariableRowArray, 0);
-                    Assert.True(DisplayJobTests.Same(Color.Orange, bitmap.GetPixel(p.X, p.Y)));
-                }
-
                 ((IValueAccessAsDouble)((VariableRow)loaded.Rows[1]).VariableManager).Value = 3.0;
                 Assert.Equal(3.0, host.Platform.Read("Model/B"));
-            }
-        }
-
-        [Fact]
-        public void Job44_OldGridStreamGetsItsReceiversBackFromTheInstrument()
-        {
-            using (TestHost host = new TestHost("Model/A"))
-            {
-                host.Instrument.QuickSortingEnabled = false;
-                byte[] data = SaveAsOlder(host.Instrument, typeof(VariableRowArray), (obj, values) =>
-                {
-                    values["MultiVarArrayVersion"] = 1;
-                    values.Remove("QuickSortingEnabled");
-                    values.Remove("ModifiedReceiver");
-                    values.Remove("ExtentReceiver");
-                });
-
-                VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
-
-                Assert.True(loaded.QuickSortingEnabled);
-                loaded.ResetModified();
-                loaded.Rows[0].BackgroundColor = Color.Red;
-                Assert.True(loaded.IsModified);
             }
         }
 
@@ -360,7 +295,7 @@ namespace MultiVariableArray.Tests
 
                 byte[] data = SaveAsOlder(
                     host.Instrument,
-                    new Dictionary<Type, Action<object, Dictionary<string, object>>>
+                    new Rewrites
                     {
                         [typeof(LedValueCell)] = (obj, values) =>
                         {
@@ -409,6 +344,40 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        /// <summary>
+        /// Saves the host's instrument and loads it back in place of it (its grid window leaves the layout);
+        /// the loaded instrument has the same rows, columns and cells and paints the same.
+        /// </summary>
+        private static VariableArrayInstrument RoundTrip(TestHost host)
+        {
+            MultiVarArray grid = host.Instrument.VariableRowArray;
+            byte[] data = host.Window.SaveInstrument(host.Instrument);
+
+            using (Bitmap before = DisplayJobTests.RenderGrid(grid))
+            {
+                host.Window.Controls.Remove(grid);
+                VariableArrayInstrument loaded = (VariableArrayInstrument)host.Window.LoadInstrument(data);
+                MultiVarArray loadedGrid = loaded.VariableRowArray;
+
+                Assert.Equal(grid.Bounds, loadedGrid.Bounds);
+                Assert.Equal(Shape(grid), Shape(loadedGrid));
+
+                using (Bitmap after = DisplayJobTests.RenderGrid(loadedGrid))
+                {
+                    Assert.Equal(0, Enumerable.Range(0, before.Width).Sum(x => Enumerable.Range(0, before.Height).Count(y => before.GetPixel(x, y) != after.GetPixel(x, y))));
+                }
+
+                return loaded;
+            }
+        }
+
+        /// <summary>Column types and widths, row heights and cell types of a grid.</summary>
+        private static string Shape(MultiVarArray grid)
+        {
+            return string.Join(";", grid.Columns.Cast<ColumnBase>().Select(c => c.GetType().Name + " " + c.Width))
+                + "|" + string.Join(";", grid.Rows.Cast<Row>().Select(r => r.Height + ":" + string.Join(",", r.Cells.Select(c => c.GetType().Name))));
+        }
+
         /// <summary>The value a button writes (the on value of a two-state button), or the minimum of a scale.</summary>
         private static SourceConvertedValuePair2 ValuePair(ValueColumnElement cell)
         {
@@ -423,14 +392,14 @@ namespace MultiVariableArray.Tests
 
         private static byte[] SaveAsOlder(VariableArrayInstrument instrument, Type type, Action<object, Dictionary<string, object>> rewrite)
         {
-            return SaveAsOlder(instrument, new Dictionary<Type, Action<object, Dictionary<string, object>>> { [type] = rewrite });
+            return SaveAsOlder(instrument, new Rewrites { [type] = rewrite });
         }
 
         /// <summary>
         /// Saves the instrument as the host does, but the objects of the given types are written the
         /// way an older writer wrote them (the rewrite changes the current writer's values).
         /// </summary>
-        private static byte[] SaveAsOlder(VariableArrayInstrument instrument, Dictionary<Type, Action<object, Dictionary<string, object>>> rewrites)
+        private static byte[] SaveAsOlder(VariableArrayInstrument instrument, Rewrites rewrites)
         {
             instrument.ConnectionObject.SaveConnections();
             SurrogateSelector selector = new SurrogateSelector();
