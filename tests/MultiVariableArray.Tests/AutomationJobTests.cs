@@ -149,6 +149,42 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // Job 47: an LED switching state reports ValueChanged, but not while an automation call switched it.
+        [Fact]
+        public void LedStateSwitchRaisesValueChangedOnlyOutsideAutomationCalls()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                IViRow row = ((IViVariableArrayInstrument)host.Instrument).Rows.Item(0);
+                var led = (IViMultistateLedCell)row.ChangeCellType(2, VariableArrayValueCellTypeConstants.vavcLED);
+                IViLedState high = led.LedStates.Add();
+                high.RangeMinConverted = 50;
+                high.RangeMaxConverted = 100;
+                int changed = 0;
+                host.Instrument.ValueChanged += (i, r) => changed++;
+                var speed = host.Platform.GetVariable("Model/Engine/Speed");
+
+                // The script's write reports once, for the row; the LED switching with it stays silent.
+                row.Value = 60.0;
+                Assert.Equal(1, changed);
+
+                // A value from the platform that switches the LED reports; one that does not, not.
+                changed = 0;
+                speed.Value = 20.0;
+                Assert.Equal(1, changed);
+                speed.Value = 30.0;
+                Assert.Equal(1, changed);
+                speed.Value = 80.0;
+                Assert.Equal(2, changed);
+
+                // A script moving the range switches the LED silently: the next value finds it switched.
+                changed = 0;
+                high.RangeMinConverted = 90;
+                speed.Value = 85.0;
+                Assert.Equal(0, changed);
+            }
+        }
+
         // Job 46: appearance set and read back through IViVariableArrayInstrument and IViAlternatingColors.
         [Fact]
         public void AppearanceSetThroughTheInstrumentInterfaceReachesTheTable()
