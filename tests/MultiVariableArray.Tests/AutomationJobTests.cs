@@ -98,6 +98,13 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(columnCount + 2, cellList.Count);
                 Assert.Same(added.Cells.Item(columnCount), cellList[columnCount]);
 
+                // The added row is connected by the script and writes through.
+                host.Platform.AddVariable("Model/Engine/Load", min: 0, max: 100, unit: "%");
+                added.MainVariable = "Model/Engine/Load";
+                added.Value = 55.0;
+                Assert.Equal(55.0, host.Platform.Read("Model/Engine/Load"));
+                Assert.Contains("Load", host.Row(1).ToString());
+
                 // Clearing drops every row; a script's old row objects are then invalid.
                 instrument.Rows.Clear();
                 Assert.Equal(0, instrument.Rows.Count);
@@ -573,6 +580,7 @@ namespace MultiVariableArray.Tests
                 var root = Assert.IsAssignableFrom<IRawElementProviderFragmentRoot>(host.Window.GetUIAutomationProvider(host.Instrument));
                 Assert.Same(root, host.Window.GetUIAutomationProvider(host.Instrument));
                 Assert.Same(root, root.FragmentRoot);
+                Assert.Equal(host.Instrument.VariableRowArray.Handle.ToInt32(), root.HostRawElementProvider.GetPropertyValue(AutomationElementIdentifiers.NativeWindowHandleProperty.Id));
                 Assert.Equal("Array1", NameOf(root));
                 Assert.Equal(new[] { "Header", "Grid" }, Children(root).Select(NameOf));
 
