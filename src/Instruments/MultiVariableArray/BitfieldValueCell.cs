@@ -187,7 +187,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 return;
             for (int i = 0; i < count; i++)
             {
-                Bits[i].ReadOnly = VisualizationState == VisualizationState.Running;
+                Bits[i].ReadOnly = VisualizationState == VisualizationState.ReadOnly;
                 //Bits is disabled when setting cell is disabled
                 Bits[i].Enabled = VisualizationState != VisualizationState.Disabled && valueAvailable;
                 Bits[i].Draw(e);

@@ -479,7 +479,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       bool isButtonRect = this.ButtonRect.Contains(e.Location);
 
       // Test the variable managers value to decide which image has to be drawn.
-      bool is_ready = this.VisualizationState == VisualizationState.Ready;
+      bool is_ready = this.VisualizationState == VisualizationState.Normal;
 
       if (((IValueAccessAsDouble)(this.VariableManager)).IsSupported)
       {
@@ -555,9 +555,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     /// </summary>
     protected override void WriteUpValue()
     {
-      // Nothing is written while the visualization is not ready or while the variable has no
-      // value. This guard also covers a missing variable manager.
-      if (this.VisualizationState != VisualizationState.Ready || this.VariableManager?.Value == null )
+      // Nothing is written while the cell is not writable (state other than Normal) or while the
+      // variable has no value. This guard also covers a missing variable manager.
+      if (this.VisualizationState != VisualizationState.Normal || this.VariableManager?.Value == null )
         return;
       // The write is decided from the displayed state, not by reading the variable again. Pressing
       // a checked box writes the off value. Every other state, including mixed and the unchecked

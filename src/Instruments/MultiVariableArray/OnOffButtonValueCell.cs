@@ -669,9 +669,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         protected override void WriteDownValue()
         {
-            // Values are written only while the visualization is running; pressing in other states
-            // has no effect on the variable.
-            if (this.VisualizationState == VisualizationState.Running)
+            // Values are written only while the cell is writable (state Normal); pressing in other
+            // states has no effect on the variable.
+            if (this.VisualizationState == VisualizationState.Normal)
             {
                 // Skips the write and the change notification when the variable already holds the
                 // on value, so holding the button or repeating the key does not write again.
@@ -686,7 +686,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         protected override void WriteUpValue()
         {
-            if (this.VisualizationState == VisualizationState.Running)
+            if (this.VisualizationState == VisualizationState.Normal)
             {
                 // As with the press, no write happens if the variable already holds the off value.
                 if (this.VariableManager?.Value != null && !this.VariableManager.Value.Equals(this.CurrentOffValue))

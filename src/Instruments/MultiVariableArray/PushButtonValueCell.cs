@@ -457,8 +457,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// </summary>
         protected override void WriteUpValue()
         {
-            // Presses outside runtime never touch the connected signal.
-            if (VisualizationState == VisualizationState.Runtime)
+            // Presses while the cell is not writable (state other than Normal) never touch the
+            // connected signal.
+            if (VisualizationState == VisualizationState.Normal)
             {
                 // if connected to a valid variable
                 // and value is different between variable and shown value

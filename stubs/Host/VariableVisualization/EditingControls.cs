@@ -42,6 +42,24 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
 
         protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
         {
+            return HandleKey(keyData) || base.ProcessCmdKey(ref msg, keyData);
+        }
+
+        /// <summary>Key-down messages dispatched to the editor (the instrument forwards them) end here.</summary>
+        protected override void OnKeyDown(KeyEventArgs e)
+        {
+            if (HandleKey(e.KeyData))
+            {
+                e.Handled = true;
+                e.SuppressKeyPress = true;
+                return;
+            }
+
+            base.OnKeyDown(e);
+        }
+
+        private bool HandleKey(Keys keyData)
+        {
             switch (keyData)
             {
                 case Keys.Enter:
@@ -61,7 +79,7 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
                     return true;
             }
 
-            return base.ProcessCmdKey(ref msg, keyData);
+            return false;
         }
 
         protected override void OnLostFocus(EventArgs e)

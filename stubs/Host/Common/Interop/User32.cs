@@ -2,6 +2,7 @@
 // no Win32 message queue, so messages are delivered to the WinForms Control owning the handle.
 using System;
 using System.Reflection;
+using System.Text;
 using System.Windows.Forms;
 
 namespace torneTec.Common.Interop.Win32Native
@@ -87,6 +88,20 @@ namespace torneTec.Common.Interop.Win32Native
             IntPtr lParam = msg.lParam;
             control.BeginInvoke((Action)(() => SendMessage(hwnd, WM_CHAR, (IntPtr)c, lParam)));
             return true;
+        }
+
+        /// <summary>Translates a virtual key into its character (Shift from keyState[16]); returns the count.</summary>
+        public static int ToAscii(uint virtualKey, uint scanCode, byte[] keyState, StringBuilder stringValue, uint flags)
+        {
+            bool shift = keyState != null && keyState.Length > 16 && (keyState[16] & 0x80) != 0;
+            char c = KeyToChar((Keys)(int)virtualKey, shift);
+            if (c == '\0' || stringValue == null)
+            {
+                return 0;
+            }
+
+            stringValue.Append(c);
+            return 1;
         }
 
         private static char KeyToChar(Keys key, bool shift)

@@ -1,0 +1,454 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using torneTec.Common.Automation;
+using torneTec.Common.Automation.Enums;
+using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization.Automation;
+using torneTec.Visualization.Automation.Internal;
+using torneTec.Visualization.Common;
+using torneTec.Visualization.Instruments.MultiVariableArray;
+using Xunit;
+
+namespace MultiVariableArray.Tests
+{
+    /// <summary>
+    /// Jobs 7-21: the value cells show and write values, the value cell type changes, and the
+    /// label, indicator, min/max and range-check columns, on rows connected to platform variables.
+    /// Input goes the way the program gets it: window messages to the grid control, key messages
+    /// through the layout's message filter, commands through the layout window.
+    /// </summary>
+    public class CellJobTests
+    {
+        private const string Path = "Model/Engine/Speed";
+        private const int ValueColumn = 2;
+
+        // ---- jobs 7-16: value cells ----
+
+        [Fact]
+        public void Alphanumeric_TypingAndEnterWriteTheVariableWithBeginValueEndEvents()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                List<string> events = RecordValueEvents(host);
+                Click(host, host.Row(0)[ValueColumn]);
+
+                Type(host, Keys.D4, Keys.D2, Keys.Enter);
+
+                Assert.Equal(42.0, host.Platform.Read(Path));
+                Assert.Equal(new[] { "Begin", "Value", "End" }, events);
+                Assert.Null(host.Instrument.VariableRowArray.ActiveEditingControl);
+            }
+        }
+
+        [Fact]
+        public void Alphanumeric_RefusedEntryLeavesTheValue()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 7.0);
+                Click(host, host.Row(0)[ValueColumn]);
+
+                Type(host, Keys.X, Keys.Enter);
+
+                Assert.Equal(7.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void Display_ShowsTheDisplayStringAndTypingOpensNoEditor()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 1.0);
+                DisplayValueCell cell = (DisplayValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcDisplay);
+                Bitmap before = Snapshot(host, cell);
+
+                host.Platform.Write(Path, 88888.0);
+                Bitmap after = Snapshot(host, cell);
+                Click(host, cell);
+                Type(host, Keys.D5);
+
+                Assert.NotEqual(Pixels(before), Pixels(after));
+                Assert.Null(host.Instrument.VariableRowArray.ActiveEditingControl);
+                Assert.Equal(88888.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Theory]
+        [InlineData(150.0, "Over")]
+        [InlineData(-20.0, "Under")]
+        [InlineData(50.0, "InRange")]
+        public void Bar_MarksOverAndUnderflowOfTheVariableRange(double value, string expected)
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                BarValueCell cell = (BarValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcBar);
+                Assert.False(Protected<bool>(cell, "ValueAvailable"));
+
+                host.Platform.Write(Path, value);
+                Snapshot(host, cell);
+
+                Assert.True(Protected<bool>(cell, "ValueAvailable"));
+                Assert.Equal(expected, Protected<object>(cell, "Overflow").ToString());
+                Assert.Equal(value, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void Slider_DragWritesThePositionsValueWithBeginValueEndEvents()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                SliderValueCell cell = (SliderValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcSlider);
+                Snapshot(host, cell);
+                List<string> events = RecordValueEvents(host);
+                Rectangle b = cell.Bounds;
+                Point start = new Point(b.Left + 10, b.Top + b.Height / 2);
+                Point end = new Point(b.Right - 10, start.Y);
+
+                Send(host, WmLButtonDown, 1, start);
+                Send(host, WmMouseMove, 1, end);
+                Send(host, WmLButtonUp, 0, end);
+
+                double written = (double)host.Platform.Read(Path);
+                Assert.True(written > 50 && written <= 100, "written " + written);
+                Assert.Equal("Begin", events.First());
+                Assert.Contains("Value", events);
+                Assert.Equal("End", events.Last());
+            }
+        }
+
+        [Fact]
+        public void Slider_DoubleClickOnTheBarJumpsToThePosition()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 100.0);
+                SliderValueCell cell = (SliderValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcSlider);
+                Snapshot(host, cell);
+                Rectangle b = cell.Bounds;
+
+                DoubleClick(host, new Point(b.Left + b.Width / 3, b.Top + b.Height / 2));
+
+                double written = (double)host.Platform.Read(Path);
+                Assert.True(written > 0 && written < 60, "written " + written);
+            }
+        }
+
+        [Fact]
+        public void Bitfield_ClickOnABitTogglesThatBit()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 5.0);
+                BitfieldValueCell cell = (BitfieldValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcBitfield);
+                Snapshot(host, cell);
+
+                Click(host, Center(cell.Bits[1].Bounds));
+                Assert.Equal(7.0, host.Platform.Read(Path));
+
+                Snapshot(host, cell);
+                Click(host, Center(cell.Bits[0].Bounds));
+                Assert.Equal(6.0, host.Platform.Read(Path));
+                Assert.True(host.Row(0).IsSelected);
+            }
+        }
+
+        [Fact]
+        public void Led_DrawsTheStateWhoseRangeHoldsTheValueElseTheDefault()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 5.0);
+                IViMultistateLedCell led = (IViMultistateLedCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcLED);
+                led.DefaultState.Color = ColorTranslator.ToOle(Color.Blue);
+                IViLedState low = led.LedStates.Add();
+                low.RangeMinSource = 0; low.RangeMaxSource = 10; low.Color = ColorTranslator.ToOle(Color.Lime);
+                IViLedState high = led.LedStates.Add();
+                high.RangeMinSource = 10; high.RangeMaxSource = 20; high.IncludeMin = false; high.Color = ColorTranslator.ToOle(Color.Red);
+                GridCell cell = host.Row(0)[ValueColumn];
+
+                Assert.Equal(Color.Lime.ToArgb(), LedColor(host, cell));
+                host.Platform.Write(Path, 15.0);
+                Assert.Equal(Color.Red.ToArgb(), LedColor(host, cell));
+                host.Platform.Write(Path, 10.0);
+                Assert.Equal(Color.Lime.ToArgb(), LedColor(host, cell));
+                host.Platform.Write(Path, 50.0);
+                Assert.Equal(Color.Blue.ToArgb(), LedColor(host, cell));
+            }
+        }
+
+        [Fact]
+        public void CheckButton_ClickWritesOnThenOff()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                IViCheckButton button = (IViCheckButton)ChangeType(host, VariableArrayValueCellTypeConstants.vavcCheckButton);
+                button.OnValueConverted = 3;
+                GridCell cell = host.Row(0)[ValueColumn];
+                List<string> events = RecordValueEvents(host);
+
+                Click(host, cell);
+                Assert.Equal(3.0, host.Platform.Read(Path));
+                Click(host, cell);
+                Assert.Equal(0.0, host.Platform.Read(Path));
+                Assert.Equal(new[] { "Value", "Value" }, events);
+            }
+        }
+
+        [Fact]
+        public void PushButton_ReleaseWritesItsValue()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                IViPushButtonCell button = (IViPushButtonCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcPushButton);
+                button.ValueConverted = 9;
+                GridCell cell = host.Row(0)[ValueColumn];
+
+                Send(host, WmLButtonDown, 1, Center(cell));
+                Assert.Equal(0.0, host.Platform.Read(Path));
+                Send(host, WmLButtonUp, 0, Center(cell));
+
+                Assert.Equal(9.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void OnOffButton_PressWritesOnAndReleaseWritesOff()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                IViOnOffButtonCell button = (IViOnOffButtonCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcOnOffButton);
+                button.OnValueConverted = 4;
+                button.OffValueConverted = 2;
+                GridCell cell = host.Row(0)[ValueColumn];
+
+                Send(host, WmLButtonDown, 1, Center(cell));
+                Assert.Equal(4.0, host.Platform.Read(Path));
+                Send(host, WmLButtonUp, 0, Center(cell));
+
+                Assert.Equal(2.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void ButtonPressCommand_WritesTheCheckAndPushButtonsUpValue()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                ChangeType(host, VariableArrayValueCellTypeConstants.vavcCheckButton);
+                Click(host, host.Row(0)[0]);
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.ButtonPress"));
+                Assert.Equal(1.0, host.Platform.Read(Path));
+
+                ((IViPushButtonCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcPushButton)).ValueConverted = 6;
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.ButtonPress"));
+                Assert.Equal(6.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Theory]
+        [InlineData(VariableArrayValueCellTypeConstants.vavcCheckButton)]
+        [InlineData(VariableArrayValueCellTypeConstants.vavcPushButton)]
+        [InlineData(VariableArrayValueCellTypeConstants.vavcOnOffButton)]
+        public void Buttons_WriteNothingToAReadOnlyVariable(VariableArrayValueCellTypeConstants type)
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                GridCell cell = (GridCell)ChangeType(host, type);
+                ((IViPushButtonCell)(cell as PushButtonValueCell))?.ValueConverted = 5;
+                host.Platform.GetVariable(Path).Readonly = true;
+
+                Click(host, cell);
+
+                Assert.Equal(VisualizationState.ReadOnly, host.Row(0).VisualizationState);
+                Assert.Equal(0.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void SelectionBox_ClickOpensTheFixedListAndWritesNothing()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 3.0);
+                GridCell cell = (GridCell)((ValueColumnElement)host.Row(0)[ValueColumn]).ChangeCellType(ValueCellTypes.SelectionBox, false);
+
+                Click(host, cell);
+
+                ComboBox box = Assert.IsAssignableFrom<ComboBox>(host.Instrument.VariableRowArray.ActiveEditingControl);
+                Assert.Equal(new[] { "Hallo1", "Hallo2", "Hallo3", "Hallo4", "Hallo5" }, box.Items.Cast<string>());
+                Assert.Equal(3.0, host.Platform.Read(Path));
+            }
+        }
+
+        // ---- job 17: changing the value cell type ----
+
+        [Fact]
+        public void CellType_ColumnHeaderMenuChangesTheWholeValueColumn()
+        {
+            using (TestHost host = new TestHost(Path, "Model/Engine/Torque"))
+            {
+                MultiVarArray grid = host.Instrument.VariableRowArray;
+                Rectangle header = grid.Columns[ValueColumn].Header.Bounds;
+                Point windowPoint = grid.PointToScreen(Center(header));
+                windowPoint = host.Window.PointToClient(windowPoint);
+
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(windowPoint);
+                ToolStripMenuItem cellType = menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "toolStripMenuItemCellType");
+                cellType.DropDownItems.OfType<ToolStripMenuItem>().Single(i => i.Name == "toolStripMenuItemSlider").PerformClick();
+
+                Assert.IsType<SliderValueCell>(host.Row(0)[ValueColumn]);
+                Assert.IsType<SliderValueCell>(host.Row(1)[ValueColumn]);
+                Assert.False(string.IsNullOrEmpty(cellType.Text));
+            }
+        }
+
+        [Fact]
+        public void CellType_RowChangeCellTypeReplacesOnlyThatRowsCell()
+        {
+            using (TestHost host = new TestHost(Path, "Model/Engine/Torque"))
+            {
+                object created = ((IViRow)host.Row(1)).ChangeCellType(ValueColumn, VariableArrayValueCellTypeConstants.vavcLED);
+
+                Assert.Same(created, host.Row(1)[ValueColumn]);
+                Assert.IsType<LedValueCell>(created);
+                Assert.IsType<AlphanumericValueCell>(host.Row(0)[ValueColumn]);
+                Assert.Equal(VariableArrayValueCellTypeConstants.vavcLED, ((ValueColumnElement)created).CurrentCellType);
+            }
+        }
+
+        [Fact]
+        public void CellType_ToggleCommandIsHandledButNeedsTheFullEdition()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                Click(host, host.Row(0)[ValueColumn]);
+
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.ToggleValueCellType"));
+
+                Assert.IsType<AlphanumericValueCell>(host.Row(0)[ValueColumn]);
+            }
+        }
+
+        // ---- helpers: input the way the program receives it ----
+
+        private const int WmMouseMove = 0x0200;
+        private const int WmLButtonDown = 0x0201;
+        private const int WmLButtonUp = 0x0202;
+        private const int WmLButtonDblClk = 0x0203;
+        private const int WmKeyDown = 0x0100;
+
+        private static object ChangeType(TestHost host, VariableArrayValueCellTypeConstants type)
+        {
+            return ((IViRow)host.Row(0)).ChangeCellType(ValueColumn, type);
+        }
+
+        private static List<string> RecordValueEvents(TestHost host)
+        {
+            List<string> events = new List<string>();
+            host.Instrument.BeginValueChange += (i, r) => events.Add("Begin");
+            host.Instrument.ValueChanged += (i, r) => events.Add("Value");
+            host.Instrument.EndValueChange += (i, r) => events.Add("End");
+            return events;
+        }
+
+        private static Point Center(Rectangle b) => new Point(b.Left + b.Width / 2, b.Top + b.Height / 2);
+
+        private static Point Center(GridCell cell) => Center(cell.Bounds);
+
+        /// <summary>Sends a mouse message (grid client coordinates) to the grid window.</summary>
+        private static void Send(TestHost host, int msg, int buttons, Point p)
+        {
+            Control grid = host.Instrument.VariableRowArray;
+            Message m = Message.Create(grid.Handle, msg, (IntPtr)buttons, (IntPtr)((p.Y << 16) | (p.X & 0xFFFF)));
+            grid.WindowTarget.OnMessage(ref m);
+        }
+
+        private static void Click(TestHost host, Point p)
+        {
+            Send(host, WmMouseMove, 0, p);
+            Send(host, WmLButtonDown, 1, p);
+            Send(host, WmLButtonUp, 0, p);
+        }
+
+        private static void Click(TestHost host, GridCell cell) => Click(host, Center(cell));
+
+        private static void DoubleClick(TestHost host, Point p)
+        {
+            Click(host, p);
+            Send(host, WmLButtonDblClk, 1, p);
+            Send(host, WmLButtonUp, 0, p);
+        }
+
+        /// <summary>Key-down messages to the focused window, through the layout's message filter.</summary>
+        private static void Type(TestHost host, params Keys[] keys)
+        {
+            foreach (Keys key in keys)
+            {
+                Control target = host.Instrument.VariableRowArray.ActiveEditingControl as Control ?? host.Instrument.VariableRowArray;
+                Message m = Message.Create(target.Handle, WmKeyDown, (IntPtr)(int)key, IntPtr.Zero);
+                host.Window.PreFilterMessage(ref m);
+                Application.DoEvents();
+            }
+        }
+
+        /// <summary>Paints the grid as the window does and returns the cell's part of it.</summary>
+        private static Bitmap Snapshot(TestHost host, GridCell cell)
+        {
+            Control grid = host.Instrument.VariableRowArray;
+            using (Bitmap all = new Bitmap(grid.Width, grid.Height))
+            {
+                grid.DrawToBitmap(all, new Rectangle(Point.Empty, grid.Size));
+                return all.Clone(cell.Bounds, all.PixelFormat);
+            }
+        }
+
+        private static int[] Pixels(Bitmap b)
+        {
+            List<int> result = new List<int>();
+            for (int y = 0; y < b.Height; y++)
+            {
+                for (int x = 0; x < b.Width; x++)
+                {
+                    result.Add(b.GetPixel(x, y).ToArgb());
+                }
+            }
+
+            return result.ToArray();
+        }
+
+        /// <summary>The colour inside the LED circle (lower right of its centre, clear of the highlight).</summary>
+        private static int LedColor(TestHost host, GridCell cell)
+        {
+            using (Bitmap b = Snapshot(host, cell))
+            {
+                int side = Math.Min(b.Width, b.Height);
+                return b.GetPixel(1 + side * 7 / 10, (b.Height - side) / 2 + side * 7 / 10).ToArgb();
+            }
+        }
+
+        private static T Protected<T>(object target, string property)
+        {
+            for (Type t = target.GetType(); t != null; t = t.BaseType)
+            {
+                var p = t.GetProperty(property, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.DeclaredOnly);
+                if (p != null)
+                {
+                    return (T)p.GetValue(target);
+                }
+            }
+
+            throw new MissingMemberException(property);
+        }
+    }
+}
