@@ -132,7 +132,8 @@ namespace MultiVariableArray.Tests
                 Snapshot(host, cell);
                 Rectangle b = cell.Bounds;
 
-                DoubleClick(host, new Point(b.Left + b.Width / 3, b.Top + b.Height / 2));
+                // The bar runs along the top of the cell, the scale below it.
+                DoubleClick(host, new Point(b.Left + b.Width / 3, b.Top + 5));
 
                 double written = (double)host.Platform.Read(Path);
                 Assert.True(written > 0 && written < 60, "written " + written);
@@ -167,9 +168,9 @@ namespace MultiVariableArray.Tests
                 IViMultistateLedCell led = (IViMultistateLedCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcLED);
                 led.DefaultState.Color = ColorTranslator.ToOle(Color.Blue);
                 IViLedState low = led.LedStates.Add();
-                low.RangeMinSource = 0; low.RangeMaxSource = 10; low.Color = ColorTranslator.ToOle(Color.Lime);
+                low.RangeMinConverted = 0; low.RangeMaxConverted = 10; low.Color = ColorTranslator.ToOle(Color.Lime);
                 IViLedState high = led.LedStates.Add();
-                high.RangeMinSource = 10; high.RangeMaxSource = 20; high.IncludeMin = false; high.Color = ColorTranslator.ToOle(Color.Red);
+                high.RangeMinConverted = 10; high.RangeMaxConverted = 20; high.IncludeMin = false; high.Color = ColorTranslator.ToOle(Color.Red);
                 GridCell cell = host.Row(0)[ValueColumn];
 
                 Assert.Equal(Color.Lime.ToArgb(), LedColor(host, cell));
@@ -244,8 +245,9 @@ namespace MultiVariableArray.Tests
             using (TestHost host = new TestHost(Path))
             {
                 host.Platform.Write(Path, 0.0);
+                // The focused cell keeps the focus when its type changes.
+                Click(host, host.Row(0)[ValueColumn]);
                 ChangeType(host, VariableArrayValueCellTypeConstants.vavcCheckButton);
-                Click(host, host.Row(0)[0]);
                 Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.ButtonPress"));
                 Assert.Equal(1.0, host.Platform.Read(Path));
 

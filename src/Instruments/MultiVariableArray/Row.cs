@@ -787,7 +787,9 @@ public class Row : MvaElement, IList<GridCell>, IRow, IClipRegionProvider, IMenu
 
 		if (isFocused)
 		{
-			VariableArray.FocusedElement = newCell;
+			// The cell's own flag is what the focus searches read; setting it also makes the new
+			// cell the array's focused element.
+			newCell.IsFocused = true;
 			VariableArray.OnFocusedCellTypeChanged();
 		}
 
