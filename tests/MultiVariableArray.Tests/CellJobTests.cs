@@ -342,6 +342,173 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- jobs 18-21: label, indicator, min/max and range-check columns ----
+
+        [Fact]
+        public void LabelColumns_FillTheirMacrosFromTheConnectedVariable()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                Assert.Equal("Engine/Speed", ((LabelCell)host.Row(0)[1]).DisplayString);
+                Assert.Equal("V", ((LabelCell)host.Row(0)[3]).DisplayString);
+
+                ((LabelColumn)host.Instrument.VariableRowArray.Columns[1]).Label = "{%VARIABLE%} [{%MINVALUE%}..{%MAXVALUE%}] {%PATH%}";
+                host.Platform.Write(Path, 5.0);
+                host.Platform.Write(Path, 9.0);
+                host.Platform.Write(Path, 2.0);
+
+                Assert.Equal("Speed [2..9] " + Path, ((LabelCell)host.Row(0)[1]).DisplayString);
+            }
+        }
+
+        [Fact]
+        public void IndicatorColumn_ShowsTheTendencyOfTheValue()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                IndicatorCell indicator = (IndicatorCell)host.Row(0)[0];
+
+                host.Platform.Write(Path, 5.0);
+                host.Platform.Write(Path, 9.0);
+                Assert.Equal(TendencyConstants.Up, indicator.CurrentTendency);
+                host.Platform.Write(Path, 3.0);
+                Assert.Equal(TendencyConstants.Down, indicator.CurrentTendency);
+            }
+        }
+
+        [Fact]
+        public void MinMax_TracksTheValuesAndResetsByCommandMenuAndDoubleClick()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 5.0);
+                ((IViVariableArrayInstrument)host.Instrument).Columns.Add(VariableArrayColumnTypeConstants.MinMaxCell);
+                MinMaxCell cell = host.Row(0).Cells.OfType<MinMaxCell>().Single();
+                host.Platform.Write(Path, 9.0);
+                host.Platform.Write(Path, 2.0);
+                Assert.Equal("[2 | 9]", cell.DisplayString);
+
+                Click(host, cell);
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.IndicatorReset"));
+                Assert.Equal("[2 | 2]", cell.DisplayString);
+
+                host.Platform.Write(Path, 7.0);
+                Point windowPoint = host.Window.PointToClient(host.Instrument.VariableRowArray.PointToScreen(Center(cell)));
+                ContextMenuStrip menu = host.Instrument.GetContextMenu(windowPoint);
+                menu.Items.OfType<ToolStripMenuItem>().Single(i => i.Name == "resetMinMax").PerformClick();
+                Assert.Equal("[7 | 7]", cell.DisplayString);
+
+                host.Platform.Write(Path, 1.0);
+                DoubleClick(host, Center(cell));
+                Assert.Equal("[1 | 1]", cell.DisplayString);
+            }
+        }
+
+        [Fact]
+        public void RangeCheck_LeavingTheVariableRangeRaisesRangeExceededForTheRow()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 50.0);
+                ((IViVariableArrayInstrument)host.Instrument).Columns.Add(VariableArrayColumnTypeConstants.RangeCheckCell);
+                RangeCheckCell cell = host.Row(0).Cells.OfType<RangeCheckCell>().Single();
+                List<IViRow> exceeded = new List<IViRow>();
+                host.Instrument.RangeExceeded += (i, r) => exceeded.Add(r);
+
+                host.Platform.Write(Path, 150.0);
+                Assert.Equal(RangeCheckState.Overflow, cell.RangeCheckState);
+                Assert.Equal(new IViRow[] { host.Row(0) }, exceeded);
+
+                host.Platform.Write(Path, -5.0);
+                Assert.Equal(RangeCheckState.Underflow, cell.RangeCheckState);
+                host.Platform.Write(Path, 40.0);
+                Assert.Equal(RangeCheckState.Valid, cell.RangeCheckState);
+                Assert.Equal(2, exceeded.Count);
+            }
+        }
+
+        [Fact]
+        public void RangeCheck_OwnRangeReplacesTheVariableRange()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 50.0);
+                ((IViVariableArrayInstrument)host.Instrument).Columns.Add(VariableArrayColumnTypeConstants.RangeCheckCell);
+                IViRangeCheckCell cell = host.Row(0).Cells.OfType<RangeCheckCell>().Single();
+
+                cell.UseVariableRange = false;
+                cell.RangeMaxSource = 20;
+                Assert.Equal(RangeCheckState.Overflow, ((RangeCheckCell)cell).RangeCheckState);
+
+                // The row's cells share one range check, so a new value cell type keeps it.
+                ChangeType(host, VariableArrayValueCellTypeConstants.vavcDisplay);
+                Assert.False(cell.UseVariableRange);
+                Assert.Equal(20, cell.RangeMaxSource);
+            }
+        }
+
+        // ---- rules the writes rest on: writable state, conversion mode ----
+
+        [Fact]
+        public void Bitfield_BitsOfAReadOnlyVariableDoNotToggle()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 5.0);
+                host.Platform.GetVariable(Path).Readonly = true;
+                BitfieldValueCell cell = (BitfieldValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcBitfield);
+                Snapshot(host, cell);
+
+                Click(host, Center(cell.Bits[1].Bounds));
+
+                Assert.Equal(5.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void Buttons_WriteTheValueOfTheCurrentConversionMode()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.GetVariable(Path).Factor = 10;
+                host.Platform.Write(Path, 0.0);
+                IViCheckButton button = (IViCheckButton)ChangeType(host, VariableArrayValueCellTypeConstants.vavcCheckButton);
+                button.OnValueConverted = 50;
+                button.OnValueSource = 2;
+                GridCell cell = host.Row(0)[ValueColumn];
+
+                Click(host, cell);
+                Assert.Equal(5.0, host.Platform.Read(Path));
+
+                host.Platform.Write(Path, 0.0);
+                host.Row(0).VariableManager.ValueConversionMode = ValueConversionMode.Source;
+                Click(host, cell);
+                Assert.Equal(2.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
+        public void Led_UsesTheSourceRangesInSourceMode()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.GetVariable(Path).Factor = 10;
+                host.Platform.Write(Path, 3.0);
+                IViMultistateLedCell led = (IViMultistateLedCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcLED);
+                IViLedState state = led.LedStates.Add();
+                state.RangeMinSource = 0; state.RangeMaxSource = 5;
+                state.RangeMinConverted = 0; state.RangeMaxConverted = 5;
+                state.Color = ColorTranslator.ToOle(Color.Red);
+                led.DefaultState.Color = ColorTranslator.ToOle(Color.Blue);
+                GridCell cell = host.Row(0)[ValueColumn];
+
+                Assert.Equal(Color.Blue.ToArgb(), LedColor(host, cell));
+                host.Row(0).VariableManager.ValueConversionMode = ValueConversionMode.Source;
+                host.Platform.Write(Path, 4.0);
+                Assert.Equal(Color.Red.ToArgb(), LedColor(host, cell));
+            }
+        }
+
         // ---- helpers: input the way the program receives it ----
 
         private const int WmMouseMove = 0x0200;

@@ -400,10 +400,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         public RangeCheckCell(MultiVarArray owner, Row owningRow, ColumnBase owningCol)
             : base(owner, owningRow, owningCol)
         {
-            // A range check object supplied by the variable manager takes precedence; a new one is
-            // created only when none is supplied. The row is passed as the owner, so the row must
-            // also implement IRangeCheckOwner.
-            RangeChecker = VariableManagerRangeCheck ?? new RangeCheckObject((IRangeCheckOwner)Row, owner.ModifiedReceiver);
+            // A range check object supplied by the variable manager takes precedence, then the one
+            // the row's cells already share; a new one is created only when neither exists. The
+            // row is passed as the owner, so the row must also implement IRangeCheckOwner.
+            RangeChecker = VariableManagerRangeCheck ?? RangeChecker ?? new RangeCheckObject((IRangeCheckOwner)Row, owner.ModifiedReceiver);
             RangeChecker.InitRangeCheckObject();
         }
 

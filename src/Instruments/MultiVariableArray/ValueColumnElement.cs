@@ -20,9 +20,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 			: base (owner, owningRow, owningCol)
 		{
 			// The range checker is stored on the row, so all cells of a row share it. The variable
-			// manager's checker wins; a new one bound to the row is made only when the variable
-			// has none.
-			this.RangeChecker = VariableManagerRangeCheck ?? new RangeCheckObject((IRangeCheckOwner)this.Row, owner.ModifiedReceiver);
+			// manager's checker wins, then the row's own; a new one bound to the row is made only
+			// when neither exists.
+			this.RangeChecker = VariableManagerRangeCheck ?? this.RangeChecker ?? new RangeCheckObject((IRangeCheckOwner)this.Row, owner.ModifiedReceiver);
 			this.RangeChecker?.InitRangeCheckObject();
 		}
 
