@@ -174,8 +174,12 @@ namespace MultiVariableArray.Tests
                 GridCell cell = host.Row(0)[ValueColumn];
 
                 Assert.Equal(Color.Lime.ToArgb(), LedColor(host, cell));
+                List<string> events = RecordValueEvents(host);
+                host.Platform.Write(Path, 6.0);
+                Assert.Empty(events);
                 host.Platform.Write(Path, 15.0);
                 Assert.Equal(Color.Red.ToArgb(), LedColor(host, cell));
+                Assert.Equal(new[] { "Value" }, events);
                 host.Platform.Write(Path, 10.0);
                 Assert.Equal(Color.Lime.ToArgb(), LedColor(host, cell));
                 host.Platform.Write(Path, 50.0);
@@ -261,18 +265,20 @@ namespace MultiVariableArray.Tests
         [InlineData(VariableArrayValueCellTypeConstants.vavcCheckButton)]
         [InlineData(VariableArrayValueCellTypeConstants.vavcPushButton)]
         [InlineData(VariableArrayValueCellTypeConstants.vavcOnOffButton)]
-        public void Buttons_WriteNothingToAReadOnlyVariable(VariableArrayValueCellTypeConstants type)
+        public void Buttons_OfAnEnumerationShownAsTextAreReadOnlyAndWriteNothing(VariableArrayValueCellTypeConstants type)
         {
             using (TestHost host = new TestHost(Path))
             {
+                host.Platform.GetVariable(Path).EnumerationValues.Add(0, "Off");
+                host.Platform.GetVariable(Path).EnumerationValues.Add(5, "Five");
                 host.Platform.Write(Path, 0.0);
                 GridCell cell = (GridCell)ChangeType(host, type);
-                ((IViPushButtonCell)(cell as PushButtonValueCell))?.ValueConverted = 5;
-                host.Platform.GetVariable(Path).Readonly = true;
+                SetValueLeftByAClick(cell, 5, 5);
 
                 Click(host, cell);
 
-                Assert.Equal(VisualizationState.ReadOnly, host.Row(0).VisualizationState);
+                Assert.Equal(VisualizationState.Normal, host.Row(0).VisualizationState);
+                Assert.Equal(VisualizationState.ReadOnly, cell.VisualizationState);
                 Assert.Equal(0.0, host.Platform.Read(Path));
             }
         }
@@ -465,16 +471,18 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        [Fact]
-        public void Buttons_WriteTheValueOfTheCurrentConversionMode()
+        [Theory]
+        [InlineData(VariableArrayValueCellTypeConstants.vavcCheckButton)]
+        [InlineData(VariableArrayValueCellTypeConstants.vavcPushButton)]
+        [InlineData(VariableArrayValueCellTypeConstants.vavcOnOffButton)]
+        public void Buttons_WriteTheValueOfTheCurrentConversionMode(VariableArrayValueCellTypeConstants type)
         {
             using (TestHost host = new TestHost(Path))
             {
                 host.Platform.GetVariable(Path).Factor = 10;
                 host.Platform.Write(Path, 0.0);
-                IViCheckButton button = (IViCheckButton)ChangeType(host, VariableArrayValueCellTypeConstants.vavcCheckButton);
-                button.OnValueConverted = 50;
-                button.OnValueSource = 2;
+                object button = ChangeType(host, type);
+                SetValueLeftByAClick(button, converted: 50, source: 2);
                 GridCell cell = host.Row(0)[ValueColumn];
 
                 Click(host, cell);
@@ -520,6 +528,26 @@ namespace MultiVariableArray.Tests
         private static object ChangeType(TestHost host, VariableArrayValueCellTypeConstants type)
         {
             return ((IViRow)host.Row(0)).ChangeCellType(ValueColumn, type);
+        }
+
+        /// <summary>Sets the value a click on the button leaves in the variable (on, value, off).</summary>
+        private static void SetValueLeftByAClick(object button, double converted, double source)
+        {
+            switch (button)
+            {
+                case IViCheckButton check:
+                    check.OnValueConverted = converted;
+                    check.OnValueSource = source;
+                    break;
+                case IViPushButtonCell push:
+                    push.ValueConverted = converted;
+                    push.ValueSource = source;
+                    break;
+                case IViOnOffButtonCell onOff:
+                    onOff.OffValueConverted = converted;
+                    onOff.OffValueSource = source;
+                    break;
+            }
         }
 
         private static List<string> RecordValueEvents(TestHost host)
