@@ -58,6 +58,27 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void Alphanumeric_ClickOnTheSpinButtonStepsTheValue()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 7.0);
+                GridCell cell = host.Row(0)[ValueColumn];
+                Snapshot(host, cell);
+                List<string> events = RecordValueEvents(host);
+                Rectangle b = cell.Bounds;
+
+                // The spin button is the right end of the cell, its upper half steps up.
+                Click(host, new Point(b.Right - 9, b.Top + 4));
+                Assert.Equal(8.0, host.Platform.Read(Path));
+                Click(host, new Point(b.Right - 9, b.Bottom - 5));
+
+                Assert.Equal(7.0, host.Platform.Read(Path));
+                Assert.Equal(new[] { "Begin", "Value", "End", "Begin", "Value", "End" }, events);
+            }
+        }
+
+        [Fact]
         public void Display_ShowsTheDisplayStringAndTypingOpensNoEditor()
         {
             using (TestHost host = new TestHost(Path))
@@ -244,6 +265,25 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void OnOffButton_EnterDownWritesOnAndEnterUpWritesOff()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 0.0);
+                Click(host, host.Row(0)[ValueColumn]);
+                IViOnOffButtonCell button = (IViOnOffButtonCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcOnOffButton);
+                button.OnValueConverted = 4;
+                button.OffValueConverted = 2;
+
+                Type(host, Keys.Enter);
+                Assert.Equal(4.0, host.Platform.Read(Path));
+                KeyUp(host, Keys.Enter);
+
+                Assert.Equal(2.0, host.Platform.Read(Path));
+            }
+        }
+
+        [Fact]
         public void ButtonPressCommand_WritesTheCheckAndPushButtonsUpValue()
         {
             using (TestHost host = new TestHost(Path))
@@ -407,6 +447,11 @@ namespace MultiVariableArray.Tests
                 host.Platform.Write(Path, 1.0);
                 DoubleClick(host, Center(cell));
                 Assert.Equal("[1 | 1]", cell.DisplayString);
+
+                host.Platform.Write(Path, 3.0);
+                Assert.Equal("[1 | 3]", cell.DisplayString);
+                host.Row(0).VariableManager.ValueConversionMode = ValueConversionMode.Source;
+                Assert.Equal("[3 | 3]", cell.DisplayString);
             }
         }
 
@@ -524,6 +569,7 @@ namespace MultiVariableArray.Tests
         private const int WmLButtonUp = 0x0202;
         private const int WmLButtonDblClk = 0x0203;
         private const int WmKeyDown = 0x0100;
+        private const int WmKeyUp = 0x0101;
 
         private static object ChangeType(TestHost host, VariableArrayValueCellTypeConstants type)
         {
@@ -596,6 +642,17 @@ namespace MultiVariableArray.Tests
                 Message m = Message.Create(target.Handle, WmKeyDown, (IntPtr)(int)key, IntPtr.Zero);
                 host.Window.PreFilterMessage(ref m);
                 Application.DoEvents();
+            }
+        }
+
+        /// <summary>A key-up: the layout's filter lets it through, then it is dispatched to the focused grid.</summary>
+        private static void KeyUp(TestHost host, Keys key)
+        {
+            Control grid = host.Instrument.VariableRowArray;
+            Message m = Message.Create(grid.Handle, WmKeyUp, (IntPtr)(int)key, IntPtr.Zero);
+            if (!host.Window.PreFilterMessage(ref m))
+            {
+                grid.WindowTarget.OnMessage(ref m);
             }
         }
 
