@@ -119,6 +119,25 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void Bar_OwnRangeReplacesTheVariableRange()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 50.0);
+                IViBarCell bar = (IViBarCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcBar);
+
+                bar.UseVariableRange = false;
+                bar.MinConverted = 0;
+                bar.MaxConverted = 40;
+                Snapshot(host, (GridCell)bar);
+
+                Assert.Equal("Over", Protected<object>(bar, "Overflow").ToString());
+                bar.UseVariableRange = true;
+                Assert.Equal("InRange", Protected<object>(bar, "Overflow").ToString());
+            }
+        }
+
+        [Fact]
         public void Slider_DragWritesThePositionsValueWithBeginValueEndEvents()
         {
             using (TestHost host = new TestHost(Path))
