@@ -10,6 +10,7 @@ using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.Common;
 using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.PropertyGrid;
 using Xunit;
 
 namespace MultiVariableArray.Tests
@@ -224,6 +225,33 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(Color.Lime.ToArgb(), LedColor(host, cell));
                 host.Platform.Write(Path, 50.0);
                 Assert.Equal(Color.Blue.ToArgb(), LedColor(host, cell));
+            }
+        }
+
+        [Fact]
+        public void Led_StatesEditedInThePropertyGridDecideByOrder()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                host.Platform.Write(Path, 5.0);
+                LedValueCell led = (LedValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcLED);
+                LedStatesConfigurationDescriptor states = new LedStatesConfigurationDescriptor(led.LedStates);
+                states.Add(null);
+                states.Add(null);
+                LedState first = (LedState)states.Items.ElementAt(1).Instance;
+                LedState second = (LedState)states.Items.ElementAt(2).Instance;
+                ((IViLedState)first).RangeMaxConverted = 10;
+                first.Color = Color.Lime;
+                ((IViLedState)second).RangeMaxConverted = 10;
+                second.Color = Color.Red;
+                Assert.Equal(Color.Lime.ToArgb(), LedColor(host, led));
+
+                states.MoveUp(states.Items.ElementAt(2));
+                Assert.Equal(Color.Red.ToArgb(), LedColor(host, led));
+
+                states.Delete(states.Items.ElementAt(1));
+                Assert.Equal(Color.Lime.ToArgb(), LedColor(host, led));
+                Assert.False(states.IsDeletingSupported(states.Items.First()));
             }
         }
 
