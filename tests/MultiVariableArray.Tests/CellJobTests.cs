@@ -557,6 +557,7 @@ namespace MultiVariableArray.Tests
                 BitfieldValueCell cell = (BitfieldValueCell)ChangeType(host, VariableArrayValueCellTypeConstants.vavcBitfield);
                 Snapshot(host, cell);
 
+                Assert.True(cell.Bits.All(bit => bit.ReadOnly));
                 Click(host, Center(cell.Bits[1].Bounds));
 
                 Assert.Equal(5.0, host.Platform.Read(Path));
