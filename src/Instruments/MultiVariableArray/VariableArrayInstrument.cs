@@ -4238,7 +4238,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// <param name="stringValue">Receives the translated character.</param>
         /// <param name="flags">The menu activity flag.</param>
         /// <returns>The number of translated characters.</returns>
-        private static int ToAscii(uint virtualKey, uint scanCode, byte[] keyState, StringBuilder stringValue, uint flags) => User32.ToAscii(virtualKey, scanCode, keyState, stringValue, flags);
+        [DllImport("user32.dll", EntryPoint = "ToAscii", SetLastError = true)]
+        private static extern int ToAscii(uint virtualKey, uint scanCode, byte[] keyState, StringBuilder stringValue, uint flags);
 
         /// <summary>
         /// Forwards a message to another message procedure, optionally with a changed target.

@@ -90,20 +90,6 @@ namespace torneTec.Common.Interop.Win32Native
             return true;
         }
 
-        /// <summary>Translates a virtual key into its character (Shift from keyState[16]); returns the count.</summary>
-        public static int ToAscii(uint virtualKey, uint scanCode, byte[] keyState, StringBuilder stringValue, uint flags)
-        {
-            bool shift = keyState != null && keyState.Length > 16 && (keyState[16] & 0x80) != 0;
-            char c = KeyToChar((Keys)(int)virtualKey, shift);
-            if (c == '\0' || stringValue == null)
-            {
-                return 0;
-            }
-
-            stringValue.Append(c);
-            return 1;
-        }
-
         private static char KeyToChar(Keys key, bool shift)
         {
             if (key >= Keys.A && key <= Keys.Z)
