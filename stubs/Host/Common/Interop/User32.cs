@@ -2,7 +2,6 @@
 // no Win32 message queue, so messages are delivered to the WinForms Control owning the handle.
 using System;
 using System.Reflection;
-using System.Text;
 using System.Windows.Forms;
 
 namespace torneTec.Common.Interop.Win32Native
