@@ -5,10 +5,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices.ComTypes;
 using System.Runtime.Serialization.Formatters.Binary;
+using System.Text;
 using System.Windows.Forms;
 using torneTec.Common.Keyboard;
 using torneTec.Visualization.Instruments;
+using torneTec.Visualization.Instruments.MFCDeserialization;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.UIAutomation;
 
@@ -201,6 +205,38 @@ namespace torneTec.Visualization.Layouter
             this.AddInstrument(instrument, instrument.ClientPosition);
             instrument.ConnectionObject?.LoadConnections();
             return instrument;
+        }
+
+        /// <summary>
+        /// Imports a layout of the old matrix array control into the instrument, as the host's old-layout
+        /// reader does: the instrument's old-format reader (its COleControlReader taking the stream and the
+        /// instrument) reads the control header; then, per sub-instrument, the host reads the GUID, position
+        /// and name and hands them to LoadRow, which reads the sub-instrument block; then LoadFinished.
+        /// Stream layout: see MfcReaders.cs.
+        /// </summary>
+        public void ImportOldFormat(Stream stream, ConnectableInstrument instrument)
+        {
+            var comStream = new ComStreamAdapter(stream);
+            Type readerType = instrument.GetType().Assembly.GetTypes().First(t =>
+                typeof(COleControlReader).IsAssignableFrom(t)
+                && t.GetConstructor(new[] { typeof(IStream), instrument.GetType() }) != null);
+            object reader = readerType.GetConstructor(new[] { typeof(IStream), instrument.GetType() }).Invoke(new object[] { comStream, instrument });
+
+            int count = BaseTypeReader.ReadInt32(comStream);
+            for (int i = 0; i < count; i++)
+            {
+                var guid = new Guid(BaseTypeReader.ReadBytes(comStream, 16));
+                int left = BaseTypeReader.ReadInt32(comStream);
+                int top = BaseTypeReader.ReadInt32(comStream);
+                int width = BaseTypeReader.ReadInt32(comStream);
+                int height = BaseTypeReader.ReadInt32(comStream);
+                string name = Encoding.Unicode.GetString(BaseTypeReader.ReadBytes(comStream, 2 * BaseTypeReader.ReadInt32(comStream)));
+                readerType.GetMethod("LoadRow").Invoke(reader, new object[] { guid, left, top, width, height, name, comStream });
+            }
+
+            readerType.GetMethod("LoadFinished", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(reader, null);
+            this.IsModified = true;
+            instrument.Invalidate();
         }
 
         public Cursor GetCursor()

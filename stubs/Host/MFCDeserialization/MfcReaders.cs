@@ -10,6 +10,9 @@
 //     ArrayCtrlReader:            byteCount, then byteCount bytes of array-control settings
 //                                 (skipped; the instrument uses nothing of them)
 //     IDSColumnChangeImplReader:  count, then count column-change entries (Int32 each)
+//   The host's part (LayoutWindow.ImportOldFormat): the count of sub-instruments, then per
+//   sub-instrument its GUID (16 bytes, Guid.ToByteArray), left, top, width, height, the name's
+//   length in chars and the name (UTF-16), followed by the sub-instrument block below.
 //   One sub-instrument, read by NumericInput2CtrlReader, MultiStateLEDCtrlReader,
 //   Display2CtrlReader, BarCtrlReader or BitfieldEditorCtrlReader (the host's part has already read
 //   the sub-instrument's GUID, position and name, which it passes to LoadRow):
