@@ -688,6 +688,36 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // Job 48: in a scrolled table the tree reports rows, cells and column headers where they are drawn.
+        [Fact]
+        public void ScrolledTableReportsBoundsWhereTheContentIsDrawn()
+        {
+            using (TestHost host = new TestHost(Enumerable.Range(0, 20).Select(i => "Model/V" + i).ToArray()))
+            {
+                var grid = host.Instrument.VariableRowArray;
+                grid.Columns[1].Width = 400;
+                grid.VerticalScrollBar.Value = 100;
+                grid.HorizontalScrollBar.Value = 50;
+                Assert.Equal(50, grid.HorizontalScrollValue);
+                grid.Refresh();
+                var root = (IRawElementProviderFragment)host.Window.GetUIAutomationProvider(host.Instrument);
+                IRawElementProviderFragment gridProvider = Children(root)[1];
+                Rect gridBounds = gridProvider.BoundingRectangle;
+
+                // Row 8 lies 100 pixels higher than unscrolled, the value cell 50 pixels further left,
+                // right above the text box drawn in it, and below its column header.
+                IRawElementProviderFragment row = Children(Children(gridProvider)[1])[8];
+                Assert.Equal(gridBounds.Y + host.Row(8).Top - 100, row.BoundingRectangle.Y);
+                IRawElementProviderFragment cell = Children(row)[3];
+                Rect cellBounds = cell.BoundingRectangle;
+                Assert.Equal(gridBounds.X + grid.Columns[2].Left - 50, cellBounds.X);
+                Assert.True(cellBounds.Contains(Children(cell)[0].BoundingRectangle), cellBounds + " / " + Children(cell)[0].BoundingRectangle);
+                Rect header = Children(Children(gridProvider)[0])[3].BoundingRectangle;
+                Assert.Equal(cellBounds.X, header.X);
+                Assert.Equal(cellBounds.Width, header.Width);
+            }
+        }
+
         private static string NameOf(IRawElementProviderSimple provider)
         {
             return (string)provider.GetPropertyValue(AutomationElementIdentifiers.NameProperty.Id);

@@ -103,7 +103,8 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
         internal Rect GetBounds()
         {
             var parentBounds = this.ParentProvider.GetBounds();
-            parentBounds.X += Cell.Left;
+            // Cells are drawn shifted left by the horizontal scroll offset.
+            parentBounds.X += Cell.Left - Instrument.VariableRowArray.HorizontalScrollValue;
             parentBounds.Width = Cell.Width;
             return parentBounds;
         }

@@ -58,7 +58,8 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
         public Rect GetBounds()
         {
             var rect = ParentProvider.ParentProvider.BoundingRectangle;
-            rect.X += ColumnBase.Left;
+            // Column headers are drawn shifted left by the horizontal scroll offset.
+            rect.X += ColumnBase.Left - Instrument.VariableRowArray.HorizontalScrollValue;
             rect.Width = ColumnBase.Width;
             rect.Height = Instrument.ColumnHeaderHeight;
             return rect;

@@ -134,7 +134,9 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
 
         public Rect GetBounds()
         {
-            Rectangle rowBounds = Row.Bounds;
+            // Row bounds are in scrolled array coordinates; the row is drawn with the scroll
+            // offset removed.
+            Rectangle rowBounds = Instrument.VariableRowArray.RemoveScrollOffset(Row.Bounds);
             Rectangle headerBounds = Row.Header.Bounds;
 
             // Takes the grid's screen rectangle, which is two levels up through the row
