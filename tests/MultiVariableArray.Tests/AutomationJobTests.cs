@@ -473,6 +473,8 @@ namespace MultiVariableArray.Tests
                 IViMultistateLedCell led = (IViMultistateLedCell)kept.ChangeCellType(1, VariableArrayValueCellTypeConstants.vavcLED);
                 IViLedState state = led.LedStates.Add();
                 var header = (IViHeaderWithVarInfo)instrument.Header;
+                IViAlternatingColors colors = instrument.AlternatingColors;
+                var columnHeader = (IViColumnHeader)columns.Item(0).Header;
                 instrument.Delete();
                 Assert.Throws<COMException>(() => rows.Count);
                 Assert.Throws<COMException>(() => columns.Add(VariableArrayColumnTypeConstants.LabelCell));
@@ -480,6 +482,9 @@ namespace MultiVariableArray.Tests
                 Assert.Throws<COMException>(() => state.Text = "x");
                 Assert.Throws<COMException>(() => instrument.AlternatingColors);
                 Assert.Throws<COMException>(() => header.Visible);
+                Assert.Throws<COMException>(() => colors.Enabled = true);
+                Assert.Throws<COMException>(() => columnHeader.Text);
+                Assert.Throws<COMException>(() => led.DefaultState.Color);
             }
         }
 
