@@ -438,8 +438,7 @@ namespace torneTec.Visualization.Instruments
         /// </summary>
         public void PerformCreate(IInstrumentContainer container, Rectangle bounds)
         {
-            this.instrumentContainer = container;
-            this.globalProperties.Attach(container?.GlobalSettings);
+            this.AttachContainer(container);
             this.IsCreating = true;
             this.OnStartCreating();
             this.OnEndCreating();
@@ -447,6 +446,13 @@ namespace torneTec.Visualization.Instruments
             this.clientPosition = bounds;
             this.SetExtent(bounds);
             this.Invalidate();
+        }
+
+        /// <summary>Gives the instrument its container (and so the host's services) before it is created.</summary>
+        public void AttachContainer(IInstrumentContainer container)
+        {
+            this.instrumentContainer = container;
+            this.globalProperties.Attach(container?.GlobalSettings);
         }
 
         /// <summary>Lays the instrument out again in its ClientPosition (after its child windows or header changed).</summary>

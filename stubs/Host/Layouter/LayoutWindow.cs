@@ -201,9 +201,12 @@ namespace torneTec.Visualization.Layouter
         /// </summary>
         public ConnectableInstrument LoadInstrument(byte[] data)
         {
+            // The connections are loaded before the deserialized instrument is used.
             ConnectableInstrument instrument = Deserialize(data);
-            this.AddInstrument(instrument, instrument.ClientPosition);
+            instrument.AttachContainer(this);
             instrument.ConnectionObject?.LoadConnections();
+            instrument.ConnectionStateBorder.UpdateVisibility();
+            this.AddInstrument(instrument, instrument.ClientPosition);
             return instrument;
         }
 
