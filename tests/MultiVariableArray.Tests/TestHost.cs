@@ -17,6 +17,8 @@ namespace MultiVariableArray.Tests
         {
             this.Platform = new VariablePlatform();
             this.Window = new LayoutWindow { Width = 640, Height = 400 };
+            // The layout's variables are this platform's (connections are looked up by path on load).
+            this.Window.ClientComponents.Register<IVaVariableAccessManager>(new VariableAccessManager(this.Platform));
             this.Window.Show();
             this.Instrument = new VariableArrayInstrument();
             this.Window.AddInstrument(this.Instrument, new Rectangle(10, 10, 500, 300));

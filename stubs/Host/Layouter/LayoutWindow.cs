@@ -161,9 +161,14 @@ namespace torneTec.Visualization.Layouter
             return menu;
         }
 
-        /// <summary>Saves the instrument with the BinaryFormatter (GetObjectData).</summary>
+        /// <summary>
+        /// Saves the instrument with the BinaryFormatter (GetObjectData), after its connection object
+        /// saved its connections.
+        /// </summary>
         public byte[] SaveInstrument(ConnectableInstrument instrument)
         {
+            instrument.ConnectionObject?.SaveConnections();
+
             using (MemoryStream stream = new MemoryStream())
             {
                 new BinaryFormatter().Serialize(stream, instrument);
@@ -185,11 +190,15 @@ namespace torneTec.Visualization.Layouter
             }
         }
 
-        /// <summary>Loads an instrument saved by SaveInstrument and adds it at its saved position.</summary>
+        /// <summary>
+        /// Loads an instrument saved by SaveInstrument, adds it at its saved position, then lets its
+        /// connection object load the connections from this layout's variables.
+        /// </summary>
         public ConnectableInstrument LoadInstrument(byte[] data)
         {
             ConnectableInstrument instrument = Deserialize(data);
             this.AddInstrument(instrument, instrument.ClientPosition);
+            instrument.ConnectionObject?.LoadConnections();
             return instrument;
         }
 

@@ -40,11 +40,14 @@ namespace torneTec.Common.VariableAccessLib
 
         public BaseType DataType => this.accessor?.VariableInfo.DataType ?? BaseType.Double;
 
-        public bool IsMappingVariableInfo => false;
+        public bool IsMappingVariableInfo => this.Mapping != null;
 
-        public bool IsMappingValid => true;
+        public bool IsMappingValid => this.Mapping?.IsMappingValid ?? true;
 
-        public bool IsMappingResolvedToVariable => this.IsConnected;
+        public bool IsMappingResolvedToVariable => this.IsConnected && (this.Mapping == null || this.Mapping.MappedVariable != null);
+
+        /// <summary>The connected variable if it is a mapping item, else null.</summary>
+        private PlatformVariable Mapping => this.accessor?.VariableInfo is PlatformVariable { IsMapping: true } mapping ? mapping : null;
 
         public event EventHandler ValueChanged
         {

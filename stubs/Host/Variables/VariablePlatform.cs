@@ -67,6 +67,13 @@ namespace torneTec.Common.VariableAccessLib
         public VaVariableConversionTypeConstants ConversionType =>
             this.ConversionTypeOverride ?? (this.EnumerationValues.Count > 0 ? VaVariableConversionTypeConstants.VaEnumerationConversion : VaVariableConversionTypeConstants.VA_RAW_CONVERSION);
 
+        /// <summary>A mapping item: a name that the platform's variable mapping resolves to another variable.</summary>
+        public bool IsMapping { get; set; }
+        /// <summary>The variable a mapping item resolves to; null while the mapping is unresolved.</summary>
+        public PlatformVariable MappedVariable { get; set; }
+        /// <summary>False when the mapping item's definition is broken.</summary>
+        public bool IsMappingValid { get; set; } = true;
+
         public IReadOnlyList<IVaVariableInfo> Elements => this.elements;
 
         public object ConnectionAutomationObject => this.Path;

@@ -1,0 +1,224 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using System.Windows.Forms;
+using torneTec.Common.VariableAccessLib;
+using torneTec.Visualization;
+using torneTec.Visualization.DragAndDrop;
+using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.Instruments.MultiVariableArray.Navigator;
+using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
+using torneTec.Visualization.Instruments.Navigator.Commands;
+using torneTec.Visualization.Navigator;
+using torneTec.Visualization.Searching;
+using Xunit;
+
+namespace MultiVariableArray.Tests
+{
+    /// <summary>Jobs 49-51: navigator and search, quick access, property-grid support.</summary>
+    public class NavigatorPropertyGridJobTests
+    {
+        private static NavigatorView ShowNavigator(TestHost host)
+        {
+            NavigatorView view = new NavigatorView();
+            view.AddRoot(host.Window.GetNavigatorInfo(host.Instrument));
+            return view;
+        }
+
+        private static RowNavigatorInfo Entry(TestHost host, int row) => (RowNavigatorInfo)((INavigatorInfoAccess)host.Row(row)).NavigatorInfo;
+
+        [Fact]
+        public void NavigatorShowsOneEntryPerRowWithIconConnectionAndName()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                host.Instrument.Rows.Add();
+
+                INavigatorInfo info = host.Window.GetNavigatorInfo(host.Instrument);
+
+                Assert.IsType<VariableArrayNavigatorInfo>(info);
+                Assert.Equal(3, info.Children.Count);
+                RowNavigatorInfo first = Assert.IsType<RowNavigatorInfo>(info.Children[0]);
+                Assert.True(first.Elements.OfType<NavigatorItemImageElement>().First().EnableAlertOverlay);
+                RowConnectionElement connection = first.Elements.OfType<RowConnectionElement>().Single();
+                Assert.Equal("Model/Engine/Speed", connection.ToolTipText);
+                Assert.Equal("Speed", first.Elements.OfType<VariableNameElement>().Single().Text);
+                RowConnectionElement emptyConnection = info.Children[2].Elements.OfType<RowConnectionElement>().Single();
+                Assert.NotSame(connection.Image, emptyConnection.Image);
+                Assert.Equal(string.Empty, emptyConnection.ToolTipText);
+
+                using (NavigatorView view = ShowNavigator(host))
+                {
+                    Assert.Equal(3, view.Nodes[0].Nodes.Count);
+                    Assert.Contains("Torque", view.Nodes[0].Nodes[1].Text);
+                }
+            }
+        }
+
+        [Fact]
+        public void NavigatorFollowsRowsAddedAndDeleted()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            using (NavigatorView view = ShowNavigator(host))
+            {
+                host.Instrument.Rows.Add();
+                Assert.Equal(2, view.Nodes[0].Nodes.Count);
+
+                host.Row(0).Delete();
+                Assert.Single(view.Nodes[0].Nodes);
+                Assert.Same(Entry(host, 0), view.Nodes[0].Nodes[0].Tag);
+            }
+        }
+
+        [Fact]
+        public void NavigatorDeleteCommandNeedsFullFeatures()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                DeleteCommand delete = Entry(host, 0).Commands.OfType<DeleteCommand>().Single();
+
+                Assert.False(VisualizationFeatures.Full);
+                Assert.False(delete.IsEnabled);
+                delete.Execute();
+
+                Assert.Equal(2, host.Instrument.Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void NavigatorVariableCommandsActOnTheRow()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            using (NavigatorView view = ShowNavigator(host))
+            {
+                host.Instrument.Rows.Add();
+                RowNavigatorInfo entry = Entry(host, 0);
+
+                entry.Commands.OfType<VariableDeleteCommand>().Single().Execute();
+
+                Assert.False(host.Row(0).VariableManager.IsConnected);
+                Assert.Equal(string.Empty, entry.Elements.OfType<RowConnectionElement>().Single().ToolTipText);
+                Assert.DoesNotContain("Speed", view.Nodes[0].Nodes[0].Text);
+
+                VariableAddCommand add = Entry(host, 2).Commands.OfType<VariableAddCommand>().Single();
+                add.SelectedVariable = host.Platform.GetVariable("Model/Engine/Speed");
+                add.Execute();
+
+                Assert.Equal("Model/Engine/Speed", host.Row(2).VariableManager.GetVariableInfo().Path);
+                Assert.Contains("Speed", view.Nodes[0].Nodes[2].Text);
+            }
+        }
+
+        [Fact]
+        public void NavigatorEntryOffersTheRowVariableAsDragData()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                IDragDataProvider provider = Entry(host, 1).DragDataProvider;
+                string format = provider.GetSupportedDragFormats().Single();
+                DragDataMergerVariables merger = (DragDataMergerVariables)provider.CreateDragDataMerger(format);
+
+                provider.InsertDragData(merger);
+
+                Assert.Equal("Model/Engine/Torque", merger.Variables.Single().Path);
+            }
+        }
+
+        [Fact]
+        public void NavigatorDropOnRowEntryNeedsFullFeatures()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                host.Platform.AddVariable("Model/Engine/Torque");
+                DataObject data = new DataObject(VariableAccessManager.VariableFormat, new[] { "Model/Engine/Torque" });
+                DragEventArgs e = new DragEventArgs(data, 0, 0, 0, DragDropEffects.All, DragDropEffects.None);
+                RowNavigatorInfo entry = Entry(host, 0);
+
+                entry.OnDragEnter(e);
+                entry.OnDragOver(e);
+                entry.OnDragDrop(e);
+
+                Assert.Equal(DragDropEffects.None, e.Effect);
+                Assert.Equal("Model/Engine/Speed", host.Row(0).VariableManager.GetVariableInfo().Path);
+            }
+        }
+
+        [Fact]
+        public void SearchResultSelectsAndScrollsToTheRow()
+        {
+            string[] paths = Enumerable.Range(0, 30).Select(i => "Model/Signal" + i).ToArray();
+            using (TestHost host = new TestHost(paths))
+            {
+                host.Instrument.HandleSearchResultCallback(host.Row(25).VariableManager.Guid);
+
+                Assert.True(host.Instrument.IsSelected());
+                Assert.Equal(new[] { host.Row(25) }, host.Instrument.SelectedRows);
+                Assert.True(host.Row(25).Header.IsFocused);
+                host.Instrument.VariableRowArray.GetIndicesOfFirstAndLastVisibleRow(out int first, out int last);
+                Assert.InRange(25, first, last);
+            }
+        }
+
+        /// <summary>
+        /// A table as a user finds it after loading a layout: row 0 connected, row 1 empty, row 2
+        /// connected to a variable the platform no longer has, rows 3 and 4 connected to mapping
+        /// items, the first not yet resolved, the second broken.
+        /// </summary>
+        private static VariableArrayInstrument LoadSearchTable(TestHost host)
+        {
+            host.Instrument.Rows.Add();
+            PlatformVariable pending = host.Platform.Add(new PlatformVariable("Map/Pending") { IsMapping = true });
+            PlatformVariable broken = host.Platform.Add(new PlatformVariable("Map/Broken") { IsMapping = true, IsMappingValid = false, MappedVariable = host.Platform.GetVariable("Model/Engine/Speed") });
+            host.Connect(host.Platform.AddVariable("Model/Engine/Lost"), pending, broken);
+            byte[] saved = host.Window.SaveInstrument(host.Instrument);
+            host.Platform.Remove("Model/Engine/Lost");
+            return (VariableArrayInstrument)host.Window.LoadInstrument(saved);
+        }
+
+        [Theory]
+        [InlineData("FullText", "speed", new[] { 0 })]
+        [InlineData("VariableName", "^Sp.*d$", new[] { 0 })]
+        [InlineData("Unconnected", null, new[] { 1, 2 })]
+        [InlineData("InvalidConnection", null, new[] { 2, 4 })]
+        [InlineData("UnresolvedMapping", null, new[] { 3 })]
+        public void SearchFindsTheRowsItShould(string criterion, string phrase, int[] expectedRows)
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                VariableArrayInstrument loaded = LoadSearchTable(host);
+                SearchCriterion search = criterion switch
+                {
+                    "FullText" => new SearchCriterionFullText(phrase, false),
+                    "VariableName" => new SearchCriterionVariableName(phrase, true),
+                    "Unconnected" => new SearchCriterionUnconnected(),
+                    "InvalidConnection" => new SearchCriterionInvalidConnection(),
+                    _ => new SearchCriterionUnresolvedMapping(),
+                };
+                Assert.Contains(search.GetType(), loaded.GetType().GetCustomAttributes(typeof(SupportedSearchCriteriaAttribute), true).Cast<SupportedSearchCriteriaAttribute>().Single().Criteria);
+
+                using (NavigatorView view = new NavigatorView())
+                {
+                    view.AddRoot(host.Window.GetNavigatorInfo(loaded));
+                    IList<INavigatorInfo> found = view.Search(search);
+
+                    Assert.Equal(expectedRows.Select(i => ((INavigatorInfoAccess)loaded.Rows[i]).NavigatorInfo), found);
+                }
+            }
+        }
+
+        [Fact]
+        public void UnconnectedSearchFindsAnInstrumentWithoutRows()
+        {
+            using (TestHost host = new TestHost())
+            using (NavigatorView view = ShowNavigator(host))
+            {
+                Assert.Same(host.Window.GetNavigatorInfo(host.Instrument), view.Search(new SearchCriterionUnconnected()).Single());
+
+                host.Instrument.Rows.Add();
+
+                Assert.IsType<RowNavigatorInfo>(view.Search(new SearchCriterionUnconnected()).Single());
+            }
+        }
+    }
+}
