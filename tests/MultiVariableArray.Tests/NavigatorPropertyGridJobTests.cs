@@ -11,6 +11,7 @@ using torneTec.Visualization.Instruments.MultiVariableArray.Navigator;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
 using torneTec.Visualization.Instruments.Navigator.Commands;
 using torneTec.Visualization.Navigator;
+using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.Searching;
 using Xunit;
 
@@ -218,6 +219,57 @@ namespace MultiVariableArray.Tests
                 host.Instrument.Rows.Add();
 
                 Assert.IsType<RowNavigatorInfo>(view.Search(new SearchCriterionUnconnected()).Single());
+            }
+        }
+
+        [Fact]
+        public void QuickAccessHeaderVisibleActsOnTheHeaderWhileCustomVisibilityIsOn()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                QuickAccessBase quickAccess = host.Window.CreateQuickAccess(host.Instrument).Single();
+                PropertyDescriptor headerVisible = TypeDescriptor.GetProperties(quickAccess)["HeaderVisible"];
+                DependencyInvokeBindingAttribute binding = headerVisible.Attributes.OfType<DependencyInvokeBindingAttribute>().Single();
+                List<string> changed = new List<string>();
+                quickAccess.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+
+                Assert.NotEqual("VARIABLEARRAY_DISPLAYNAME_HEADERVISIBLE", headerVisible.DisplayName);
+                Assert.NotEqual("VARIABLEARRAY_DESCRIPTION_HEADERVISIBLE", headerVisible.Description);
+                host.Instrument.HeaderSettings = HeaderSettings.UseGlobalSettings;
+                Assert.False(binding.IsEnabled(quickAccess));
+
+                host.Instrument.HeaderSettings = HeaderSettings.VisibleWithVariableSettings;
+                Assert.True(binding.IsEnabled(quickAccess));
+                headerVisible.SetValue(quickAccess, false);
+
+                Assert.False(host.Instrument.Header.Configuration.Visible);
+                Assert.Equal(HeaderSettings.Unvisible, host.Instrument.HeaderSettings);
+                Assert.Equal("HeaderVisible", changed.Last());
+            }
+        }
+
+        [Fact]
+        public void QuickAccessCellPropertiesFollowTheFocusedCell()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                QuickAccessBase quickAccess = host.Window.CreateQuickAccess(host.Instrument).Single();
+                PropertyDescriptor cellProperties = TypeDescriptor.GetProperties(quickAccess)["CellProperties"];
+                DependencyInvokeBindingAttribute binding = cellProperties.Attributes.OfType<DependencyInvokeBindingAttribute>().Single();
+                List<string> changed = new List<string>();
+                quickAccess.PropertyChanged += (s, e) => changed.Add(e.PropertyName);
+                GridCell valueCell = host.Row(1)[2];
+
+                valueCell.IsFocused = true;
+
+                Assert.Equal(new[] { "CellProperties" }, changed);
+                Assert.Same(valueCell, ((CellHolder)cellProperties.GetValue(quickAccess)).FocusedCell);
+                Assert.True(binding.IsEnabled(quickAccess));
+
+                host.Row(1)[0].IsFocused = true;
+
+                Assert.IsType<IndicatorCell>(((CellHolder)cellProperties.GetValue(quickAccess)).FocusedCell);
+                Assert.False(binding.IsEnabled(quickAccess));
             }
         }
     }

@@ -9,6 +9,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Windows.Forms;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Navigator;
+using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.UIAutomation;
 
 namespace torneTec.Visualization.Layouter
@@ -140,6 +141,18 @@ namespace torneTec.Visualization.Layouter
         public INavigatorInfo GetNavigatorInfo(ConnectableInstrument instrument)
         {
             return instrument?.NavigatorInfo;
+        }
+
+        /// <summary>
+        /// The quick-access objects that the property grid shows beside the instrument's own
+        /// properties: one of each QuickAccessBase type of the instrument's assembly, made for it.
+        /// </summary>
+        public IList<QuickAccessBase> CreateQuickAccess(ConnectableInstrument instrument)
+        {
+            return instrument.GetType().Assembly.GetTypes()
+                .Where(t => typeof(QuickAccessBase).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(new[] { typeof(InstrumentRoot) }) != null)
+                .Select(t => (QuickAccessBase)Activator.CreateInstance(t, instrument))
+                .ToList();
         }
 
         /// <summary>Asks the instrument for its UI Automation provider, as the layout's root asks.</summary>

@@ -1,6 +1,7 @@
 // Stand-in for the host framework: the attributes by which the host's property grid orders,
 // binds, edits and paints the properties of an object.
 using System;
+using System.Reflection;
 
 namespace torneTec.Visualization.PropertyGrid
 {
@@ -53,6 +54,13 @@ namespace torneTec.Visualization.PropertyGrid
         public string MemberName { get; }
 
         public bool EnabledValue { get; }
+
+        /// <summary>True while the component's named member equals EnabledValue, as the property grid asks it.</summary>
+        public bool IsEnabled(object component)
+        {
+            var member = component?.GetType().GetProperty(MemberName, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            return member != null && Equals(member.GetValue(component), EnabledValue);
+        }
     }
 
     /// <summary>The property is shown in the host's extended property grid.</summary>
