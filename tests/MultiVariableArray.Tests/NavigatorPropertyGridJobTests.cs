@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Drawing.Design;
 using System.Linq;
 using System.Windows.Forms;
 using torneTec.Common.VariableAccessLib;
@@ -12,6 +13,7 @@ using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
 using torneTec.Visualization.Instruments.Navigator.Commands;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.PropertyGrid;
+using torneTec.Visualization.PropertyGrid.Dialogs;
 using torneTec.Visualization.Searching;
 using Xunit;
 
@@ -270,6 +272,156 @@ namespace MultiVariableArray.Tests
 
                 Assert.IsType<IndicatorCell>(((CellHolder)cellProperties.GetValue(quickAccess)).FocusedCell);
                 Assert.False(binding.IsEnabled(quickAccess));
+            }
+        }
+
+        private static string[] GridPropertyNames(VariableArrayInstrument instrument)
+        {
+            TypeConverter converter = TypeDescriptor.GetConverter(instrument);
+            return converter.GetProperties(null, instrument, new Attribute[] { BrowsableAttribute.Yes }).Cast<PropertyDescriptor>().Select(p => p.Name).ToArray();
+        }
+
+        [Fact]
+        public void PropertyGridHidesEmptySelections()
+        {
+            string[] selections = { "SelectedCells", "SelectedColumn", "SelectedRows", "SelectedVariableManager" };
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                Assert.IsType<VariableArrayTypeConverter>(TypeDescriptor.GetConverter(host.Instrument));
+                host.Instrument.Rows.DeselectAllRows();
+                Assert.Empty(GridPropertyNames(host.Instrument).Intersect(selections));
+                Assert.Contains("Rows", GridPropertyNames(host.Instrument));
+
+                host.Row(1).Select();
+                host.Row(1)[2].IsFocused = true;
+                Assert.Equal(selections, GridPropertyNames(host.Instrument).Intersect(selections).OrderBy(n => n));
+
+                host.Row(1)[0].IsFocused = true;
+                Assert.DoesNotContain("SelectedCells", GridPropertyNames(host.Instrument));
+                Assert.Contains("SelectedColumn", GridPropertyNames(host.Instrument));
+            }
+        }
+
+        [Fact]
+        public void PropertyGridShowsTheResourceTexts()
+        {
+            using (TestHost host = new TestHost())
+            {
+                PropertyDescriptor rows = TypeDescriptor.GetProperties(host.Instrument)["Rows"];
+
+                Assert.Equal(torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.VARIABLEARRAY_DISPLAYNAME_ROWCOLLECTION, rows.DisplayName);
+                Assert.Equal(torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.VARIABLEARRAY_DESCRIPTION_ROWCOLLECTION, rows.Description);
+                Assert.Equal(torneTec.Visualization.Instruments.MultiVariableArray.Properties.Resources.CATEGORY_VARARRAY, rows.Category);
+                Assert.Equal(UITypeEditorEditStyle.Modal, ((UITypeEditor)rows.GetEditor(typeof(UITypeEditor))).GetEditStyle(null));
+            }
+        }
+
+        private static string[] RowPaths(VariableArrayInstrument instrument) => instrument.Rows.Cast<VariableRow>().Select(r => r.VariableManager.GetVariableInfo()?.Path).ToArray();
+
+        [Fact]
+        public void RowsDialogAddsDeletesAndMovesRows()
+        {
+            using (TestHost host = new TestHost("A", "B", "C"))
+            using (ConfigurationDialog dialog = new ConfigurationDialog { Items = new RowCollectionConfigurationDescriptor(host.Instrument.Rows) })
+            {
+                Assert.Equal(3, dialog.Items.Items.Count());
+
+                dialog.AddElement();
+                dialog.SelectElement(new RowConfigurationItem(host.Row(2)));
+                dialog.MoveElement(up: true);
+                Assert.Equal(new[] { "A", "C", "B", null }, RowPaths(host.Instrument));
+                Assert.Equal(host.Row(1), ((RowConfigurationItem)dialog.SelectedDescriptor.Instance).Row);
+
+                dialog.MoveElement(up: false);
+                dialog.SelectElement(new RowConfigurationItem(host.Row(0)));
+                VariableRow deleted = host.Row(0);
+                dialog.DeleteElement();
+
+                Assert.Equal(new[] { "B", "C", null }, RowPaths(host.Instrument));
+                Assert.False(deleted.VariableManager.IsConnected);
+                Assert.Equal(3, dialog.Items.Items.Count());
+            }
+        }
+
+        [Fact]
+        public void RowsDialogForSeveralInstrumentsListsTheRowsOfEach()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                VariableArrayInstrument second = new VariableArrayInstrument();
+                host.Window.AddInstrument(second, new System.Drawing.Rectangle(10, 320, 300, 60));
+                second.ConnectionObject.ConnectWithVariables(new IVaVariableInfo[] { host.Platform.AddVariable("B"), host.Platform.AddVariable("C") }.ToVariableInfos());
+
+                using (ConfigurationDialog dialog = new ConfigurationDialog { Items = new ConfigurationCollectionDescriptor(new[] { host.Instrument, second }.Select(i => new VariableArrayConfigurationDescriptor(i))) })
+                {
+                    Assert.Equal(new[] { host.Instrument.Name, second.Name }, dialog.Items.Items.Select(d => d.Text));
+                    Assert.Equal(2, dialog.Items.Items.Last().SubElements.Items.Count());
+
+                    dialog.SelectElement(new RowConfigurationItem((VariableRow)second.Rows[1]));
+                    dialog.DeleteElement();
+
+                    Assert.Equal(new[] { "B" }, RowPaths(second));
+                    Assert.Equal(new[] { "A" }, RowPaths(host.Instrument));
+                }
+            }
+        }
+
+        [Fact]
+        public void LedStatesEditorAddsDeletesAndMovesStatesBelowTheDefault()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                ((ValueColumn)host.Instrument.VariableRowArray.Columns[2]).ChangeCellType(ValueCellTypes.LED, false);
+                LedValueCell led = (LedValueCell)host.Row(0)[2];
+                PropertyDescriptor property = TypeDescriptor.GetProperties(led)["LedStates"];
+                CollectionEditor editor = Assert.IsType<CollectionEditor>(property.GetEditor(typeof(UITypeEditor)));
+
+                using (ConfigurationDialog dialog = editor.CreateDialog(property.GetValue(led), property.DisplayName))
+                {
+                    Assert.IsType<LedStatesConfigurationDescriptor>(dialog.Items);
+                    dialog.AddElement();
+                    dialog.AddElement();
+                    LedState first = led.LedStates[0];
+                    LedState second = led.LedStates[1];
+                    Assert.Equal(new object[] { led.DefaultState, first, second }, dialog.Items.Items.Select(d => d.Instance));
+
+                    dialog.SelectElement(second);
+                    dialog.MoveElement(up: true);
+                    Assert.Equal(new[] { second, first }, led.LedStates);
+
+                    dialog.MoveElement(up: true);
+                    Assert.Same(second, led.LedStates[0]);
+
+                    dialog.SelectElement(led.DefaultState);
+                    dialog.DeleteElement();
+                    dialog.SelectElement(first);
+                    dialog.DeleteElement();
+
+                    Assert.Equal(new[] { second }, led.LedStates);
+                    Assert.Equal(new object[] { led.DefaultState, second }, dialog.Items.Items.Select(d => d.Instance));
+                }
+            }
+        }
+
+        [Fact]
+        public void AssignPropertiesCopiesTheColumnWidths()
+        {
+            using (TestHost host = new TestHost("A"))
+            {
+                VariableArrayInstrument target = new VariableArrayInstrument();
+                host.Window.AddInstrument(target, new System.Drawing.Rectangle(10, 320, 300, 60));
+                host.Instrument.VariableRowArray.Columns[1].Width = 120;
+                host.Instrument.VariableRowArray.Columns[3].Width = 90;
+                host.Instrument.SeperatorColor = System.Drawing.Color.Red;
+                target.VariableRowArray.Columns.RemoveAt(3);
+                AssignPropertiesDescriptorAttribute attribute = (AssignPropertiesDescriptorAttribute)Attribute.GetCustomAttribute(target.GetType(), typeof(AssignPropertiesDescriptorAttribute));
+                ConnectableInstrumentAssignPropertiesDescriptor descriptor = (ConnectableInstrumentAssignPropertiesDescriptor)Activator.CreateInstance(attribute.DescriptorType);
+
+                descriptor.AssignProperty(new AssignPropertyInfo(host.Instrument, target));
+
+                Assert.Equal(host.Instrument.VariableRowArray.Columns.Cast<ColumnBase>().Take(3).Select(c => c.Width), target.VariableRowArray.Columns.Cast<ColumnBase>().Select(c => c.Width));
+                Assert.Equal(120, target.VariableRowArray.Columns[1].Width);
+                Assert.Equal(System.Drawing.Color.Red, target.SeperatorColor);
             }
         }
     }

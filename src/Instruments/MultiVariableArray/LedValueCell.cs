@@ -2,7 +2,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 {
   using System;
   using System.ComponentModel;
-  using System.ComponentModel.Design;
   using System.Drawing;
   using System.Drawing.Design;
   using System.Runtime.InteropServices;
