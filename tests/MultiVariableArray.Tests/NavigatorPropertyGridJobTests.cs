@@ -11,6 +11,7 @@ using torneTec.Visualization.Instruments.MultiVariableArray;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
 using torneTec.Visualization.Instruments.Navigator.Commands;
+using torneTec.Visualization.Instruments.VarArray.Navigator;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.PropertyGrid.Dialogs;
@@ -25,6 +26,7 @@ namespace MultiVariableArray.Tests
         private static NavigatorView ShowNavigator(TestHost host)
         {
             NavigatorView view = new NavigatorView();
+            view.CreateControl();
             view.AddRoot(host.Window.GetNavigatorInfo(host.Instrument));
             return view;
         }
@@ -422,6 +424,53 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(host.Instrument.VariableRowArray.Columns.Cast<ColumnBase>().Take(3).Select(c => c.Width), target.VariableRowArray.Columns.Cast<ColumnBase>().Select(c => c.Width));
                 Assert.Equal(120, target.VariableRowArray.Columns[1].Width);
                 Assert.Equal(System.Drawing.Color.Red, target.SeperatorColor);
+            }
+        }
+
+        [Fact]
+        public void NavigatorMarksTheRowWhoseVariableIsLostOnLoad()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                VariableArrayInstrument loaded = LoadSearchTable(host);
+
+                Assert.Equal(new[] { false, false, true, false, false }, loaded.Rows.Select(r => ((INavigatorInfoAccess)r).NavigatorInfo.IsAlert));
+            }
+        }
+
+        [Fact]
+        public void SelectingARowEntrySelectsTheRowAndItsInstrument()
+        {
+            using (TestHost host = new TestHost("A", "B", "C"))
+            using (NavigatorView view = ShowNavigator(host))
+            {
+                host.Instrument.Deselect();
+
+                view.SelectedNode = view.Nodes[0].Nodes[1];
+
+                Assert.True(host.Instrument.IsSelected(), "instrument");
+                Assert.Equal(new[] { host.Row(1) }, host.Instrument.SelectedRows);
+                Assert.True(Entry(host, 1).IsSelected, "entry");
+
+                Entry(host, 2).AddToSelection();
+
+                Assert.Equal(new[] { host.Row(1), host.Row(2) }, host.Instrument.SelectedRows);
+                Assert.NotNull(view.Nodes[0].Nodes[2].NodeFont);
+            }
+        }
+
+        [Fact]
+        public void SearchResultOnAnAdditionalWriteVariableSelectsItsRow()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            {
+                host.ConnectionObject.ConnectAsAdditionalWriteVariables(new IVaVariableInfo[] { host.Platform.AddVariable("A2") }.ToVariableInfos(), host.Row(0).VariableManager);
+                INavigatorInfo child = Entry(host, 0).Children.Single();
+
+                host.Instrument.HandleSearchResultCallback(((AdditionalWriteConnectionNavigatorInfo)child).Adapter.Guid);
+
+                Assert.Equal(new[] { host.Row(0) }, host.Instrument.SelectedRows);
+                Assert.True(host.Row(0).Header.IsFocused);
             }
         }
     }

@@ -191,6 +191,12 @@ namespace torneTec.Common.VariableAccessLib
                 {
                     this.ConnectMainVariable(manager.GetVariableAccessor(info, VaVariableAccessType.WriteValue));
                 }
+                else
+                {
+                    // The stored variable is not on the platform: the manager is now disabled.
+                    this.OnVariableChanged(EventArgs.Empty);
+                    this.stateChanged?.Invoke(this, EventArgs.Empty);
+                }
             }
         }
 
