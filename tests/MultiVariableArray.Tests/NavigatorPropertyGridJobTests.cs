@@ -473,5 +473,18 @@ namespace MultiVariableArray.Tests
                 Assert.True(host.Row(0).Header.IsFocused);
             }
         }
+
+        [Fact]
+        public void GenericDialogListsRowsInTheRowDescriptor()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            using (ConfigurationDialog dialog = new ConfigurationDialog { Items = new ConfigurationCollectionDescriptor(host.Instrument.Rows) })
+            {
+                dialog.SelectElement(host.Row(1));
+
+                Assert.Equal(host.Instrument.Rows.Select(r => r.ToString()), dialog.Items.Items.Select(d => d.Text));
+                Assert.Same(host.Row(1), dialog.SelectedDescriptor.Instance);
+            }
+        }
     }
 }

@@ -35,8 +35,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
 
         private Row Instance {
             get {
-                // The base instance must be a RowConfigurationItem, or this cast throws.
-                return ((RowConfigurationItem)base.Instance).Row;
+                // The instance is the row itself (Row names this descriptor) or a RowConfigurationItem
+                // (the rows dialog).
+                return base.Instance as Row ?? ((RowConfigurationItem)base.Instance).Row;
             }
         }
     }

@@ -69,7 +69,18 @@ namespace torneTec.Visualization.PropertyGrid
         /// <summary>What the dialog's add action adds (set by SetAddItemInfo), or null.</summary>
         public ConfigurationCollectionAddElementInfo AddItemInfo { get; private set; }
 
-        public virtual IEnumerable<ConfigurationDescriptor> Items => (Instance as IEnumerable)?.OfType<ConfigurationDescriptor>() ?? Enumerable.Empty<ConfigurationDescriptor>();
+        /// <summary>The collection's items: descriptors as they are, other items in the descriptor their type names.</summary>
+        public virtual IEnumerable<ConfigurationDescriptor> Items => (Instance as IEnumerable)?.Cast<object>().Select(ToDescriptor).Where(d => d != null) ?? Enumerable.Empty<ConfigurationDescriptor>();
+
+        private static ConfigurationDescriptor ToDescriptor(object item)
+        {
+            if (item is ConfigurationDescriptor descriptor)
+            {
+                return descriptor;
+            }
+            var attribute = item?.GetType().GetCustomAttributes(typeof(ConfigurationDescriptorAttribute), true).OfType<ConfigurationDescriptorAttribute>().FirstOrDefault();
+            return attribute == null ? null : (ConfigurationDescriptor)System.Activator.CreateInstance(attribute.DescriptorType, item);
+        }
 
         protected void SetAddItemInfo(string text)
         {
