@@ -270,6 +270,15 @@ namespace MultiVariableArray.Tests
                 Assert.Same(valueCell, ((CellHolder)cellProperties.GetValue(quickAccess)).FocusedCell);
                 Assert.True(binding.IsEnabled(quickAccess));
 
+                CellHolder holder = (CellHolder)cellProperties.GetValue(quickAccess);
+                int holderChanges = 0;
+                holder.ObjectChanged += (s, e) => holderChanges++;
+                ((ValueColumn)host.Instrument.VariableRowArray.Columns[2]).ChangeCellType(ValueCellTypes.LED, false);
+
+                Assert.IsType<LedValueCell>(holder.FocusedCell);
+                Assert.Same(host.Row(1)[2], holder.FocusedCell);
+                Assert.NotEqual(0, holderChanges);
+
                 host.Row(1)[0].IsFocused = true;
 
                 Assert.IsType<IndicatorCell>(((CellHolder)cellProperties.GetValue(quickAccess)).FocusedCell);
@@ -484,6 +493,44 @@ namespace MultiVariableArray.Tests
 
                 Assert.Equal(host.Instrument.Rows.Select(r => r.ToString()), dialog.Items.Items.Select(d => d.Text));
                 Assert.Same(host.Row(1), dialog.SelectedDescriptor.Instance);
+            }
+        }
+
+        [Fact]
+        public void SelectingTheInstrumentEntryReturnsToTheFocusedRowEntry()
+        {
+            using (TestHost host = new TestHost("A", "B", "C"))
+            using (NavigatorView view = ShowNavigator(host))
+            {
+                host.Row(2)[2].IsFocused = true;
+
+                view.SelectedNode = view.Nodes[0];
+
+                Assert.True(host.Instrument.IsSelected());
+                Assert.Same(view.Nodes[0].Nodes[2], view.SelectedNode);
+            }
+        }
+
+        [Fact]
+        public void NavigatorClipboardCommandsMoveTheVariableBetweenRows()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed"))
+            {
+                host.Platform.Write("Model/Engine/Speed", 12.5);
+                host.Instrument.Rows.Add();
+                RowNavigatorInfo source = Entry(host, 0);
+
+                source.Commands.OfType<CopyValueCommand>().Single().Execute();
+                Assert.Equal(host.Row(0).VariableManager.DisplayString, Clipboard.GetText());
+
+                source.Commands.OfType<VariableCutCommand>().Single().Execute();
+                Assert.False(host.Row(0).VariableManager.IsConnected);
+
+                VariablePasteCommand paste = Entry(host, 1).Commands.OfType<VariablePasteCommand>().Single();
+                Assert.True(paste.IsEnabled);
+                paste.Execute();
+
+                Assert.Equal("Model/Engine/Speed", host.Row(1).VariableManager.GetVariableInfo().Path);
             }
         }
     }
