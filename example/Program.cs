@@ -37,7 +37,20 @@ internal static class Program
             VariableArrayInstrument instrument = new VariableArrayInstrument();
             window.AddInstrument(instrument, new Rectangle(10, 10, 600, 280));
             instrument.ConnectionObject.ConnectWithVariables(new IVaVariableInfo[] { speed, enabled, flags, label, gear }.ToVariableInfos());
-            Application.Run(window);
+
+            // The host's navigator and properties windows beside the layout.
+            using (NavigatorWindow navigator = new NavigatorWindow(window))
+            using (PropertiesWindow properties = new PropertiesWindow(window))
+            {
+                window.Shown += (sender, e) =>
+                {
+                    navigator.Location = new Point(window.Right, window.Top);
+                    navigator.Show(window);
+                    properties.Location = new Point(navigator.Right, window.Top);
+                    properties.Show(window);
+                };
+                Application.Run(window);
+            }
         }
     }
 }

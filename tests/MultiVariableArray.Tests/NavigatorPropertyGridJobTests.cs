@@ -333,6 +333,7 @@ namespace MultiVariableArray.Tests
         public void RowsDialogAddsDeletesAndMovesRows()
         {
             using (TestHost host = new TestHost("A", "B", "C"))
+            using (NavigatorView view = ShowNavigator(host))
             using (ConfigurationDialog dialog = new ConfigurationDialog { Items = new RowCollectionConfigurationDescriptor(host.Instrument.Rows) })
             {
                 Assert.Equal(3, dialog.Items.Items.Count());
@@ -342,6 +343,12 @@ namespace MultiVariableArray.Tests
                 dialog.MoveElement(up: true);
                 Assert.Equal(new[] { "A", "C", "B", null }, RowPaths(host.Instrument));
                 Assert.Equal(host.Row(1), ((RowConfigurationItem)dialog.SelectedDescriptor.Instance).Row);
+                Assert.Same(Entry(host, 1), view.Nodes[0].Nodes[1].Tag);
+
+                dialog.SelectElement(new RowConfigurationItem(host.Row(0)));
+                dialog.MoveElement(up: true);
+                Assert.Equal(new[] { "A", "C", "B", null }, RowPaths(host.Instrument));
+                dialog.SelectElement(new RowConfigurationItem(host.Row(1)));
 
                 dialog.MoveElement(up: false);
                 dialog.SelectElement(new RowConfigurationItem(host.Row(0)));

@@ -14,6 +14,7 @@ namespace torneTec.Visualization.PropertyGrid
         }
 
         /// <summary>The instrument whose quick-access properties this object shows.</summary>
+        [Browsable(false)]
         public InstrumentRoot Instrument { get; private set; }
 
         public event PropertyChangedEventHandler PropertyChanged;
