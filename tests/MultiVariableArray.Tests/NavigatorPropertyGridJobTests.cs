@@ -479,9 +479,11 @@ namespace MultiVariableArray.Tests
         public void SearchResultOnAnAdditionalWriteVariableSelectsItsRow()
         {
             using (TestHost host = new TestHost("A", "B"))
+            using (NavigatorView view = ShowNavigator(host))
             {
                 host.ConnectionObject.ConnectAsAdditionalWriteVariables(new IVaVariableInfo[] { host.Platform.AddVariable("A2") }.ToVariableInfos(), host.Row(0).VariableManager);
                 INavigatorInfo child = Entry(host, 0).Children.Single();
+                Assert.Same(child, view.Nodes[0].Nodes[0].Nodes.Cast<TreeNode>().Single().Tag);
 
                 host.Instrument.HandleSearchResultCallback(((AdditionalWriteConnectionNavigatorInfo)child).Adapter.Guid);
 

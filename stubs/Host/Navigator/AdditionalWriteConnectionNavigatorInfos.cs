@@ -17,6 +17,11 @@ namespace torneTec.Visualization.Instruments.VarArray.Navigator
         public AdditionalWriteConnectionNavigatorInfos(IEnumerable additionalWriteConnections)
         {
             connections = additionalWriteConnections;
+            if (additionalWriteConnections is AdditionalWriteConnections list)
+            {
+                // The view shows the list again when a connection is added or removed.
+                list.Changed += (s, e) => NavigatorInfosCallback?.OnCollectionChanged();
+            }
         }
 
         public bool Expanded { get; set; }
