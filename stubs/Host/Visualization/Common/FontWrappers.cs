@@ -21,6 +21,16 @@ namespace torneTec.Visualization.Common
         {
             this.Instrument = instrument;
             this.font = font;
+
+            if (instrument is not null)
+            {
+                instrument.PropertyChanged += this.Instrument_PropertyChanged;
+            }
+
+            if (instrument is InstrumentCore core)
+            {
+                core.GlobalProperties.GlobalFontsChanged += this.GlobalProperties_GlobalFontsChanged;
+            }
         }
 
         public event EventHandler FontChanged;
@@ -41,6 +51,24 @@ namespace torneTec.Visualization.Common
                     this.font = value;
                     this.FontChanged?.Invoke(this, EventArgs.Empty);
                 }
+            }
+        }
+
+        /// <summary>While the instrument uses the layout's fonts, a change of them changes the font in use.</summary>
+        private void GlobalProperties_GlobalFontsChanged(object sender, EventArgs e)
+        {
+            if (this.Instrument is InstrumentCore core && !core.UseCustomFonts)
+            {
+                this.FontChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        /// <summary>Switching between the global and the instrument's own fonts changes the font in use.</summary>
+        private void Instrument_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName == "UseCustomFonts")
+            {
+                this.FontChanged?.Invoke(this, EventArgs.Empty);
             }
         }
     }
