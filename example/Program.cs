@@ -47,7 +47,19 @@ internal static class Program
                 window.LoadInstrument(saved);
             }
 
-            Application.Run(window);
+            // The host's navigator and properties windows beside the layout.
+            using (NavigatorWindow navigator = new NavigatorWindow(window))
+            using (PropertiesWindow properties = new PropertiesWindow(window))
+            {
+                window.Shown += (sender, e) =>
+                {
+                    navigator.Location = new Point(window.Right, window.Top);
+                    navigator.Show(window);
+                    properties.Location = new Point(navigator.Right, window.Top);
+                    properties.Show(window);
+                };
+                Application.Run(window);
+            }
         }
     }
 }
