@@ -14,6 +14,7 @@ using torneTec.Common.Keyboard;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.MFCDeserialization;
 using torneTec.Visualization.Navigator;
+using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.UIAutomation;
 
 namespace torneTec.Visualization.Layouter
@@ -147,6 +148,18 @@ namespace torneTec.Visualization.Layouter
             return instrument?.NavigatorInfo;
         }
 
+        /// <summary>
+        /// The quick-access objects that the property grid shows beside the instrument's own
+        /// properties: one of each QuickAccessBase type of the instrument's assembly, made for it.
+        /// </summary>
+        public IList<QuickAccessBase> CreateQuickAccess(ConnectableInstrument instrument)
+        {
+            return instrument.GetType().Assembly.GetTypes()
+                .Where(t => typeof(QuickAccessBase).IsAssignableFrom(t) && !t.IsAbstract && t.GetConstructor(new[] { typeof(InstrumentRoot) }) != null)
+                .Select(t => (QuickAccessBase)Activator.CreateInstance(t, instrument))
+                .ToList();
+        }
+
         /// <summary>Asks the instrument for its UI Automation provider, as the layout's root asks.</summary>
         public InstrumentCoreProvider GetUIAutomationProvider(ConnectableInstrument instrument)
         {
@@ -201,9 +214,12 @@ namespace torneTec.Visualization.Layouter
         /// </summary>
         public ConnectableInstrument LoadInstrument(byte[] data)
         {
+            // The connections are loaded before the deserialized instrument is used.
             ConnectableInstrument instrument = Deserialize(data);
-            this.AddInstrument(instrument, instrument.ClientPosition);
+            instrument.AttachContainer(this);
             instrument.ConnectionObject?.LoadConnections();
+            instrument.ConnectionStateBorder.UpdateVisibility();
+            this.AddInstrument(instrument, instrument.ClientPosition);
             return instrument;
         }
 
