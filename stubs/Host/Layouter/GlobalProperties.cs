@@ -96,7 +96,6 @@ namespace torneTec.Visualization.Layouter
         /// <summary>The layout's text or numeric output font changed.</summary>
         public event EventHandler GlobalFontsChanged;
 
-        public LayoutGlobalSettings Settings => this.settings;
 
         public Font TextFont => this.settings.TextFont;
 

@@ -25,9 +25,6 @@ namespace torneTec.Visualization.Navigator
             return node;
         }
 
-        /// <summary>The entry of the selected node, or null.</summary>
-        public INavigatorInfo SelectedInfo => SelectedNode?.Tag as INavigatorInfo;
-
         /// <summary>All shown entries that match the criterion, in tree order.</summary>
         public IList<INavigatorInfo> Search(SearchCriterion criterion)
         {

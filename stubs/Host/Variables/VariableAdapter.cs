@@ -87,17 +87,6 @@ namespace torneTec.Common.VariableAccessLib
             this.path = null;
         }
 
-        /// <summary>Connects again, after loading, to the variable of the stored path.</summary>
-        public void Resolve(IVaVariableAccessManager manager, VaVariableAccessType accessType)
-        {
-            string storedPath = this.path;
-            var info = storedPath == null ? null : manager?.GetVariableInfo(storedPath);
-            if (info != null)
-            {
-                this.Connect(manager.GetVariableAccessor(info, accessType));
-            }
-        }
-
         public object Read() => this.accessor?.Read();
 
         public void Write(object value) => this.accessor?.Write(value);
