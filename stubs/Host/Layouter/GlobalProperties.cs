@@ -96,7 +96,6 @@ namespace torneTec.Visualization.Layouter
         /// <summary>The layout's text or numeric output font changed.</summary>
         public event EventHandler GlobalFontsChanged;
 
-
         public Font TextFont => this.settings.TextFont;
 
         public Font NumericOutputFont => this.settings.NumericOutputFont;
