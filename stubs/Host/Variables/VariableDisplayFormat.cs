@@ -9,6 +9,7 @@ namespace torneTec.Common.VariableAccessLib
     public class VariableDisplayFormat : IDisplayFormatEvents
     {
         private string format;
+        private DisplayFormatMode mode;
         [NonSerialized]
         private DisplayFormatChangedEventHandler displayFormatChanged;
 
@@ -31,7 +32,18 @@ namespace torneTec.Common.VariableAccessLib
             }
         }
 
-        public DisplayFormatMode Mode { get; set; }
+        public DisplayFormatMode Mode
+        {
+            get => this.mode;
+            set
+            {
+                if (this.mode != value)
+                {
+                    this.mode = value;
+                    this.displayFormatChanged?.Invoke(this.mode);
+                }
+            }
+        }
 
         public event DisplayFormatChangedEventHandler DisplayFormatChanged
         {
@@ -41,7 +53,15 @@ namespace torneTec.Common.VariableAccessLib
 
         public string GetFormattedValue(double value)
         {
-            return value.ToString(string.IsNullOrEmpty(this.format) ? "G" : this.format, CultureInfo.CurrentCulture);
+            switch (this.mode)
+            {
+                case DisplayFormatMode.Hexadecimal:
+                    return "0x" + ((long)value).ToString("X", CultureInfo.InvariantCulture);
+                case DisplayFormatMode.Binary:
+                    return Convert.ToString((long)value, 2);
+                default:
+                    return value.ToString(string.IsNullOrEmpty(this.format) ? "G" : this.format, CultureInfo.CurrentCulture);
+            }
         }
     }
 }

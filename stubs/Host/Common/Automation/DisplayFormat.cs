@@ -1,9 +1,12 @@
 // Stand-in for the host framework: display format change notification.
 namespace torneTec.Common.Automation
 {
-    /// <summary>The display format of a value (the project names the type only).</summary>
+    /// <summary>The number base in which a value is displayed.</summary>
     public enum DisplayFormatMode
     {
+        Decimal,
+        Hexadecimal,
+        Binary,
     }
 
     public delegate void DisplayFormatChangedEventHandler(DisplayFormatMode newMode);
