@@ -47,9 +47,10 @@ internal static class Program
                 window.LoadInstrument(saved);
             }
 
-            // The host's navigator and properties windows beside the layout.
+            // The host's navigator, properties and variable browser windows beside the layout.
             using (NavigatorWindow navigator = new NavigatorWindow(window))
             using (PropertiesWindow properties = new PropertiesWindow(window))
+            using (VariableBrowserWindow variables = new VariableBrowserWindow(window))
             {
                 window.Shown += (sender, e) =>
                 {
@@ -57,6 +58,8 @@ internal static class Program
                     navigator.Show(window);
                     properties.Location = new Point(navigator.Right, window.Top);
                     properties.Show(window);
+                    variables.Location = new Point(window.Left, window.Bottom);
+                    variables.Show(window);
                 };
                 Application.Run(window);
             }

@@ -9,6 +9,7 @@ using torneTec.Visualization.Automation.Internal;
 using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Instruments.Messages;
 using torneTec.Visualization.Instruments.MultiVariableArray;
+using torneTec.Visualization.Layouter;
 using torneTec.Visualization.Navigator;
 using Xunit;
 
@@ -280,6 +281,19 @@ namespace MultiVariableArray.Tests
 
                 Assert.Equal(new[] { "A/R0", "A/R2" }, Paths(host));
                 Assert.Equal(new[] { "A/R1" }, target.Rows.Cast<VariableRow>().Select(Path));
+            }
+        }
+
+        [Fact]
+        public void RowDragStartsOnTheRowHeaderNotOnACell()
+        {
+            // The host starts a drag only where the press hits a variable label.
+            using (TestHost host = new TestHost("A/R0"))
+            {
+                Point cell = RowPoint(host, 0, true) + new Size(60, host.Instrument.Rows[0].Height / 2 - 2);
+
+                Assert.Equal(InstrRegionType.VariableLabel, host.Instrument.QueryHitPointEx(new Point(host.Instrument.VariableRowArray.Left + 8, cell.Y)));
+                Assert.Equal(InstrRegionType.Content, host.Instrument.QueryHitPointEx(cell));
             }
         }
 

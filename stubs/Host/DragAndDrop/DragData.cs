@@ -31,17 +31,20 @@ namespace torneTec.Visualization.DragAndDrop
             }
         }
 
-        /// <summary>Builds the drag data of a provider: one merger per supported format.</summary>
-        public static ClipboardDataContainer FromProvider(IDragDataProvider provider)
+        /// <summary>Builds the drag data of providers: one merger per provider and supported format.</summary>
+        public static ClipboardDataContainer FromProvider(params IDragDataProvider[] providers)
         {
             var container = new ClipboardDataContainer();
-            foreach (string format in provider?.GetSupportedDragFormats() ?? new string[0])
+            foreach (IDragDataProvider provider in providers ?? new IDragDataProvider[0])
             {
-                var merger = provider.CreateDragDataMerger(format);
-                if (merger != null)
+                foreach (string format in provider?.GetSupportedDragFormats() ?? new string[0])
                 {
-                    provider.InsertDragData(merger);
-                    (merger as DragDataMerger)?.MergeIntoDataObject(container);
+                    var merger = provider.CreateDragDataMerger(format);
+                    if (merger != null)
+                    {
+                        provider.InsertDragData(merger);
+                        (merger as DragDataMerger)?.MergeIntoDataObject(container);
+                    }
                 }
             }
 

@@ -11,6 +11,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Windows.Forms;
 using torneTec.Common.Keyboard;
+using torneTec.Visualization.DragAndDrop;
 using torneTec.Visualization.Instruments;
 using torneTec.Visualization.Instruments.MFCDeserialization;
 using torneTec.Visualization.Navigator;
@@ -28,6 +29,8 @@ namespace torneTec.Visualization.Layouter
         private const int WindowMessageChar = 0x0102;
         private const int WindowMessageSysKeyDown = 0x0104;
         private const int WindowMessageMouseWheel = 0x020A;
+        private const int WindowMessageMouseMove = 0x0200;
+        private const int WindowMessageLButtonDown = 0x0201;
 
         /// <summary>The instruments, bottom first (the last one is painted on top).</summary>
         private readonly List<ConnectableInstrument> instruments = new List<ConnectableInstrument>();
@@ -36,6 +39,7 @@ namespace torneTec.Visualization.Layouter
         private ConnectableInstrument hoverInstrument;
         private ConnectableInstrument dragInstrument;
         private bool forwardingMessage;
+        private Point? dragStart;
 
         public LayoutWindow()
             : this("Layout1")
@@ -271,6 +275,11 @@ namespace torneTec.Visualization.Layouter
         /// </summary>
         public bool PreFilterMessage(ref Message m)
         {
+            if (m.Msg == WindowMessageLButtonDown || m.Msg == WindowMessageMouseMove)
+            {
+                return this.DetectDrag(m);
+            }
+
             if (m.Msg != WindowMessageKeyDown && m.Msg != WindowMessageKeyUp && m.Msg != WindowMessageChar && m.Msg != WindowMessageSysKeyDown)
             {
                 return false;
@@ -600,12 +609,13 @@ namespace torneTec.Visualization.Layouter
         {
             base.OnDragOver(e);
             ConnectableInstrument instrument = this.InstrumentAt(this.PointToClient(new Point(e.X, e.Y)));
+            DragEventArgs args = WithKeyState(e);
 
             if (instrument != this.dragInstrument)
             {
                 this.dragInstrument?.ConnectionObject?.DragLeave(EventArgs.Empty);
                 this.dragInstrument = instrument;
-                this.dragInstrument?.ConnectionObject?.DragEnter(e);
+                this.dragInstrument?.ConnectionObject?.DragEnter(args);
             }
 
             if (instrument?.ConnectionObject is null)
@@ -614,7 +624,26 @@ namespace torneTec.Visualization.Layouter
                 return;
             }
 
-            instrument.ConnectionObject.DragOver(e);
+            instrument.ConnectionObject.DragOver(args);
+            e.Effect = args.Effect;
+        }
+
+        /// <summary>
+        /// The drag's key state as the host's drop target gets it (buttons 1/2/16, Shift 4, Ctrl 8,
+        /// Alt 32); read from the mouse and keys now where the toolkit's drag gives none (Mono's X11 drag).
+        /// </summary>
+        private static DragEventArgs WithKeyState(DragEventArgs e)
+        {
+            if (e.KeyState != 0)
+            {
+                return e;
+            }
+
+            MouseButtons buttons = Control.MouseButtons;
+            Keys keys = Control.ModifierKeys;
+            int keyState = ((buttons & MouseButtons.Left) != 0 ? 1 : 0) | ((buttons & MouseButtons.Right) != 0 ? 2 : 0) | ((buttons & MouseButtons.Middle) != 0 ? 16 : 0)
+                | ((keys & Keys.Shift) != 0 ? 4 : 0) | ((keys & Keys.Control) != 0 ? 8 : 0) | ((keys & Keys.Alt) != 0 ? 32 : 0);
+            return new DragEventArgs(e.Data, keyState, e.X, e.Y, e.AllowedEffect, e.Effect);
         }
 
         protected override void OnDragLeave(EventArgs e)
@@ -639,6 +668,44 @@ namespace torneTec.Visualization.Layouter
 
             instrument.ConnectionObject.DragDrop(e);
             this.Invalidate(instrument.Bounds);
+        }
+
+        /// <summary>
+        /// The host's drag detection on instrument windows: a left press on a variable label, then a move
+        /// beyond the system drag size, drags what the instrument's providers give for the press point;
+        /// then the sources are told the drop effect. Returns true when the move started a drag.
+        /// </summary>
+        private bool DetectDrag(Message m)
+        {
+            ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(m.HWnd));
+            Control window = Control.FromHandle(m.HWnd);
+
+            if (instrument is null || window is null || (m.Msg == WindowMessageMouseMove && (m.WParam.ToInt64() & 1) == 0))
+            {
+                this.dragStart = null;
+                return false;
+            }
+
+            Point point = this.PointToClient(window.PointToScreen(new Point(InstrumentManager.ReadLowWord(m.LParam), InstrumentManager.ReadHighWord(m.LParam))));
+
+            if (m.Msg == WindowMessageLButtonDown)
+            {
+                this.dragStart = instrument.QueryHitPointEx(point) == InstrRegionType.VariableLabel ? point : (Point?)null;
+                return false;
+            }
+
+            Size size = SystemInformation.DragSize;
+            if (this.dragStart is null || new Rectangle(this.dragStart.Value.X - size.Width / 2, this.dragStart.Value.Y - size.Height / 2, size.Width, size.Height).Contains(point))
+            {
+                return false;
+            }
+
+            Point start = this.dragStart.Value;
+            this.dragStart = null;
+            instrument.QueryHitPointEx(start);
+            ClipboardDataContainer data = ClipboardDataContainer.FromProvider(instrument.GetContextRelatedDragDataProvider(start));
+            data.NotifyDropEffect(window.DoDragDrop(data, DragDropEffects.Copy | DragDropEffects.Move | DragDropEffects.Link));
+            return true;
         }
 
         private void ForwardWindowMessage(ConnectableInstrument instrument, Message message)
