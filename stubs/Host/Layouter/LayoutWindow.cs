@@ -339,7 +339,7 @@ namespace torneTec.Visualization.Layouter
             ["VariableArray_Selection:" + (Keys.Down | Keys.Control | Keys.Shift)] = "Visualization.VariableArray.SortByCurColDown",
             ["VariableArray_Selection:" + (Keys.R | Keys.Control)] = "Visualization.VariableArray.IndicatorReset",
             ["VariableArray_Selection:" + Keys.Add] = "Visualization.Instruments.IncrementSmall",
-            ["VariableArray_Selection:" + Keys.Subtract] = "Visualization.Instruments.DecrementSmall",
+            ["VariableArray_Selection:" + (Keys.Subtract | Keys.Alt)] = "Visualization.Instruments.DecrementSmall",
             ["VariableArray_Selection:" + (Keys.Add | Keys.Control)] = "Visualization.Instruments.IncrementBig",
             ["VariableArray_Selection:" + (Keys.Subtract | Keys.Control)] = "Visualization.Instruments.DecrementBig",
             ["VariableArray_Misc:" + (Keys.L | Keys.Control)] = "Visualization.VariableArray.ConfigureColumns",
