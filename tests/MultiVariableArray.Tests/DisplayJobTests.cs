@@ -129,6 +129,29 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void Job2_CellsOfARowWhoseVariableIsUnavailableAreCrossed()
+        {
+            using (TestHost host = new TestHost("Model/Engine/Speed", "Model/Engine/Torque"))
+            {
+                byte[] saved = host.Window.SaveInstrument(host.Instrument);
+                host.Instrument.Delete();
+                host.Platform.Remove("Model/Engine/Torque");
+                MultiVarArray grid = ((VariableArrayInstrument)host.Window.LoadInstrument(saved)).VariableRowArray;
+                Color crossColor = grid.ColorProvider.DisabledLeftUpUnSelected;
+
+                using (Bitmap bitmap = RenderGrid(grid))
+                {
+                    foreach (int row in new[] { 0, 1 })
+                    {
+                        GridCell cell = grid.Rows[row].Cells[2];
+                        Point mid = new Point(cell.Left + ((cell.Width - 1) / 2), cell.Top + ((cell.Height - 1) / 2));
+                        Assert.Equal(row == 1, Enumerable.Range(-1, 3).Any(dy => Same(crossColor, bitmap.GetPixel(mid.X, mid.Y + dy))));
+                    }
+                }
+            }
+        }
+
+        [Fact]
         public void Job2_InstrumentPaintsItsHeaderAboveTheGrid()
         {
             using (TestHost host = new TestHost("Model/Engine/Speed"))

@@ -76,9 +76,9 @@ public abstract class GridCell : CellBase
     public override void Draw(PaintEventArgs e)
     {
         var state = VisualizationState;
-        // Rows that are not partitioned, and a disabled array, are both drawn with a cross over
-        // the cell.
-        if ((state == VisualizationState.NotPartitioned) || (VariableArray.Enabled == false))
+        // Rows whose variable is unavailable, and a disabled array, are both drawn with a cross
+        // over the cell.
+        if ((state == VisualizationState.UnAvailable) || (VariableArray.Enabled == false))
         {
             DrawDisabled(e);
         }

@@ -7,11 +7,8 @@ namespace torneTec.Visualization.Common
         Normal,
         Disabled,
         Invalid,
-        NotPartitioned,
         ReadOnly,
-        Ready,
         Running,
-        Runtime,
         UnAvailable,
     }
 
