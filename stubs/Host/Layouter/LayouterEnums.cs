@@ -27,6 +27,5 @@ namespace torneTec.Visualization.Layouter
         Widget,
         Splitter,
         SplitterY,
-        XGrid,
     }
 }
