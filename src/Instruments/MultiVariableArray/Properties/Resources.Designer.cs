@@ -609,12 +609,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Properties {
             }
         }
         
-        internal static string VARIABLEARRAY_DESCRIPTION_HEADERVISIBLE {
-            get {
-                return ResourceManager.GetString("VARIABLEARRAY_DESCRIPTION_HEADERVISIBLE", resourceCulture);
-            }
-        }
-        
         internal static string VARIABLEARRAY_DESCRIPTION_INCREMENTS {
             get {
                 return ResourceManager.GetString("VARIABLEARRAY_DESCRIPTION_INCREMENTS", resourceCulture);
@@ -996,12 +990,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Properties {
         internal static string VARIABLEARRAY_DISPLAYNAME_HeaderSettings {
             get {
                 return ResourceManager.GetString("VARIABLEARRAY_DISPLAYNAME_HeaderSettings", resourceCulture);
-            }
-        }
-        
-        internal static string VARIABLEARRAY_DISPLAYNAME_HEADERVISIBLE {
-            get {
-                return ResourceManager.GetString("VARIABLEARRAY_DISPLAYNAME_HEADERVISIBLE", resourceCulture);
             }
         }
         
