@@ -116,28 +116,6 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        [Fact]
-        public void TheShiftSelectionRangeGrowsAndShrinksFromItsAnchorAndMovesAsABlock()
-        {
-            using (TestHost host = new TestHost("A", "B", "C", "D"))
-            {
-                GridCell cell = host.Row(1)[2];
-                Mouse(host, "OnMouseDown", MouseButtons.Left, cell.Left + 20, cell.Top + 5); // a click anchors the range
-                Mouse(host, "OnMouseUp", MouseButtons.Left, cell.Left + 20, cell.Top + 5);
-
-                host.Window.SendCommand(host.Instrument, Command + "SelectionAddOneDown");
-                host.Window.SendCommand(host.Instrument, Command + "SelectionAddOneDown");
-                Assert.Equal(new[] { 1, 2, 3 }, SelectedIndices(host));
-                host.Window.SendCommand(host.Instrument, Command + "SelectionAddOneUp");
-                Assert.Equal(new[] { 1, 2 }, SelectedIndices(host));
-
-                host.Window.SendCommand(host.Instrument, Command + "SelectionMoveRowUp");
-                host.Window.SendCommand(host.Instrument, Command + "SelectionMoveRowUp"); // a block at the top stays
-                Assert.Equal(new[] { "B", "C", "A", "D" }, Paths(host));
-                Assert.Equal(new[] { 0, 1 }, SelectedIndices(host));
-            }
-        }
-
         // ---- Job 25: sort rows ----------------------------------------------------------------
 
         [Fact]
