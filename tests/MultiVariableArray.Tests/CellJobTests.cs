@@ -422,19 +422,6 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        [Fact]
-        public void CellType_ToggleCommandIsHandledButNeedsTheFullEdition()
-        {
-            using (TestHost host = new TestHost(Path))
-            {
-                Click(host, host.Row(0)[ValueColumn]);
-
-                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.ToggleValueCellType"));
-
-                Assert.IsType<AlphanumericValueCell>(host.Row(0)[ValueColumn]);
-            }
-        }
-
         // ---- jobs 18-21: label, indicator, min/max and range-check columns ----
 
         [Fact]

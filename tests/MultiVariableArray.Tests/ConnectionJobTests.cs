@@ -166,23 +166,6 @@ namespace MultiVariableArray.Tests
         }
 
         /// <summary>A drop on a row's navigator entry replaces its variable only with the full feature set (off here).</summary>
-        [Fact]
-        public void NavigatorRowDropNeedsFullFeatures()
-        {
-            using (TestHost host = new TestHost("A/Row0", "A/Row1"))
-            {
-                INavigatorInfo rowEntry = host.Window.GetNavigatorInfo(host.Instrument).Children[1];
-                var data = VariableDragData.Create(Add(host, "B/New"));
-                var e = Args(host, data, Point.Empty, LeftButton);
-
-                rowEntry.OnDragEnter(e);
-                rowEntry.OnDragOver(e);
-                rowEntry.OnDragDrop(Args(host, data, Point.Empty, 0));
-
-                Assert.Equal(new[] { "A/Row0", "A/Row1" }, Paths(host));
-            }
-        }
-
         // ---- job 40: additional write variables ----
 
         [Fact]

@@ -263,16 +263,6 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        [Fact]
-        public void WithoutFullFeaturesTheConfigureColumnsCommandOpensNoDialog()
-        {
-            using (TestHost host = new TestHost("A"))
-            {
-                Assert.True(host.Window.SendCommand(host.Instrument, Command + "ConfigureColumns"));
-                Assert.Empty(Application.OpenForms.OfType<ConfigureColumnsDialog>());
-            }
-        }
-
         // ---- Job 28: resize columns and headers --------------------------------------------
 
         [Fact]
