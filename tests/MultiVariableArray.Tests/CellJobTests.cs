@@ -99,6 +99,16 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        [Fact]
+        public void AlphanumericAndDisplayCellsAreConfiguredUnderTheirOwnNames()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                Assert.Equal("Alphanumeric input", ((IConfigurable)host.Row(0)[ValueColumn]).GetDisplayName());
+                Assert.Equal("Display", ((IConfigurable)ChangeType(host, VariableArrayValueCellTypeConstants.vavcDisplay)).GetDisplayName());
+            }
+        }
+
         [Theory]
         [InlineData(150.0, "Over")]
         [InlineData(-20.0, "Under")]

@@ -72,6 +72,27 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        [Fact]
+        public void Job45_RowsAreImportedTopToBottomAndTheTopOneSetsTheLayout()
+        {
+            using (TestHost host = new TestHost())
+            {
+                var writer = new OldFormatWriter(versionWord: 0);
+                writer.Count(3);
+                writer.Top = 44;
+                writer.SubInstrument(BarGuid, "Speed", highlighted: true, Color.Orange, Color.Black, 10, 40, 30, 20);
+                writer.Top = 0;
+                writer.SubInstrument(NumericInputGuid, "Torque", highlighted: true, Color.Red, Color.Black, 10, 40, 30, 20);
+                writer.Top = 22;
+                writer.SubInstrument(NumericInputGuid, "Power", highlighted: true, Color.Green, Color.Black, 10, 40, 30, 20);
+
+                host.Window.ImportOldFormat(writer.ToStream(), host.Instrument);
+
+                Assert.Equal(new[] { Color.Red.ToArgb(), Color.Green.ToArgb(), Color.Orange.ToArgb() }, Enumerable.Range(0, 3).Select(i => host.Row(i).BackgroundColor.ToArgb()));
+                Assert.Equal(ValueCellTypes.Alphanumeric, ((ValueColumn)host.Instrument.VariableRowArray.Columns[2]).CellType);
+            }
+        }
+
         /// <summary>Writes a stream in the layout MfcReaders.cs documents (little-endian Int32 words).</summary>
         private sealed class OldFormatWriter
         {
@@ -93,10 +114,14 @@ namespace MultiVariableArray.Tests
 
             public void Count(int count) => this.writer.Write(count);
 
+            /// <summary>The next sub-instrument's top; each one written moves it 20 down.</summary>
+            public int Top { get; set; }
+
             public void SubInstrument(Guid type, string name, bool? highlighted = null, Color background = default, Color foreground = default, params int[] widths)
             {
                 this.writer.Write(type.ToByteArray());
-                Array.ForEach(new[] { 0, 20, 200, 20 }, this.writer.Write); // left, top, width, height
+                Array.ForEach(new[] { 0, this.Top, 200, 20 }, this.writer.Write); // left, top, width, height
+                this.Top += 20;
                 this.writer.Write(name.Length);
                 this.writer.Write(Encoding.Unicode.GetBytes(name));
                 this.writer.Write(highlighted.HasValue ? 1 : 0);

@@ -372,12 +372,14 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
-        public void TheKeyboardMenuIsTheFocusedCellsMenuAtThatCell()
+        public void TheKeyboardMenuIsTheFocusedCellsMenuAtThatCellAsDrawn()
         {
-            using (TestHost host = new TestHost("A", "B"))
+            using (TestHost host = new TestHost(Enumerable.Range(0, 35).Select(i => "M/V" + i).ToArray()))
             {
-                GridCell cell = host.Row(1)[1];
+                GridCell cell = host.Row(34)[1];
                 cell.IsFocused = true;
+                host.Instrument.VariableRowArray.ScrollToFocusedCell();
+                Assert.True(host.Instrument.VariableRowArray.VerticalScrollValue > 0);
 
                 ContextMenuStrip menu = host.Instrument.GetContextMenuAndPosition(out Point point);
 

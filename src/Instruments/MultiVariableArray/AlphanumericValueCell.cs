@@ -248,7 +248,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Visual Studio")]
         public override string GetDisplayName()
         {
-            return Properties.Resources.RangeCheck;
+            return Properties.Resources.AlphaNumericInput;
         }
 
         [System.Security.Permissions.SecurityPermissionAttribute(System.Security.Permissions.SecurityAction.LinkDemand, SerializationFormatter = true)]

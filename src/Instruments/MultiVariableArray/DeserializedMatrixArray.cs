@@ -39,11 +39,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray {
     }
 
     /// <summary>
-    /// Must run after every LoadRow call. The first row's sub-instrument type sets the column
+    /// Must run after every LoadRow call. The top row's sub-instrument type sets the column
     /// layout for the whole array, and rows of other types get no layout of their own.
     /// </summary>
     internal void
     LoadFinished() {
+      // The rows are built top to bottom, as they stood on screen, not in the stream's order.
+      deserializedRows.Sort();
       // With no rows the existing columns stay unchanged and no rows are added.
       if (deserializedRows.Count > 0) {
         // An unknown type leaves the columns as they were but still adds the rows.

@@ -189,7 +189,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// </returns>
         public override string GetDisplayName()
         {
-            return Properties.Resources.RangeCheck;
+            return Properties.Resources.Display;
         }
 
         /// <summary>

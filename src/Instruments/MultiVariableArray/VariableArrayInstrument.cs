@@ -2829,12 +2829,12 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             Point point00 = new Point(0, 0);
 
-            // The menu is placed at the focused cell's top left. Without a focused cell it falls
+            // The menu is placed at the focused cell's top left as drawn. Without a focused cell it falls
             // back to the grid origin.
             if (rowIndex >= 0 && colIndex >= 0)
             {
                 GridCell cell = this.VariableRowArray.Rows[rowIndex][colIndex];
-                point00 = new Point(cell.Left, cell.Top);
+                point00 = this.VariableRowArray.RemoveScrollOffset(new Point(cell.Left, cell.Top));
             }
 
             Point screenPoint00 = this.VariableRowArray.PointToScreen(point00);
