@@ -170,6 +170,47 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        // ---- Jobs 6, 30 and 46 in the layout: clicks in the grid window, IsMainItem ----
+
+        [Fact]
+        public void AClickInTheGridOrIsMainItemMakesThatInstrumentTheOnlyMainItem()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                VariableRowArray grid = host.Instrument.VariableRowArray;
+                VariableArrayInstrument other = new VariableArrayInstrument();
+                host.Window.AddInstrument(other, new Rectangle(520, 10, 110, 380));
+                other.Select();
+
+                ClickThroughLayout(host, grid, MouseButtons.Left, CellPoint(grid, 1, 2));
+                Assert.Same(host.Instrument, host.Window.MainInstrument);
+                Assert.False(other.IsSelected());
+                Assert.True(grid.IsSelectedAsMainItem);
+
+                ((IViVariableArrayInstrument)other).IsMainItem = true;
+                Assert.Same(other, host.Window.MainInstrument);
+                Assert.False(host.Instrument.IsMainItem() || grid.IsSelectedAsMainItem);
+            }
+        }
+
+        [Fact]
+        public void ARightClickInTheGridShowsThatInstrumentsMenuForTheLayoutPoint()
+        {
+            using (TestHost host = new TestHost(FourRows))
+            {
+                MenuNotingInstrument other = new MenuNotingInstrument();
+                host.Window.AddInstrument(other, new Rectangle(520, 10, 110, 380));
+                MultiVarArray grid = other.VariableRowArray;
+                Point header = Center(grid.Columns[0].Header.Bounds);
+
+                ClickThroughLayout(host, grid, MouseButtons.Right, header);
+                Assert.True(other.IsMainItem());
+                Assert.Equal(new Point(grid.Left + header.X, grid.Top + header.Y), other.Point);
+                Assert.True(other.Menu.Visible);
+                other.Menu.Close();
+            }
+        }
+
         // ---- Jobs 35 and 52: command strings ----
 
         [Fact]
@@ -849,6 +890,21 @@ namespace MultiVariableArray.Tests
             }
         }
 
+        /// <summary>Presses and releases a button as the layout's message loop hands it on: to the layout's filter, then to the window.</summary>
+        private static void ClickThroughLayout(TestHost host, Control window, MouseButtons button, Point point)
+        {
+            int down = button == MouseButtons.Left ? 0x0201 : 0x0204;
+
+            foreach ((int msg, int buttons) in new[] { (down, button == MouseButtons.Left ? 1 : 2), (down + 1, 0) })
+            {
+                Message m = Message.Create(window.Handle, msg, (IntPtr)buttons, (IntPtr)((point.Y << 16) | point.X));
+                if (!host.Window.PreFilterMessage(ref m))
+                {
+                    window.WindowTarget.OnMessage(ref m);
+                }
+            }
+        }
+
         private static void Invoke(Control control, string handler, EventArgs e)
         {
             typeof(Control).GetMethod(handler, BindingFlags.Instance | BindingFlags.NonPublic, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
@@ -869,6 +925,20 @@ namespace MultiVariableArray.Tests
             }
 
             return new Release(() => Array.ForEach(keys, key => table[key] = 0));
+        }
+
+        /// <summary>The instrument, noting the last menu it gave the layout and the point it was for.</summary>
+        private sealed class MenuNotingInstrument : VariableArrayInstrument
+        {
+            public ContextMenuStrip Menu { get; private set; }
+
+            public Point Point { get; private set; }
+
+            public override ContextMenuStrip GetContextMenu(Point point)
+            {
+                this.Point = point;
+                return this.Menu = base.GetContextMenu(point);
+            }
         }
 
         private sealed class Release : IDisposable

@@ -367,7 +367,7 @@ namespace torneTec.Visualization.Instruments
             {
                 if (value)
                 {
-                    this.Select(true);
+                    this.Select(false);
                 }
 
                 this.SetMainItemState(value);

@@ -24,6 +24,7 @@ namespace torneTec.Visualization.Layouter
     {
         private const int WindowMessageKillFocus = 0x0008;
         private const int WindowMessageCancelMode = 0x001F;
+        private const int WindowMessageContextMenu = 0x007B;
         private const int WindowMessageKeyDown = 0x0100;
         private const int WindowMessageKeyUp = 0x0101;
         private const int WindowMessageChar = 0x0102;
@@ -31,6 +32,7 @@ namespace torneTec.Visualization.Layouter
         private const int WindowMessageMouseWheel = 0x020A;
         private const int WindowMessageMouseMove = 0x0200;
         private const int WindowMessageLButtonDown = 0x0201;
+        private const int WindowMessageRButtonDown = 0x0204;
 
         /// <summary>The instruments, bottom first (the last one is painted on top).</summary>
         private readonly List<ConnectableInstrument> instruments = new List<ConnectableInstrument>();
@@ -275,6 +277,14 @@ namespace torneTec.Visualization.Layouter
         /// </summary>
         public bool PreFilterMessage(ref Message m)
         {
+            IntPtr hwnd = m.HWnd;
+
+            if (m.Msg == WindowMessageLButtonDown || m.Msg == WindowMessageRButtonDown)
+            {
+                // A press in an instrument's windows selects it, as a press on its surface does.
+                SelectByPress(this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(hwnd)));
+            }
+
             if (m.Msg == WindowMessageLButtonDown || m.Msg == WindowMessageMouseMove)
             {
                 return this.DetectDrag(m);
@@ -285,7 +295,6 @@ namespace torneTec.Visualization.Layouter
                 return false;
             }
 
-            IntPtr hwnd = m.HWnd;
             ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(hwnd)) ?? this.MainInstrument;
 
             if (instrument is null || instrument.IsDeleted || !this.IsMessageForThisLayout(m.HWnd, instrument))
@@ -494,13 +503,7 @@ namespace torneTec.Visualization.Layouter
                 return;
             }
 
-            bool multiSelection = (ModifierKeys & Keys.Control) != 0;
-
-            if (!instrument.IsSelected() || (!multiSelection && !instrument.IsMainItem()))
-            {
-                instrument.Select(multiSelection);
-            }
-
+            SelectByPress(instrument);
             this.mouseInstrument = instrument;
             this.Capture = true;
             instrument.PerformMouseDown(e);
@@ -582,7 +585,10 @@ namespace torneTec.Visualization.Layouter
             }
         }
 
-        /// <summary>Focus loss and cancel-mode messages of the layout go to the main instrument.</summary>
+        /// <summary>
+        /// Focus loss and cancel-mode messages of the layout go to the main instrument; the context-menu
+        /// message that a right click in an instrument's window sends up (screen point) shows that instrument's menu.
+        /// </summary>
         protected override void WndProc(ref Message m)
         {
             base.WndProc(ref m);
@@ -595,6 +601,27 @@ namespace torneTec.Visualization.Layouter
                 {
                     this.ForwardWindowMessage(instrument, Message.Create(IntPtr.Zero, m.Msg, m.WParam, m.LParam));
                 }
+            }
+            else if (m.Msg == WindowMessageContextMenu)
+            {
+                IntPtr source = m.WParam;
+                ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(source));
+
+                if (instrument is not null)
+                {
+                    this.ShowContextMenu(instrument, this.PointToClient(new Point(InstrumentManager.ReadLowWord(m.LParam), InstrumentManager.ReadHighWord(m.LParam))));
+                }
+            }
+        }
+
+        /// <summary>A press selects the instrument and makes it the main item; with Ctrl it joins the selection.</summary>
+        private static void SelectByPress(ConnectableInstrument instrument)
+        {
+            bool multiSelection = (ModifierKeys & Keys.Control) != 0;
+
+            if (instrument is not null && (!instrument.IsSelected() || (!multiSelection && !instrument.IsMainItem())))
+            {
+                instrument.Select(multiSelection);
             }
         }
 
