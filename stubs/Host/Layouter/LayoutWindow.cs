@@ -319,6 +319,13 @@ namespace torneTec.Visualization.Layouter
                         break;
                     }
                 }
+
+                if (key == Keys.Apps || key == (Keys.F10 | Keys.Shift))
+                {
+                    // The keyboard's context menu, shown where the instrument places it.
+                    ContextMenuStrip menu = instrument.GetContextMenuAndPosition(out Point point);
+                    menu?.Show(this, point);
+                }
             }
 
             return terminate || m.Msg != WindowMessageKeyUp;
