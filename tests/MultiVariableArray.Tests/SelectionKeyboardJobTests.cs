@@ -501,16 +501,26 @@ namespace MultiVariableArray.Tests
         {
             using (TestHost host = new TestHost(FourRows))
             {
+                host.Platform.Write("M/B", 12.0);
                 VariableRowArray grid = host.Instrument.VariableRowArray;
                 Click(grid, CellPoint(grid, 1, 2), MouseButtons.Left, Keys.None);
                 Send(host, "EditingStart");
-                IntPtr editor = ((Control)grid.ActiveEditingControl).Handle;
+                TextBox box = (TextBox)grid.ActiveEditingControl;
+                IntPtr editor = box.Handle;
+                box.Select(0, 0);
+                Clipboard.SetText("77");
 
                 using (HoldKeys(Keys.Control))
                 {
                     bool terminate = false;
                     host.Instrument.PerformPreFilterMessage(Message.Create(editor, 0x0100, (IntPtr)(int)Keys.A, IntPtr.Zero), ref terminate);
                     Assert.True(terminate);
+                    Application.DoEvents();
+                    Assert.Equal("12", box.SelectedText);
+                    terminate = false;
+                    host.Instrument.PerformPreFilterMessage(Message.Create(editor, 0x0100, (IntPtr)(int)Keys.V, IntPtr.Zero), ref terminate);
+                    Application.DoEvents();
+                    Assert.Equal("77", box.Text);
 
                     terminate = false;
                     host.Instrument.PerformPreFilterMessage(Message.Create(editor, 0x0100, (IntPtr)(int)Keys.Up, IntPtr.Zero), ref terminate);

@@ -76,7 +76,7 @@ namespace torneTec.Common.Interop.Win32Native
                 return false;
             }
 
-            char c = KeyToChar((Keys)(int)msg.wParam, (Control.ModifierKeys & Keys.Shift) != 0);
+            char c = KeyToChar((Keys)(int)msg.wParam, (Control.ModifierKeys & Keys.Shift) != 0, (Control.ModifierKeys & Keys.Control) != 0);
             Control control = Control.FromHandle(msg.hwnd);
             if (c == '\0' || control == null)
             {
@@ -89,11 +89,12 @@ namespace torneTec.Common.Interop.Win32Native
             return true;
         }
 
-        private static char KeyToChar(Keys key, bool shift)
+        private static char KeyToChar(Keys key, bool shift, bool control)
         {
             if (key >= Keys.A && key <= Keys.Z)
             {
-                char letter = (char)('a' + (key - Keys.A));
+                // Ctrl+A .. Ctrl+Z give the control characters 1 .. 26.
+                char letter = (char)((control ? 1 : 'a') + (key - Keys.A));
                 return shift ? char.ToUpperInvariant(letter) : letter;
             }
             if (key >= Keys.D0 && key <= Keys.D9 && !shift)
