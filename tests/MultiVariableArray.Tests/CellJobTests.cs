@@ -45,16 +45,18 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
-        public void Alphanumeric_RefusedEntryLeavesTheValue()
+        public void Alphanumeric_RefusedEntryLeavesTheValueWithoutEvents()
         {
             using (TestHost host = new TestHost(Path))
             {
                 host.Platform.Write(Path, 7.0);
                 Click(host, host.Row(0)[ValueColumn]);
+                List<string> events = RecordValueEvents(host);
 
                 Type(host, Keys.X, Keys.Enter);
 
                 Assert.Equal(7.0, host.Platform.Read(Path));
+                Assert.Empty(events);
             }
         }
 

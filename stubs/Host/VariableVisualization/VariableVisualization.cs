@@ -222,10 +222,10 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
             }
         }
 
-        /// <summary>Writes a text entered by the user, as one value change with begin and end.</summary>
+        /// <summary>Writes a text entered by the user, as one value change with begin and end; a text the variable cannot take raises none.</summary>
         internal bool WriteText(string text)
         {
-            if (IsReadOnly)
+            if (IsReadOnly || variableManager.ParseText(text) == null)
             {
                 return false;
             }

@@ -358,31 +358,41 @@ namespace torneTec.Common.VariableAccessLib
                     return;
                 }
 
-                if (this.VariableCharacteristics == VaVariableCharacteristicsConstants.vcString)
+                object source = this.ParseText(value);
+                if (source != null)
                 {
-                    this.WriteSourceValue(value);
-                    return;
-                }
-
-                var variable = this.Variable;
-                if (this.valueConversionMode == ValueConversionMode.Converted && variable != null)
-                {
-                    foreach (var pair in variable.EnumerationValues)
-                    {
-                        if (string.Equals(pair.Value, value.Trim(), StringComparison.OrdinalIgnoreCase))
-                        {
-                            this.WriteSourceValue((double)pair.Key);
-                            return;
-                        }
-                    }
-                }
-
-                if (double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out double d)
-                    || double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
-                {
-                    this.Value = d;
+                    this.WriteSourceValue(source);
                 }
             }
+        }
+
+        /// <summary>The source value a text stands for, or null when the variable cannot take the text.</summary>
+        internal object ParseText(string value)
+        {
+            if (this.VariableCharacteristics == VaVariableCharacteristicsConstants.vcString)
+            {
+                return value;
+            }
+
+            var variable = this.Variable;
+            if (this.valueConversionMode == ValueConversionMode.Converted && variable != null)
+            {
+                foreach (var pair in variable.EnumerationValues)
+                {
+                    if (string.Equals(pair.Value, value.Trim(), StringComparison.OrdinalIgnoreCase))
+                    {
+                        return (double)pair.Key;
+                    }
+                }
+            }
+
+            if (double.TryParse(value, NumberStyles.Float, CultureInfo.CurrentCulture, out double d)
+                || double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out d))
+            {
+                return this.ToSource(d);
+            }
+
+            return null;
         }
 
         object IValueAccessAsObject.Value
