@@ -459,6 +459,31 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void IndicatorColumn_ShowsTheReferencePageAndTheDelayedAdjustmentStar()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                IndicatorCell indicator = (IndicatorCell)host.Row(0)[0];
+                PlatformVariable variable = host.Platform.GetVariable(Path);
+                host.Platform.Write(Path, 18.0);
+
+                variable.ReferencePageStatus = VaRefPageStatusConstants.Active;
+                Assert.Equal("Enabled", Field(indicator, "refPageIndicator"));
+                host.Row(0).VariableManager.PageDisplayMode = PageDisplayMode.ForcedReferencePage;
+                Assert.Equal("Forced", Field(indicator, "refPageIndicator"));
+                variable.ReferencePageStatus = VaRefPageStatusConstants.Inactive;
+                Assert.Equal("Off", Field(indicator, "refPageIndicator"));
+
+                variable.DelayedAdjustmentActive = true;
+                Assert.Equal("ActiveUnchanged", Field(indicator, "proposedState"));
+                variable.WorkPageValue = 25.0;
+                Assert.Equal("ActiveChanged", Field(indicator, "proposedState"));
+                variable.DelayedAdjustmentActive = false;
+                Assert.Equal("Off", Field(indicator, "proposedState"));
+            }
+        }
+
+        [Fact]
         public void MinMax_TracksTheValuesAndResetsByCommandMenuAndDoubleClick()
         {
             using (TestHost host = new TestHost(Path))
@@ -727,6 +752,8 @@ namespace MultiVariableArray.Tests
                 return b.GetPixel(1 + side * 7 / 10, (b.Height - side) / 2 + side * 7 / 10).ToArgb();
             }
         }
+
+        private static string Field(object target, string field) => target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target).ToString();
 
         private static T Protected<T>(object target, string property)
         {

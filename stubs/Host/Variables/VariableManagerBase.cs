@@ -2,6 +2,7 @@
 // main platform variable and shows/writes its value.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using System.Runtime.Serialization;
@@ -164,12 +165,21 @@ namespace torneTec.Common.VariableAccessLib
             this.OnVariableChanging(EventArgs.Empty);
             this.mainVariable.ValueChanged -= this.OnMainValueChanged;
             this.mainVariable.StateChanged -= this.OnMainStateChanged;
+            if (this.Variable != null)
+            {
+                this.Variable.CalibrationChanged -= this.OnCalibrationChanged;
+            }
+
             this.mainVariable.Disconnect();
             if (accessor != null)
             {
                 this.mainVariable.Connect(accessor);
                 this.mainVariable.ValueChanged += this.OnMainValueChanged;
                 this.mainVariable.StateChanged += this.OnMainStateChanged;
+                if (this.Variable != null)
+                {
+                    this.Variable.CalibrationChanged += this.OnCalibrationChanged;
+                }
             }
 
             this.lastNumericValue = null;
@@ -313,7 +323,7 @@ namespace torneTec.Common.VariableAccessLib
             }
         }
 
-        public object WorkPageValue => this.mainVariable.Read();
+        public object WorkPageValue => this.Variable?.WorkPageValue is double d ? this.ToCurrent(d) : this.Variable?.WorkPageValue;
 
         /// <summary>Writes a source value to the main variable (and, in derived managers, to the additional write variables).</summary>
         protected virtual void WriteSourceValue(object source)
@@ -471,8 +481,8 @@ namespace torneTec.Common.VariableAccessLib
                 }
             }
         }
-        public VaRefPageStatusConstants ReferencePageStatus => VaRefPageStatusConstants.Inactive;
-        public bool IsDelayedAdjustmentActive => false;
+        public VaRefPageStatusConstants ReferencePageStatus => this.Variable?.ReferencePageStatus ?? VaRefPageStatusConstants.Inactive;
+        public bool IsDelayedAdjustmentActive => this.Variable?.DelayedAdjustmentActive ?? false;
 
         // ---- events ----
         [NonSerialized] private EventHandler valueChanged;
@@ -516,6 +526,14 @@ namespace torneTec.Common.VariableAccessLib
         {
             this.RaiseReadOnlyIfChanged();
             this.stateChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Raises the page, delayed-adjustment or reference-value event for a change of the variable's calibration.</summary>
+        private void OnCalibrationChanged(object sender, PropertyChangedEventArgs e)
+        {
+            var handler = e.PropertyName == nameof(PlatformVariable.ReferencePageStatus) ? this.pageChanged
+                : e.PropertyName == nameof(PlatformVariable.DelayedAdjustmentActive) ? this.toggleDelayedAdjustment : this.refValueChanged;
+            handler?.Invoke(this, EventArgs.Empty);
         }
 
         private void RaiseReadOnlyIfChanged()

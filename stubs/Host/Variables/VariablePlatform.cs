@@ -1,6 +1,7 @@
 // Stand-in for the host framework: the in-memory real-time variable platform.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
 using System.Linq;
 using torneTec.Common.DataTypes;
@@ -17,10 +18,15 @@ namespace torneTec.Common.VariableAccessLib
         private readonly List<IVaVariableInfo> elements = new List<IVaVariableInfo>();
         private object value;
         private bool readOnly;
+        private VaRefPageStatusConstants referencePageStatus;
+        private bool delayedAdjustmentActive;
+        private object workPageValue;
         [NonSerialized]
         private EventHandler valueChanged;
         [NonSerialized]
         private EventHandler stateChanged;
+        [NonSerialized]
+        private PropertyChangedEventHandler calibrationChanged;
 
         public PlatformVariable(string path)
         {
@@ -74,6 +80,27 @@ namespace torneTec.Common.VariableAccessLib
         /// <summary>False when the mapping item's definition is broken.</summary>
         public bool IsMappingValid { get; set; } = true;
 
+        /// <summary>The calibration's reference page state; a change raises <see cref="CalibrationChanged"/>, as the next two do.</summary>
+        public VaRefPageStatusConstants ReferencePageStatus
+        {
+            get => this.referencePageStatus;
+            set => this.SetCalibration(ref this.referencePageStatus, value, nameof(this.ReferencePageStatus));
+        }
+
+        /// <summary>Whether the calibration's delayed adjustment is on.</summary>
+        public bool DelayedAdjustmentActive
+        {
+            get => this.delayedAdjustmentActive;
+            set => this.SetCalibration(ref this.delayedAdjustmentActive, value, nameof(this.DelayedAdjustmentActive));
+        }
+
+        /// <summary>The value on the calibration's work page; the current value until one is set.</summary>
+        public object WorkPageValue
+        {
+            get => this.workPageValue ?? this.value;
+            set => this.SetCalibration(ref this.workPageValue, this.Coerce(value), nameof(this.WorkPageValue));
+        }
+
         public IReadOnlyList<IVaVariableInfo> Elements => this.elements;
 
         public object ConnectionAutomationObject => this.Path;
@@ -105,6 +132,12 @@ namespace torneTec.Common.VariableAccessLib
             remove => this.stateChanged -= value;
         }
 
+        public event PropertyChangedEventHandler CalibrationChanged
+        {
+            add => this.calibrationChanged += value;
+            remove => this.calibrationChanged -= value;
+        }
+
         public void AddElement(PlatformVariable element)
         {
             this.elements.Add(element);
@@ -115,6 +148,15 @@ namespace torneTec.Common.VariableAccessLib
         public double ToSource(double converted) => this.Factor == 0 ? converted - this.Offset : (converted - this.Offset) / this.Factor;
 
         public override string ToString() => this.Path;
+
+        private void SetCalibration<T>(ref T field, T newValue, string name)
+        {
+            if (!object.Equals(field, newValue))
+            {
+                field = newValue;
+                this.calibrationChanged?.Invoke(this, new PropertyChangedEventArgs(name));
+            }
+        }
 
         private object Coerce(object v)
         {
