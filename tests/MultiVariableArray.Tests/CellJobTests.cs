@@ -45,16 +45,18 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
-        public void Alphanumeric_RefusedEntryLeavesTheValue()
+        public void Alphanumeric_RefusedEntryLeavesTheValueWithoutEvents()
         {
             using (TestHost host = new TestHost(Path))
             {
                 host.Platform.Write(Path, 7.0);
                 Click(host, host.Row(0)[ValueColumn]);
+                List<string> events = RecordValueEvents(host);
 
                 Type(host, Keys.X, Keys.Enter);
 
                 Assert.Equal(7.0, host.Platform.Read(Path));
+                Assert.Empty(events);
             }
         }
 
@@ -467,6 +469,31 @@ namespace MultiVariableArray.Tests
         }
 
         [Fact]
+        public void IndicatorColumn_ShowsTheReferencePageAndTheDelayedAdjustmentStar()
+        {
+            using (TestHost host = new TestHost(Path))
+            {
+                IndicatorCell indicator = (IndicatorCell)host.Row(0)[0];
+                PlatformVariable variable = host.Platform.GetVariable(Path);
+                host.Platform.Write(Path, 18.0);
+
+                variable.ReferencePageStatus = VaRefPageStatusConstants.Active;
+                Assert.Equal("Enabled", Field(indicator, "refPageIndicator"));
+                host.Row(0).VariableManager.PageDisplayMode = PageDisplayMode.ForcedReferencePage;
+                Assert.Equal("Forced", Field(indicator, "refPageIndicator"));
+                variable.ReferencePageStatus = VaRefPageStatusConstants.Inactive;
+                Assert.Equal("Off", Field(indicator, "refPageIndicator"));
+
+                variable.DelayedAdjustmentActive = true;
+                Assert.Equal("ActiveUnchanged", Field(indicator, "proposedState"));
+                variable.WorkPageValue = 25.0;
+                Assert.Equal("ActiveChanged", Field(indicator, "proposedState"));
+                variable.DelayedAdjustmentActive = false;
+                Assert.Equal("Off", Field(indicator, "proposedState"));
+            }
+        }
+
+        [Fact]
         public void MinMax_TracksTheValuesAndResetsByCommandMenuAndDoubleClick()
         {
             using (TestHost host = new TestHost(Path))
@@ -735,6 +762,8 @@ namespace MultiVariableArray.Tests
                 return b.GetPixel(1 + side * 7 / 10, (b.Height - side) / 2 + side * 7 / 10).ToArgb();
             }
         }
+
+        private static string Field(object target, string field) => target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target).ToString();
 
         private static T Protected<T>(object target, string property)
         {
