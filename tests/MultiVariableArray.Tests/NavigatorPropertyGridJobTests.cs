@@ -12,6 +12,7 @@ using torneTec.Visualization.Instruments.MultiVariableArray.Navigator;
 using torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elements;
 using torneTec.Visualization.Instruments.Navigator.Commands;
 using torneTec.Visualization.Instruments.VarArray.Navigator;
+using torneTec.Visualization.Layouter;
 using torneTec.Visualization.Navigator;
 using torneTec.Visualization.PropertyGrid;
 using torneTec.Visualization.PropertyGrid.Dialogs;
@@ -381,6 +382,79 @@ namespace MultiVariableArray.Tests
                     Assert.Equal(new[] { "B" }, RowPaths(second));
                     Assert.Equal(new[] { "A" }, RowPaths(host.Instrument));
                 }
+            }
+        }
+
+        /// <summary>All entries of the properties window's instrument grid.</summary>
+        private static IEnumerable<GridItem> GridItems(PropertiesWindow properties)
+        {
+            GridItem root = ((System.Windows.Forms.PropertyGrid)properties.Controls[0]).SelectedGridItem;
+            while (root.Parent != null)
+            {
+                root = root.Parent;
+            }
+
+            IEnumerable<GridItem> Below(GridItem item) => item.GridItems.Cast<GridItem>().SelectMany(i => Below(i).Prepend(i));
+            return Below(root);
+        }
+
+        /// <summary>Edits the Rows entry as the grid's "…" button does; gives the top nodes of the dialog it opens.</summary>
+        private static string[] EditRows(PropertiesWindow properties)
+        {
+            GridItem rows = GridItems(properties).Single(i => i.PropertyDescriptor?.Name == "Rows");
+            string[] nodes = null;
+            EventHandler idle = (s, e) =>
+            {
+                foreach (ConfigurationDialog dialog in Application.OpenForms.OfType<ConfigurationDialog>().ToList())
+                {
+                    nodes = dialog.Items.Items.Select(d => d.Text).ToArray();
+                    dialog.Close();
+                }
+            };
+            Application.Idle += idle;
+            ((UITypeEditor)rows.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue((ITypeDescriptorContext)rows, (IServiceProvider)rows, rows.Value);
+            Application.Idle -= idle;
+            return nodes;
+        }
+
+        [Fact]
+        public void PropertiesWindowListsTheSelectionAndEditsTheRowsOfTheSelectedInstruments()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            using (PropertiesWindow properties = new PropertiesWindow(host.Window))
+            {
+                VariableArrayInstrument second = new VariableArrayInstrument();
+                host.Window.AddInstrument(second, new System.Drawing.Rectangle(10, 320, 300, 60));
+                host.Instrument.Select();
+                properties.Show();
+                host.Row(1).Select();
+                host.Row(1)[2].IsFocused = true;
+
+                Assert.Subset(new HashSet<string>(GridItems(properties).Select(i => i.PropertyDescriptor?.Name)), new HashSet<string> { "SelectedCells", "SelectedColumn", "SelectedRows", "SelectedVariableManager" });
+                Assert.Equal(new[] { "A", "B" }, EditRows(properties));
+
+                second.Select(multiSelection: true);
+
+                Assert.Equal(new[] { host.Instrument.Name, second.Name }, EditRows(properties));
+            }
+        }
+
+        [Fact]
+        public void DeletingTheInstrumentDropsItFromTheNavigatorAndPropertiesWindows()
+        {
+            using (TestHost host = new TestHost("A", "B"))
+            using (NavigatorWindow navigator = new NavigatorWindow(host.Window))
+            using (PropertiesWindow properties = new PropertiesWindow(host.Window))
+            {
+                host.Instrument.Select();
+                navigator.Show();
+                properties.Show();
+
+                host.Instrument.GetContextMenu(new System.Drawing.Point(20, 20)).Items.Cast<ToolStripItem>().Single(i => i.Text == "Delete instrument").PerformClick();
+
+                Assert.Empty(navigator.View.Nodes);
+                Assert.All(properties.Controls.OfType<System.Windows.Forms.PropertyGrid>(), g => Assert.Empty(g.SelectedObjects));
+                properties.Close();
             }
         }
 

@@ -619,7 +619,7 @@ namespace torneTec.Visualization.Instruments
             }
         }
 
-        /// <summary>Deletes the instrument: Deleting, OnStartDeleting, then it leaves its container.</summary>
+        /// <summary>Deletes the instrument: it is deselected, Deleting, OnStartDeleting, then it leaves its container.</summary>
         public void Delete()
         {
             if (this.IsDeleted)
@@ -627,6 +627,7 @@ namespace torneTec.Visualization.Instruments
                 return;
             }
 
+            this.Deselect();
             this.automationEvents.Raise("Deleting", this);
             this.OnStartDeleting();
             this.IsDeleted = true;

@@ -69,6 +69,9 @@ namespace torneTec.Visualization.Layouter
 
         public bool IsLayoutLocked { get; set; }
 
+        /// <summary>Raised with the instrument when it has left the layout (it was deleted).</summary>
+        public event EventHandler InstrumentRemoved;
+
         /// <summary>True when an instrument reported a modification since the last save.</summary>
         public bool IsModified { get; set; }
 
@@ -409,6 +412,7 @@ namespace torneTec.Visualization.Layouter
                 this.dragInstrument = this.dragInstrument == connectable ? null : this.dragInstrument;
                 this.IsModified = true;
                 this.Invalidate();
+                this.InstrumentRemoved?.Invoke(connectable, EventArgs.Empty);
             }
         }
 
