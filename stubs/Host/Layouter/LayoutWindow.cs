@@ -116,6 +116,9 @@ namespace torneTec.Visualization.Layouter
             this.Invalidate(bounds);
         }
 
+        /// <summary>The instrument, not deleted, that owns the window, or null.</summary>
+        private ConnectableInstrument InstrumentOwning(IntPtr hwnd) => this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(hwnd));
+
         /// <summary>The topmost instrument whose hit test finds the point, or null.</summary>
         public ConnectableInstrument InstrumentAt(Point point)
         {
@@ -285,7 +288,7 @@ namespace torneTec.Visualization.Layouter
             if (m.Msg == WindowMessageLButtonDown || m.Msg == WindowMessageRButtonDown)
             {
                 // A press in an instrument's windows selects it, as a press on its surface does.
-                SelectByPress(this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(hwnd)));
+                SelectByPress(this.InstrumentOwning(hwnd));
             }
 
             if (m.Msg == WindowMessageLButtonDown || m.Msg == WindowMessageMouseMove)
@@ -298,7 +301,7 @@ namespace torneTec.Visualization.Layouter
                 return false;
             }
 
-            ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(hwnd)) ?? this.MainInstrument;
+            ConnectableInstrument instrument = this.InstrumentOwning(hwnd) ?? this.MainInstrument;
 
             if (instrument is null || instrument.IsDeleted || !this.IsMessageForThisLayout(m.HWnd, instrument))
             {
@@ -615,8 +618,7 @@ namespace torneTec.Visualization.Layouter
             }
             else if (m.Msg == WindowMessageContextMenu)
             {
-                IntPtr source = m.WParam;
-                ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(source));
+                ConnectableInstrument instrument = this.InstrumentOwning(m.WParam);
 
                 if (instrument is not null)
                 {
@@ -715,7 +717,7 @@ namespace torneTec.Visualization.Layouter
         /// </summary>
         private bool DetectDrag(Message m)
         {
-            ConnectableInstrument instrument = this.instruments.FirstOrDefault(i => !i.IsDeleted && i.IsChild(m.HWnd));
+            ConnectableInstrument instrument = this.InstrumentOwning(m.HWnd);
             Control window = Control.FromHandle(m.HWnd);
 
             if (instrument is null || window is null || (m.Msg == WindowMessageMouseMove && (m.WParam.ToInt64() & 1) == 0))
