@@ -42,6 +42,7 @@ namespace torneTec.Visualization.Layouter
         private ConnectableInstrument dragInstrument;
         private bool forwardingMessage;
         private Point? dragStart;
+        private ContextMenuStrip shownMenu;
 
         public LayoutWindow()
             : this("Layout1")
@@ -185,6 +186,7 @@ namespace torneTec.Visualization.Layouter
 
             if (menu is not null && menu.Items.Count > 0)
             {
+                this.shownMenu = menu;
                 menu.Show(this, point);
             }
 
@@ -279,7 +281,8 @@ namespace torneTec.Visualization.Layouter
 
         /// <summary>
         /// Key messages go first to the main instrument's PreFilterMessage. The instrument passes
-        /// key-down and character messages on to its windows itself, so those are taken here.
+        /// key-down and character messages on to its windows itself, so those are taken here. While a
+        /// menu that the layout has shown is open, keys pass on to it.
         /// </summary>
         public bool PreFilterMessage(ref Message m)
         {
@@ -296,8 +299,10 @@ namespace torneTec.Visualization.Layouter
                 return this.DetectDrag(m);
             }
 
-            if (m.Msg != WindowMessageKeyDown && m.Msg != WindowMessageKeyUp && m.Msg != WindowMessageChar && m.Msg != WindowMessageSysKeyDown)
+            if ((m.Msg != WindowMessageKeyDown && m.Msg != WindowMessageKeyUp && m.Msg != WindowMessageChar && m.Msg != WindowMessageSysKeyDown)
+                || this.shownMenu?.Visible == true)
             {
+                // Keys pass on to an open menu that the layout has shown.
                 return false;
             }
 
@@ -329,8 +334,8 @@ namespace torneTec.Visualization.Layouter
                 if (key == Keys.Apps || key == (Keys.F10 | Keys.Shift))
                 {
                     // The keyboard's context menu, shown where the instrument places it.
-                    ContextMenuStrip menu = instrument.GetContextMenuAndPosition(out Point point);
-                    menu?.Show(this, point);
+                    this.shownMenu = instrument.GetContextMenuAndPosition(out Point point);
+                    this.shownMenu?.Show(this, point);
                 }
             }
 
