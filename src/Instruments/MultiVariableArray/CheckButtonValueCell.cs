@@ -264,10 +264,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         return false;
 
       double delta;
-      if (this.VariableManager.DataType == torneTec.Common.DataTypes.BaseType.Single
-        || this.VariableManager.DataType == torneTec.Common.DataTypes.BaseType.Double)
+      if (this.VariableManager.DataType == torneTec.Common.DataTypes.BaseType.Double)
       {
-        // For floating-point variables the tolerance is relative to the larger of the two values.
+        // For double variables the tolerance is relative to the larger of the two values.
         // For example, comparing 2.0 with 2.0000000000000004 gives a delta of 1e-15, which is at
         // least the 4e-16 difference, so they count as equal.
         delta = 5e-16 * this.GetMaxValue(compareValue, value);
