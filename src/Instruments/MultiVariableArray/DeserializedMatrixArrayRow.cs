@@ -173,7 +173,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       {
         result = -1;
       }
-      else
+      else if (other.Top < this.Top)
       {
         result = 1;
       }
