@@ -674,9 +674,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       {
         case OverflowState.Over:
           var oFRect = OverflowRect;
-          // The overflow area is invalidated without the scroll offset, while the underflow area
-          // adds it.
-          Invalidate(new Rectangle(oFRect.Left, oFRect.Top, oFRect.Width, oFRect.Height));
+          // The overflow area, like the underflow area, is invalidated with the scroll offset
+          // added.
+          Invalidate(new Rectangle(oFRect.Left + VariableArray.HorizontalScrollValue, oFRect.Top + VariableArray.VerticalScrollValue, oFRect.Width, oFRect.Height));
           break;
         case OverflowState.Under:
           var uFRect = UnderflowRect;
