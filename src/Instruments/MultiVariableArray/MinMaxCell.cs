@@ -341,7 +341,10 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         private void MinMaxCell_DisplayFormatChanged(DisplayFormatMode newMode)
         {
             // The recorded values stay as they are; only their text is rebuilt in the new format.
-            UpdateDisplayString();
+            if (DisplayString != NoValue)
+            {
+                UpdateDisplayString();
+            }
         }
 
         /// <summary>
