@@ -431,6 +431,11 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                         this.WriteUpValue();
                     }
                 }
+                else if (e.Button == MouseButtons.Left)
+                {
+                    this.pressed = false;
+                    this.VariableArray.ReleaseInternalCapture();
+                }
             }
 
             // A pointer outside the button is mapped to -1,-1 so UpdateButtonState shows the
