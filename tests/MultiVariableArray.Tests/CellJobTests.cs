@@ -5,6 +5,7 @@ using System.Linq;
 using System.Windows.Forms;
 using torneTec.Common.Automation;
 using torneTec.Common.Automation.Enums;
+using torneTec.Common.DataTypes;
 using torneTec.Common.VariableAccessLib;
 using torneTec.Visualization.Automation;
 using torneTec.Visualization.Automation.Internal;
@@ -283,6 +284,13 @@ namespace MultiVariableArray.Tests
                 Click(host, cell);
                 Assert.Equal(0.0, host.Platform.Read(Path));
                 Assert.Equal(new[] { "Value", "Value" }, events);
+
+                // A single-precision variable holds the on value rounded, and it still counts as on.
+                host.Platform.GetVariable(Path).DataType = BaseType.Single;
+                button.OnValueConverted = 0.1;
+                Click(host, cell);
+                Click(host, cell);
+                Assert.Equal(0.0, host.Platform.Read(Path));
             }
         }
 
@@ -523,6 +531,12 @@ namespace MultiVariableArray.Tests
                 Assert.Equal("[1 | 3]", cell.DisplayString);
                 host.Row(0).VariableManager.ValueConversionMode = ValueConversionMode.Source;
                 Assert.Equal("[3 | 3]", cell.DisplayString);
+
+                // Reset while the value cannot be read: a new display format keeps the no-value text.
+                host.Platform.Write(Path, null);
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.IndicatorReset"));
+                host.Row(0).VariableManager.CurrentDisplayFormat.Format = "F2";
+                Assert.Equal("[--- | ---]", cell.DisplayString);
             }
         }
 
