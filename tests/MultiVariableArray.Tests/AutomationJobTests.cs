@@ -13,12 +13,12 @@ using Xunit;
 namespace MultiVariableArray.Tests
 {
     /// <summary>
-    /// Jobs 46-48: the COM-style automation API called through its interfaces as a script does,
+    /// The COM-style automation API called through its interfaces as a script does,
     /// and the UI Automation tree the host asks the instrument for.
     /// </summary>
     public class AutomationJobTests
     {
-        // Job 47: a value set through IViRow reaches the variable, with the begin/changed/end events.
+        // A value set through IViRow reaches the variable, with the begin/changed/end events.
         [Fact]
         public void RowValueSetThroughIViRowReachesTheVariableAndFiresTheEvents()
         {
@@ -45,7 +45,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 47: rows and columns added through the interfaces and read back; every row gets a cell per column.
+        // Rows and columns added through the interfaces and read back; every row gets a cell per column.
         [Fact]
         public void RowsAndColumnsAddedThroughTheInterfacesAreReadBack()
         {
@@ -112,7 +112,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 47: a value cell's type changed through IViRow; the LED cell's states edited through IViLedStates.
+        // A value cell's type changed through IViRow; the LED cell's states edited through IViLedStates.
         [Fact]
         public void ChangeCellTypeGivesAnLedCellWhoseStatesAreEditedThroughTheInterfaces()
         {
@@ -156,7 +156,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 47: an LED switching state reports ValueChanged, but not while an automation call switched it.
+        // An LED switching state reports ValueChanged, but not while an automation call switched it.
         [Fact]
         public void LedStateSwitchRaisesValueChangedOnlyOutsideAutomationCalls()
         {
@@ -192,7 +192,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 46: appearance set and read back through IViVariableArrayInstrument and IViAlternatingColors.
+        // Appearance set and read back through IViVariableArrayInstrument and IViAlternatingColors.
         [Fact]
         public void AppearanceSetThroughTheInstrumentInterfaceReachesTheTable()
         {
@@ -235,7 +235,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 47: the cell interfaces: min/max tracking and reset, range check with its event, bar range, button settings.
+        // The cell interfaces: min/max tracking and reset, range check with its event, bar range, button settings.
         [Fact]
         public void CellInterfacesReadAndSetTheirCellsSettings()
         {
@@ -288,7 +288,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Jobs 46/47: a script on another thread is served on the UI thread, errors included.
+        // A script on another thread is served on the UI thread, errors included.
         [Fact]
         public void CallsFromAScriptThreadRunOnTheUIThread()
         {
@@ -342,7 +342,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 46: selection, z-order, size optimisation and delete through IViVariableArrayInstrument.
+        // Selection, z-order, size optimisation and delete through IViVariableArrayInstrument.
         [Fact]
         public void InstrumentCommandsThroughTheInterfaceActOnTheLayout()
         {
@@ -393,7 +393,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 47: IViRow colours, selection, main variable, connection and order.
+        // IViRow colours, selection, main variable, connection and order.
         [Fact]
         public void RowMembersThroughIViRowActOnTheRow()
         {
@@ -438,7 +438,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Jobs 46/47: a script holding a deleted row, column or instrument gets the COMException; a bad index the IndexOutOfRangeException.
+        // A script holding a deleted row, column or instrument gets the COMException; a bad index the IndexOutOfRangeException.
         [Fact]
         public void CallsOnDeletedObjectsThrowCOMExceptionAndBadIndexesIndexOutOfRange()
         {
@@ -488,7 +488,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 47: IViColumn width, header text, maximise and order.
+        // IViColumn width, header text, maximise and order.
         [Fact]
         public void ColumnMembersThroughIViColumnActOnTheTable()
         {
@@ -524,7 +524,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 46: the header wrapper drives the instrument header.
+        // The header wrapper drives the instrument header.
         [Fact]
         public void HeaderWrapperDrivesTheInstrumentHeader()
         {
@@ -573,7 +573,7 @@ namespace MultiVariableArray.Tests
             return texts;
         }
 
-        // Job 48: the host asks the instrument for its UI Automation provider and walks the tree.
+        // The host asks the instrument for its UI Automation provider and walks the tree.
         [Fact]
         public void HostAutomationProviderNavigatesTheTableTree()
         {
@@ -649,7 +649,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 48: each kind of cell answers with its own provider and parts.
+        // Each kind of cell answers with its own provider and parts.
         [Fact]
         public void EachCellKindHasItsProviderInTheTree()
         {
@@ -693,7 +693,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // Job 48: in a scrolled table the tree reports rows, cells and column headers where they are drawn.
+        // In a scrolled table the tree reports rows, cells and column headers where they are drawn.
         [Fact]
         public void ScrolledTableReportsBoundsWhereTheContentIsDrawn()
         {

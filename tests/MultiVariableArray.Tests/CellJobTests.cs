@@ -17,7 +17,7 @@ using Xunit;
 namespace MultiVariableArray.Tests
 {
     /// <summary>
-    /// Jobs 7-21: the value cells show and write values, the value cell type changes, and the
+    /// The value cells show and write values, the value cell type changes, and the
     /// label, indicator, min/max and range-check columns, on rows connected to platform variables.
     /// Input goes the way the program gets it: window messages to the grid control, key messages
     /// through the layout's message filter, commands through the layout window.
@@ -27,7 +27,7 @@ namespace MultiVariableArray.Tests
         private const string Path = "Model/Engine/Speed";
         private const int ValueColumn = 2;
 
-        // ---- jobs 7-16: value cells ----
+        // ---- Value cells ----
 
         [Fact]
         public void Alphanumeric_TypingAndEnterWriteTheVariableWithBeginValueEndEvents()
@@ -406,7 +406,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- job 17: changing the value cell type ----
+        // ---- Changing the value cell type ----
 
         [Fact]
         public void CellType_ColumnHeaderMenuChangesTheWholeValueColumn()
@@ -442,7 +442,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- jobs 18-21: label, indicator, min/max and range-check columns ----
+        // ---- Label, indicator, min/max and range-check columns ----
 
         [Fact]
         public void LabelColumns_FillTheirMacrosFromTheConnectedVariable()

@@ -16,7 +16,7 @@ using Xunit;
 namespace MultiVariableArray.Tests
 {
     /// <summary>
-    /// Jobs 39-43: connecting variables by drag & drop, additional write variables, dragging rows,
+    /// Connecting variables by drag & drop, additional write variables, dragging rows,
     /// connection export/import and the value and row events.
     /// </summary>
     public class ConnectionJobTests
@@ -24,7 +24,7 @@ namespace MultiVariableArray.Tests
         private const int LeftButton = 1;
         private const int RightButton = 2;
 
-        // ---- job 39: connect variables (append / insert / replace) ----
+        // ---- Connect variables (append / insert / replace) ----
 
         [Fact]
         public void ConnectedRowsWriteThroughToThePlatform()
@@ -166,7 +166,7 @@ namespace MultiVariableArray.Tests
         }
 
         /// <summary>A drop on a row's navigator entry replaces its variable only with the full feature set (off here).</summary>
-        // ---- job 40: additional write variables ----
+        // ---- Additional write variables ----
 
         [Fact]
         public void AdditionalWriteVariableTakesTheRowsWrites()
@@ -212,7 +212,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- job 41: drag rows ----
+        // ---- Drag rows ----
 
         [Fact]
         public void RowsDraggedOntoARowMoveThere()
@@ -280,7 +280,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- job 42: connection export / import, save / load, sufficient connection ----
+        // ---- Connection export / import, save / load, sufficient connection ----
 
         [Fact]
         public void ExportedConnectionsReimportIntoANewInstrument()
@@ -383,7 +383,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- job 43: value-change and row events ----
+        // ---- Value-change and row events ----
 
         [Fact]
         public void ValueAndRowEventsReachScriptHandlersInOrder()

@@ -10,7 +10,7 @@ using Xunit;
 
 namespace MultiVariableArray.Tests
 {
-    /// <summary>Jobs 1-6: the table is created and shown (columns, painting, colours, fonts, header, active state).</summary>
+    /// <summary>The table is created and shown (columns, painting, colours, fonts, header, active state).</summary>
     public class DisplayJobTests
     {
         /// <summary>Paints the grid window as its WM_PAINT does (Mono's DrawToBitmap skips the paint path of child windows).</summary>

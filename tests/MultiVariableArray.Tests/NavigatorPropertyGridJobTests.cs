@@ -21,7 +21,7 @@ using Xunit;
 
 namespace MultiVariableArray.Tests
 {
-    /// <summary>Jobs 49-51: navigator and search, quick access, property-grid support.</summary>
+    /// <summary>Navigator and search, quick access, property-grid support.</summary>
     public class NavigatorPropertyGridJobTests
     {
         private static NavigatorView ShowNavigator(TestHost host)

@@ -8,7 +8,7 @@ using Xunit;
 
 namespace MultiVariableArray.Tests
 {
-    /// <summary>Job 45: a layout of the old matrix array control is imported into the instrument.</summary>
+    /// <summary>A layout of the old matrix array control is imported into the instrument.</summary>
     public class OldFormatImportJobTests
     {
         private static readonly Guid NumericInputGuid = new Guid("d6776972-3d85-11d6-9e60-0060978046d1");

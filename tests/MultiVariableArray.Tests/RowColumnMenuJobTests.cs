@@ -15,14 +15,14 @@ using Resources = torneTec.Visualization.Instruments.MultiVariableArray.Properti
 namespace MultiVariableArray.Tests
 {
     /// <summary>
-    /// Jobs 22-33: rows, columns, the configure-columns dialog, resizing and the context menus.
+    /// Rows, columns, the configure-columns dialog, resizing and the context menus.
     /// VisualizationFeatures.Full is false, so the jobs behind it show their reduced behaviour.
     /// </summary>
     public class RowColumnMenuJobTests
     {
         private const string Command = "Visualization.VariableArray.";
 
-        // ---- Job 22: add an empty row -------------------------------------------------------
+        // ---- Add an empty row -------------------------------------------------------
 
         [Fact]
         public void AddingAnEmptyRowAppendsASelectedRowWithOneCellPerColumn()
@@ -45,7 +45,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 23: delete rows ------------------------------------------------------------
+        // ---- Delete rows ------------------------------------------------------------
 
         [Fact]
         public void DeletingARowByAutomationDisconnectsItAndClearEmptiesTheTable()
@@ -85,7 +85,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 24: move rows --------------------------------------------------------------
+        // ---- Move rows --------------------------------------------------------------
 
         [Fact]
         public void MoveCommandsShiftTheSelectedBlockAndAutomationMovesSingleRows()
@@ -116,7 +116,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 25: sort rows ----------------------------------------------------------------
+        // ---- Sort rows ----------------------------------------------------------------
 
         [Fact]
         public void WithoutFullFeaturesHeaderClicksAndSortCommandsLeaveTheOrder()
@@ -166,7 +166,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 26: add, insert, delete, move, retype columns; header text ------------------
+        // ---- Add, insert, delete, move, retype columns; header text ------------------
 
         [Fact]
         public void AutomationAddsRetypesMovesAndDeletesColumnsWithTheirCells()
@@ -218,7 +218,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 27: the configure-columns dialog --------------------------------------------
+        // ---- The configure-columns dialog --------------------------------------------
 
         [Fact]
         public void TheConfigureColumnsDialogActsOnTheColumnsAtOnce()
@@ -263,7 +263,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 28: resize columns and headers --------------------------------------------
+        // ---- Resize columns and headers --------------------------------------------
 
         [Fact]
         public void DraggingEdgesResizesColumnsAndHeadersAndDoubleClickFitsTheColumn()
@@ -334,7 +334,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 29: optimize the instrument size --------------------------------------------
+        // ---- Optimize the instrument size --------------------------------------------
 
         [Fact]
         public void OptimizingTheInstrumentFitsItsGridToTheTable()
@@ -354,7 +354,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 30: the instrument menu ------------------------------------------------------
+        // ---- The instrument menu ------------------------------------------------------
 
         [Fact]
         public void TheInstrumentMenuAddsADisabledRowsItemAndTheColumnMenuAtTheAppendPosition()
@@ -388,7 +388,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 31: the grid-cell menu ------------------------------------------------------
+        // ---- The grid-cell menu ------------------------------------------------------
 
         [Fact]
         public void AMinMaxCellsMenuHoldsTheRowCellColumnItemsInOrderAndResetRestartsTheRange()
@@ -434,7 +434,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 32: the column-header and root menus ---------------------------------------
+        // ---- The column-header and root menus ---------------------------------------
 
         [Fact]
         public void TheValueHeaderMenuChangesTheCellTypeOfTheWholeColumn()
@@ -472,7 +472,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 33: the row and multiple-selection menus, highlighting ---------------------
+        // ---- The row and multiple-selection menus, highlighting ---------------------
 
         [Fact]
         public void AMultipleSelectionMenuHoldsVariableCopyRowsAndColumnItems()

@@ -15,7 +15,7 @@ using Rewrites = System.Collections.Generic.Dictionary<System.Type, System.Actio
 
 namespace MultiVariableArray.Tests
 {
-    /// <summary>Job 44: the instrument is saved with its layout and loaded back.</summary>
+    /// <summary>The instrument is saved with its layout and loaded back.</summary>
     public class SaveLoadJobTests
     {
         [Fact]

@@ -14,7 +14,7 @@ using Xunit;
 namespace MultiVariableArray.Tests
 {
     /// <summary>
-    /// Jobs 34-38 and 52: mouse selection, the command strings, editing and configuring the
+    /// Mouse selection, the command strings, editing and configuring the
     /// focused element, scrolling.
     /// </summary>
     public class SelectionKeyboardJobTests
@@ -23,7 +23,7 @@ namespace MultiVariableArray.Tests
 
         private static readonly string[] FourRows = { "M/A", "M/B", "M/C", "M/D" };
 
-        // ---- Job 34: mouse selection ----
+        // ---- Mouse selection ----
 
         [Fact]
         public void ClickSelectsTheRowFocusesTheCellAndReportsEachRowChange()
@@ -170,7 +170,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Jobs 6, 30 and 46 in the layout: clicks in the grid window, IsMainItem ----
+        // ---- In the layout: clicks in the grid window, IsMainItem ----
 
         [Fact]
         public void AClickInTheGridOrIsMainItemMakesThatInstrumentTheOnlyMainItem()
@@ -211,7 +211,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Jobs 35 and 52: command strings ----
+        // ---- Command strings ----
 
         [Fact]
         public void SelectionCommandsMoveSelectionAndFocus()
@@ -381,7 +381,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 36: edit, press, paste, increment ----
+        // ---- Edit, press, paste, increment ----
 
         [Fact]
         public void IncrementCommandsStepTheFirstSelectedRowWithBeginValueEnd()
@@ -590,7 +590,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 37: configure the focused element (reduced: Full is false) ----
+        // ---- Configure the focused element (reduced: Full is false) ----
 
         [Fact]
         public void ConfigureCommandsAndRowHeaderDoubleClickOpenNoDialogWithoutFullFeatures()
@@ -641,7 +641,7 @@ namespace MultiVariableArray.Tests
             }
         }
 
-        // ---- Job 38: scrolling ----
+        // ---- Scrolling ----
 
         [Fact]
         public void SelectionEndScrollsTheFocusedCellIntoView()
