@@ -62,8 +62,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
             var index = this.Index;
             if (index < ParentProvider.CellBaseProvider.Length - 1)
             {
-                var cellProvider = this.ParentProvider.CellBaseProvider;
-                return cellProvider[index + 1];
+                return this.ParentProvider.CellBaseProvider[index + 1];
             }
 
             return null;
@@ -88,8 +87,7 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
 
             if (index > 0)
             {
-                var cellProvider = this.ParentProvider.CellBaseProvider;
-                return cellProvider[index - 1];
+                return this.ParentProvider.CellBaseProvider[index - 1];
             }
 
             return null;

@@ -48,67 +48,67 @@ namespace torneTec.Visualization.UIAutomation.MultiVariableArray
         {
             get
             {
-                CellCollection? row = Row.Cells;
-                if (row is not null && row.Count > 0)
+                CellCollection? cells = Row.Cells;
+                if (cells is not null && cells.Count > 0)
                 {
-                    CellBaseProvider[] collumnBaseProviders = new CellBaseProvider[row.Count];
-                    for (int i = 0; i < collumnBaseProviders.Length; i++)
+                    CellBaseProvider[] cellProviders = new CellBaseProvider[cells.Count];
+                    for (int i = 0; i < cellProviders.Length; i++)
                     {
-                        if (row[i] is OnOffButtonValueCell)
+                        if (cells[i] is OnOffButtonValueCell)
                         {
-                            collumnBaseProviders[i] = new OnOffButtonValueCellProvider(this, i);
+                            cellProviders[i] = new OnOffButtonValueCellProvider(this, i);
                         }
-                        else if (row[i] is PushButtonValueCell)
+                        else if (cells[i] is PushButtonValueCell)
                         {
-                            collumnBaseProviders[i] = new PushButtonValueCellProvider(this, i);
+                            cellProviders[i] = new PushButtonValueCellProvider(this, i);
                         }
-                        else if (row[i] is CheckButtonValueCell)
+                        else if (cells[i] is CheckButtonValueCell)
                         {
-                            collumnBaseProviders[i] = new CheckButtonValueCellProvider(this, i);
+                            cellProviders[i] = new CheckButtonValueCellProvider(this, i);
                         }
-                        else if (row[i] is LedValueCell)
+                        else if (cells[i] is LedValueCell)
                         {
-                            collumnBaseProviders[i] = new LedValueCellProvider(this, i);
+                            cellProviders[i] = new LedValueCellProvider(this, i);
                         }
-                        else if (row[i] is SliderValueCell)
+                        else if (cells[i] is SliderValueCell)
                         {
-                            collumnBaseProviders[i] = new SliderValueCellProvider(this, i);
+                            cellProviders[i] = new SliderValueCellProvider(this, i);
                         }
-                        else if (row[i] is BarValueCell)
+                        else if (cells[i] is BarValueCell)
                         {
-                            collumnBaseProviders[i] = new BarValueCellProvider(this, i);
+                            cellProviders[i] = new BarValueCellProvider(this, i);
                         }
-                        else if (row[i] is DisplayValueCell)
+                        else if (cells[i] is DisplayValueCell)
                         {
-                            collumnBaseProviders[i] = new DisplayValueCellProvider(this, i);
+                            cellProviders[i] = new DisplayValueCellProvider(this, i);
                         }
-                        else if (row[i] is BitfieldValueCell)
+                        else if (cells[i] is BitfieldValueCell)
                         {
-                            collumnBaseProviders[i] = new BitfieldValueCellProvider(this, i);
+                            cellProviders[i] = new BitfieldValueCellProvider(this, i);
                         }
-                        else if (row[i] is AlphanumericValueCell)
+                        else if (cells[i] is AlphanumericValueCell)
                         {
-                            collumnBaseProviders[i] = new AlphanumericValueCellProvider(this, i);
+                            cellProviders[i] = new AlphanumericValueCellProvider(this, i);
                         }
-                        else if (row[i] is IndicatorCell)
+                        else if (cells[i] is IndicatorCell)
                         {
-                            collumnBaseProviders[i] = new IndicatorCellProvider(this, i);
+                            cellProviders[i] = new IndicatorCellProvider(this, i);
                         }
-                        else if (row[i] is RangeCheckCell)
+                        else if (cells[i] is RangeCheckCell)
                         {
-                            collumnBaseProviders[i] = new RangeCheckCellProvider(this, i);
+                            cellProviders[i] = new RangeCheckCellProvider(this, i);
                         }
-                        else if (row[i] is MinMaxCell)
+                        else if (cells[i] is MinMaxCell)
                         {
-                            collumnBaseProviders[i] = new MinMaxCellProvider(this, i);
+                            cellProviders[i] = new MinMaxCellProvider(this, i);
                         }
-                        else if (row[i] is LabelCell)
+                        else if (cells[i] is LabelCell)
                         {
-                            collumnBaseProviders[i] = new LabelCellProvider(this, i);
+                            cellProviders[i] = new LabelCellProvider(this, i);
                         }
                     }
 
-                    return collumnBaseProviders;
+                    return cellProviders;
                 }
 
                 return null;
