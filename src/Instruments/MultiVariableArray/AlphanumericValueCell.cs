@@ -22,7 +22,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     public class AlphanumericValueCell : ValueColumnElement, IViAlphanumericInputCell, IParentWindow, IEditingControlCreatedReceiver, ICancelModeReceiver, IAlphanumericInputCellInternal
     {
         internal VariableVisualization VariableVisualization { get; private set; }
-        private IInstrumentMouseInputReceiver fundamentalsMouseInputReceiver;
+        private IInstrumentMouseInputReceiver visualizationMouseInputReceiver;
 
         private STAInvoker m_STAInvoker = new torneTec.Common.Automation.STAInvoker();
         private bool mouseDown = false;
@@ -204,7 +204,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             if (this.mouseDown)
             {
-                ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseUp(new MouseEventArgs(MouseButtons.Left, 0, 0, 0, 0));
+                ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnMouseUp(new MouseEventArgs(MouseButtons.Left, 0, 0, 0, 0));
             }
         }
         #endregion
@@ -276,7 +276,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (this.QueryHitPoint(new Point(e.X, e.Y)) == CellHitTypes.Content)
             {
                 mouseDown = true;
-                ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnLButtonDown(LocalMouseEventArgs(e));
+                ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnLButtonDown(LocalMouseEventArgs(e));
                 this.VariableArray?.Invalidate();
             }
         }
@@ -284,20 +284,20 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Visual Studio")]
         public override void OnMouseDoubleClick(MouseEventArgs e)
         {
-            ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseDoubleClick(LocalMouseEventArgs(e));
+            ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnMouseDoubleClick(LocalMouseEventArgs(e));
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Visual Studio")]
         public override void OnMouseEnter(EventArgs e)
         {
             base.OnMouseEnter(e);
-            ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseEnter(e);
+            ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnMouseEnter(e);
         }
 
         [System.Diagnostics.CodeAnalysis.SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Visual Studio")]
         public override void OnMouseLeave(EventArgs e)
         {
-            ((IMouseInputReceiver)fundamentalsMouseInputReceiver).OnMouseLeave(e);
+            ((IMouseInputReceiver)visualizationMouseInputReceiver).OnMouseLeave(e);
             base.OnMouseLeave(e);
         }
 
@@ -309,7 +309,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // dragging can continue past the cell edge.
             if (this.QueryHitPoint(new Point(e.X, e.Y)) == CellHitTypes.Content || this.mouseDown)
             {
-                ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseMove(LocalMouseEventArgs(e));
+                ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnMouseMove(LocalMouseEventArgs(e));
             }
         }
 
@@ -319,7 +319,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // Cleared first so the release is always forwarded and no stale drag state remains,
             // whatever the hit area.
             this.mouseDown = false;
-            ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnMouseUp(LocalMouseEventArgs(e));
+            ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnMouseUp(LocalMouseEventArgs(e));
             base.OnMouseUp(e);
         }
 
@@ -327,7 +327,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         public override void OnRButtonDown(MouseEventArgs e)
         {
             base.OnRButtonDown(e);
-            ((IMouseInputReceiver)this.fundamentalsMouseInputReceiver).OnRButtonDown(LocalMouseEventArgs(e));
+            ((IMouseInputReceiver)this.visualizationMouseInputReceiver).OnRButtonDown(LocalMouseEventArgs(e));
         }
         #endregion
 
@@ -342,7 +342,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (retVal == InstrRegionType.Content)
             {
                 RemoveScrollOffset(ref point);
-                retVal = this.fundamentalsMouseInputReceiver.QueryHitPointEx(point);
+                retVal = this.visualizationMouseInputReceiver.QueryHitPointEx(point);
             }
 
             return retVal;
@@ -508,7 +508,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                     this.VariableVisualization.BeginValueChangeByUserInput += new EventHandler(VariableVisualization_BeginValueChangeByUserInput);
                     // The visualization is the single target for all forwarded mouse input; every
                     // mouse override below depends on this assignment.
-                    this.fundamentalsMouseInputReceiver = this.VariableVisualization;
+                    this.visualizationMouseInputReceiver = this.VariableVisualization;
                 }
 
                 // Called even when the visualization is null; InitColors tolerates that itself.

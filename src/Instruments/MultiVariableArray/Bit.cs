@@ -148,13 +148,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             // The bit is split into an upper and a lower half; with a height of 21 each half is 10
             // pixels high and the last pixel row stays unpainted.
-            Rectangle leftRectangle = new(
+            Rectangle upperRectangle = new(
                 Bounds.Left,
                 Bounds.Top,
                 Bounds.Width,
                 height);
 
-            Rectangle rightRectangle = new(
+            Rectangle lowerRectangle = new(
                 Bounds.Left,
                 Bounds.Top + height,
                 Bounds.Width,
@@ -162,35 +162,35 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             // Bounds are in content coordinates; removing the scroll offset turns them into the
             // painted coordinates the clip rectangle uses.
-            owner.VariableArray.RemoveScrollOffset(ref leftRectangle);
+            owner.VariableArray.RemoveScrollOffset(ref upperRectangle);
 
-            owner.VariableArray.RemoveScrollOffset(ref rightRectangle);
+            owner.VariableArray.RemoveScrollOffset(ref lowerRectangle);
 
-            if (e.ClipRectangle.IntersectsWith(leftRectangle) || e.ClipRectangle.IntersectsWith(rightRectangle))
+            if (e.ClipRectangle.IntersectsWith(upperRectangle) || e.ClipRectangle.IntersectsWith(lowerRectangle))
             {
                 if (Enabled)
                 {
                     var selectedHighBrush = owner.VariableArray.BrushProvider.BitHighSelected;
                     var selectedLowBrush = owner.VariableArray.BrushProvider.BitLowSelected;
 
-                    Color textBrush = owner.Row.UseCustomColors ?
+                    Color textColor = owner.Row.UseCustomColors ?
                         owner.Row.ForegroundColor :
                         owner.VariableArray.ColorProvider.BitTextUnselected;
                     if (owner.Row.IsSelected && owner.VariableArray.IsSelectedAsMainItem)
                     {
-                        textBrush = ReadOnly ? owner.VariableArray.ColorProvider.ReadOnlySelected :
+                        textColor = ReadOnly ? owner.VariableArray.ColorProvider.ReadOnlySelected :
                                                owner.VariableArray.ColorProvider.BitTextSelected;
                     }
 
-                    var textRectangle = leftRectangle;
-                    var backgroundRectangle = rightRectangle;
+                    var textRectangle = upperRectangle;
+                    var backgroundRectangle = lowerRectangle;
                     var backgroundBrush = selectedLowBrush;
                     // A set bit shows its number in the lower half and the high brush in the upper
                     // half; a cleared bit the reverse.
                     if (isBitSet) 
                     {
-                        textRectangle = rightRectangle;
-                        backgroundRectangle = leftRectangle;
+                        textRectangle = lowerRectangle;
+                        backgroundRectangle = upperRectangle;
                         backgroundBrush = selectedHighBrush;                        
                     }
                     e.Graphics.FillRectangle(backgroundBrush, backgroundRectangle);
@@ -206,7 +206,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                     if ((TextRenderer.MeasureText(e.Graphics, "00", owner.VariableArray.FontProvider.BitFont, size, TextFormatFlags.NoPadding | TextFormatFlags.PreserveGraphicsClipping).Width - 1) <= textRectangle.Width)
                     {
                         TextRenderer.DrawText(e.Graphics, bitString, owner.VariableArray.FontProvider.BitFont,
-                            textRectangle, textBrush,
+                            textRectangle, textColor,
                             TextFormatFlags.NoPadding | TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.SingleLine | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
                     }
 
@@ -253,13 +253,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 {
                     // Disabled bits draw each half twice, offset by one pixel, for an embossed
                     // look instead of a label.
-                    var lupRectangle = leftRectangle;
+                    var lupRectangle = upperRectangle;
                     lupRectangle.Inflate(-1, -1);
                     e.Graphics.FillRectangle(owner.VariableArray.BrushProvider.DisabledLeftUp, lupRectangle);
                     lupRectangle.Offset(1, 1);
                     e.Graphics.FillRectangle(owner.VariableArray.BrushProvider.DisabledRightDown, lupRectangle);
 
-                    lupRectangle = rightRectangle;
+                    lupRectangle = lowerRectangle;
                     lupRectangle.Inflate(-1, -1);
                     e.Graphics.FillRectangle(owner.VariableArray.BrushProvider.DisabledLeftUp, lupRectangle);
                     lupRectangle.Offset(1, 1);
