@@ -151,8 +151,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
           // The measuring area is unbounded, so the text is measured on one line at its full
           // width.
-          var foneInfo = new Size(int.MaxValue, int.MaxValue);
-          Size measuredText = TextRenderer.MeasureText(g, this.DisplayText, this.VariableArray.FontProvider.ControlCaptionFont, foneInfo, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix);
+          var proposedSize = new Size(int.MaxValue, int.MaxValue);
+          Size measuredText = TextRenderer.MeasureText(g, this.DisplayText, this.VariableArray.FontProvider.ControlCaptionFont, proposedSize, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter | TextFormatFlags.SingleLine | TextFormatFlags.NoPrefix);
           Size glyphSize = CheckBoxRenderer.GetGlyphSize(g, this.CheckState);
           // The width is the glyph, plus the text, plus 6 px of padding. For example, a 13 px
           // glyph and 60 px of text give 79.
@@ -198,15 +198,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     {
       get
       {
-        var mgr = this.VariableManager;
-        if(mgr.ValueConversionMode != ValueConversionMode.Source)
+        if (this.VariableManager.ValueConversionMode != ValueConversionMode.Source)
           return this.OffValue.ConvertedValue;
         return this.OffValue.SourceValue;
       }
       set
       {
-        var mgr = this.VariableManager;
-        if (mgr.ValueConversionMode == ValueConversionMode.Source)
+        if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
           this.OffValue.SourceValue = value;
         else this.OffValue.ConvertedValue = value;
       }
@@ -219,15 +217,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     {
       get
       {
-        var mgr = this.VariableManager;
-        if (mgr.ValueConversionMode != ValueConversionMode.Source)
+        if (this.VariableManager.ValueConversionMode != ValueConversionMode.Source)
           return this.OnValue.ConvertedValue;
         return this.OnValue.SourceValue;
       }
       set
       {
-        var mgr = this.VariableManager;
-        if (mgr.ValueConversionMode == ValueConversionMode.Source)
+        if (this.VariableManager.ValueConversionMode == ValueConversionMode.Source)
           this.OnValue.SourceValue = value;
         else this.OnValue.ConvertedValue = value;
       }
