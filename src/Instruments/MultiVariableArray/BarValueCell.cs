@@ -79,7 +79,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             base.GetObjectData(info, context);
             // The key name is kept distinct from the base class's version key so the two never
             // collide in the shared SerializationInfo.
-            info.AddValue("BarValueCellVersion", (int) 1);
+            info.AddValue("BarValueCellVersion", 1);
         }
         #endregion
 

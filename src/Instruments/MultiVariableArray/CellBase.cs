@@ -51,7 +51,7 @@ public abstract class CellBase :
             }
 
             isFocused = value;
-            ((InstrumentCore)VariableArray.Instrument).OnObjectChanged();
+            VariableArray.Instrument.OnObjectChanged();
         }
     }
 
