@@ -115,7 +115,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         /// <summary>
         /// This field is set when the property grid sets prevent of object changed event and the prevent is unset.
-        /// In this case, the <see cref="VariableArrayInstrument.OnObjectChanged"/> is called just after the prevent is unset. (ESDD-1688_1)
+        /// In this case, the <see cref="VariableArrayInstrument.OnObjectChanged"/> is called just after the prevent is unset.
         /// </summary>
         private bool fireObjectChangedAfterPreventing;
 
@@ -174,7 +174,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// or dragged and the changing is unfinished. It's set to <c>true</c> when the Script call sets the height or width
         /// or when the instrument is being resized. Prevent the <see cref="ObjectChanged"/> raised for Script call or resizing false.
         /// It can be set together with <see cref="PreventObjectChangedEvent"/>.
-        /// (ESDD-1688)
         /// </summary>
         private bool preventObjectChangedEvent;
 
@@ -2634,7 +2633,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// <summary>
         /// Gets or sets a flag that controls on setting the value of the property, the configured instrument raises
         /// the ObjectChanged event to let its container save the document.
-        /// (ESDD-1865)
         /// </summary>
         internal bool PreventObjectChangedEvent
         {
@@ -3880,7 +3878,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// <summary>
         /// On leave unlock the object changed event notification if resize event.
         /// This event is raised when the mouse leaves the instrument's client area or child window.
-        /// ESDD-1865.
         /// </summary>
         /// <param name="e">The EventArgs.</param>
         protected override void OnMouseLeave(EventArgs e)
@@ -4067,8 +4064,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 {
                     int virtualKey = (int)msg.WParam;
 
-                    // ESDD-1560
-                    // This forbid no-force value setting for horizontal bar. ESDD-1999.
+                    // This forbid no-force value setting for horizontal bar.
                     if (((Control.ModifierKeys & Keys.Control) == 0) && ((Control.ModifierKeys & Keys.Alt) == 0) && !this.VariableRowArray.IsCurrentlyEditing)
                     {
                         // Only the listed key codes start an edit. All other keys fall through to
@@ -4700,7 +4696,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         }
 
         /// <summary>
-        /// Handles the RowSelectionChanged event and reset the status of <see cref="VariableRowArray"/>. (ESDD-1746)
+        /// Handles the RowSelectionChanged event and reset the status of <see cref="VariableRowArray"/>.
         /// </summary>
         /// <param name="sender">The source of the event.</param>
         /// <param name="e">The <see cref="EventArgs"/> instance containing the event data.</param>
