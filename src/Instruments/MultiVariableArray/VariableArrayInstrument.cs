@@ -3099,27 +3099,27 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             Rectangle extent = this.ClientPosition;
 
-            int borderBorder = 0;
+            int borderThickness = 0;
 
             // Each enabled border adds its width on both sides, and each bevel that is not none
             // adds twice the bevel width. Example: width 2 with both bevels of 3 gives 4 + 6 + 6 =
             // 16.
             if (this.InstrumentBorder.Enabled)
             {
-                borderBorder = this.InstrumentBorder.Width * 2;
+                borderThickness = this.InstrumentBorder.Width * 2;
 
                 if (this.InstrumentBorder.BevelInnerStyle != BevelStyleConstants.bevelNone)
                 {
-                    borderBorder += this.InstrumentBorder.BevelWidth * 2;
+                    borderThickness += this.InstrumentBorder.BevelWidth * 2;
                 }
 
                 if (this.InstrumentBorder.BevelOuterStyle != BevelStyleConstants.bevelNone)
                 {
-                    borderBorder += this.InstrumentBorder.BevelWidth * 2;
+                    borderThickness += this.InstrumentBorder.BevelWidth * 2;
                 }
             }
 
-            extent.Height = value + borderBorder;
+            extent.Height = value + borderThickness;
             this.ClientPosition = extent;
         }
 
@@ -3130,25 +3130,25 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         void IRequiredExtentReceiver.SetWidth(int value)
         {
             Rectangle extent = this.ClientPosition;
-            int borderBorder = 0;
+            int borderThickness = 0;
 
             // Same border sum as in SetHeight, added to the width here.
             if (this.InstrumentBorder.Enabled)
             {
-                borderBorder = this.InstrumentBorder.Width * 2;
+                borderThickness = this.InstrumentBorder.Width * 2;
 
                 if (this.InstrumentBorder.BevelInnerStyle != BevelStyleConstants.bevelNone)
                 {
-                    borderBorder += this.InstrumentBorder.BevelWidth * 2;
+                    borderThickness += this.InstrumentBorder.BevelWidth * 2;
                 }
 
                 if (this.InstrumentBorder.BevelOuterStyle != BevelStyleConstants.bevelNone)
                 {
-                    borderBorder += this.InstrumentBorder.BevelWidth * 2;
+                    borderThickness += this.InstrumentBorder.BevelWidth * 2;
                 }
             }
 
-            extent.Width = value + borderBorder;
+            extent.Width = value + borderThickness;
             this.ClientPosition = extent;
         }
 
@@ -4897,15 +4897,15 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
             // The header uses the global fonts, not the instrument's custom fonts.
             this.Header.Lines.Item(0).Design.Font = this.GlobalProperties.HeaderCaptionFont;
-            Font textFontWrapperFont = this.GlobalProperties.TextFont;
-            this.Header.Lines.Item(1).Design.Font = textFontWrapperFont;
-            this.headerCellConversionMode.Design.Font = textFontWrapperFont;
-            this.headerCellDescription.Design.Font = textFontWrapperFont;
-            this.headerCellIncrements.Design.Font = textFontWrapperFont;
-            this.headerCellInstrumentName.Design.Font = textFontWrapperFont;
-            this.headerCellRange.Design.Font = textFontWrapperFont;
-            this.headerCellUnit.Design.Font = textFontWrapperFont;
-            this.headerCellVariableName.Design.Font = textFontWrapperFont;
+            Font globalTextFont = this.GlobalProperties.TextFont;
+            this.Header.Lines.Item(1).Design.Font = globalTextFont;
+            this.headerCellConversionMode.Design.Font = globalTextFont;
+            this.headerCellDescription.Design.Font = globalTextFont;
+            this.headerCellIncrements.Design.Font = globalTextFont;
+            this.headerCellInstrumentName.Design.Font = globalTextFont;
+            this.headerCellRange.Design.Font = globalTextFont;
+            this.headerCellUnit.Design.Font = globalTextFont;
+            this.headerCellVariableName.Design.Font = globalTextFont;
             this.NotifyChildWindowsChanged();
         }
 
