@@ -720,7 +720,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                                 // removes the originals afterwards.
                                 for (int i = 0; i < this.draggedRows.Count - variables.Count; i++)
                                 {
-                                    var row = (VariableRow)this.Instrument.Rows.CreateRow();
+                                    var row = this.Instrument.Rows.CreateRow();
                                     if (this.doInsertBefore)
                                     {
                                         this.Instrument.VariableRowArray.Rows.Insert(this.hitRow.Index, row);
@@ -1114,7 +1114,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (draggedRow == null)
             {
                 // The temporary row created here is only used in the loop condition.
-                draggedRow = (VariableRow)this.Instrument.Rows.CreateRow();
+                draggedRow = this.Instrument.Rows.CreateRow();
             }
 
             if (varRowArray.Header.ColumnHeader.Bounds.Contains(point) || this.Instrument.InstrumentBorder.QueryHitPointEx(point) == InstrRegionType.Titlebar)
@@ -1460,8 +1460,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                                                     // connection that is being kept, and then a warning
                                                     // is reported for it as well. A row exported
                                                     // unconnected has no main variable (no path).
-                                                    var set = ci.MainVariable as IVaDeviceVariableInfo;
-                                                    MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, set?.Path));
+                                                    var deviceVariable = ci.MainVariable as IVaDeviceVariableInfo;
+                                                    MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, deviceVariable?.Path));
                                                 }
 
                                                 if (ci.AdditionalWriteVariables != null && ci.AdditionalWriteVariables.Count > 0)
@@ -1479,12 +1479,12 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                                                         }
                                                         else
                                                         {
-                                                            var set = info as IVaDeviceVariableInfo;
-                                                            MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, set.Path));
+                                                            var deviceVariable = info as IVaDeviceVariableInfo;
+                                                            MessageHandler.Instance.SubmitMessage(new WarningConnectionImportFailed(this.Owner.Name, deviceVariable.Path));
                                                         }
                                                     }
 
-                                                    this.ConnectAsAdditionalWriteVariables(values, (VariableManagerAdditionalWrite)row.VariableManager);
+                                                    this.ConnectAsAdditionalWriteVariables(values, row.VariableManager);
                                                 }
                                             }
                                         }
