@@ -796,9 +796,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       }
       #endregion
       /// <summary>
-      /// Gets whether the current verb is a variable tab verb.
+      /// Gets whether the variable uses raw or VC-object conversion, so no real conversion applies.
       /// </summary>
-      private bool IsVariableTabVerb
+      private bool IsRawOrObjectConversion
       {
          get
          {
@@ -990,7 +990,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
          // Brackets follow interval notation: square for a closed end, round for an open one, as
          // in "[0 - 1) - text".
          sb.Append(this.IncludeMin ? "[" : "(");
-         if ((this.MinRangeValuePair.ConversionMode == ValueConversionMode.Converted) && (!this.IsVariableTabVerb))
+         if ((this.MinRangeValuePair.ConversionMode == ValueConversionMode.Converted) && (!this.IsRawOrObjectConversion))
          {
             sb.Append(this.MinRangeValuePair.ConvertedValue.ToStringOverride());
          }
@@ -999,7 +999,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             sb.Append(this.MinRangeValuePair.SourceValue.ToStringOverride());
          }
          sb.Append(" - ");
-         if ((this.MaxRangeValuePair.ConversionMode == ValueConversionMode.Converted) && (!this.IsVariableTabVerb))
+         if ((this.MaxRangeValuePair.ConversionMode == ValueConversionMode.Converted) && (!this.IsRawOrObjectConversion))
          {
             sb.Append(this.MaxRangeValuePair.ConvertedValue.ToStringOverride());
          }
