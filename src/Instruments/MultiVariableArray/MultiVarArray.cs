@@ -620,7 +620,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
       if (currentRowIndex >= 0 && currentColIndex >= 0)
       {
-        var mp = this.Rows[currentRowIndex][currentColIndex] as IMenuProvider;
+        IMenuProvider mp = this.Rows[currentRowIndex][currentColIndex];
         if (mp != null)
         {
           result = mp.GetContextMenuAndPosition(out pointNew);
@@ -2335,26 +2335,25 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         return;
       }
 
-      System.Windows.Forms.PaintEventArgs ev = e;
       // The clip state is saved because the headers and the scroll bar corner are excluded for the
       // cell pass below. Restoring it lets Header.Draw paint into those areas afterwards.
-      var gs = ev.Graphics.Save();
+      var gs = e.Graphics.Save();
 
       // The header areas are excluded from the clip, so the background fill and the cells never
       // paint over them. The headers are drawn last and stay on top.
-      if (ev.ClipRectangle.IntersectsWith(this.Header.RowHeader.Bounds))
+      if (e.ClipRectangle.IntersectsWith(this.Header.RowHeader.Bounds))
       {
-        ev.Graphics.ExcludeClip(this.Header.RowHeader.Bounds);
+        e.Graphics.ExcludeClip(this.Header.RowHeader.Bounds);
       }
 
-      if (ev.ClipRectangle.IntersectsWith(this.Header.ColumnHeader.Bounds))
+      if (e.ClipRectangle.IntersectsWith(this.Header.ColumnHeader.Bounds))
       {
-        ev.Graphics.ExcludeClip(this.Header.ColumnHeader.Bounds);
+        e.Graphics.ExcludeClip(this.Header.ColumnHeader.Bounds);
       }
 
-      if (ev.ClipRectangle.IntersectsWith(this.Header.RootCell.Bounds))
+      if (e.ClipRectangle.IntersectsWith(this.Header.RootCell.Bounds))
       {
-        ev.Graphics.ExcludeClip(this.Header.RootCell.Bounds);
+        e.Graphics.ExcludeClip(this.Header.RootCell.Bounds);
       }
 
       // A disabled control uses the provider's disabled background instead of BackColor. The
@@ -2371,21 +2370,21 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         {
           // The leak square is filled and then excluded, so row and column drawing cannot show
           // through the corner between the two bars.
-          if (ev.ClipRectangle.IntersectsWith(this.scrollBarLeak))
+          if (e.ClipRectangle.IntersectsWith(this.scrollBarLeak))
           {
-            ev.Graphics.FillRectangle(br, this.scrollBarLeak);
-            ev.Graphics.ExcludeClip(this.scrollBarLeak);
+            e.Graphics.FillRectangle(br, this.scrollBarLeak);
+            e.Graphics.ExcludeClip(this.scrollBarLeak);
           }
         }
 
-        ev.Graphics.FillRectangle(br, ev.ClipRectangle);
+        e.Graphics.FillRectangle(br, e.ClipRectangle);
       }
 
-      this.Rows.Draw(ev);
-      this.Columns.Draw(ev);
+      this.Rows.Draw(e);
+      this.Columns.Draw(e);
 
-      ev.Graphics.Restore(gs);
-      this.Header.Draw(ev);
+      e.Graphics.Restore(gs);
+      this.Header.Draw(e);
 
       // The corner is filled again after the header pass, using the actual scroll bar bounds
       // instead of the stored leak rectangle.
@@ -2535,7 +2534,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
       if (currentRowIndex >= 0 && currentColIndex >= 0)
       {
-        var mp = this.Rows[currentRowIndex][currentColIndex] as IMenuProvider;
+        IMenuProvider mp = this.Rows[currentRowIndex][currentColIndex];
         if (mp != null)
         {
           result = mp.GetContextMenuAndPosition(out pointNew);
