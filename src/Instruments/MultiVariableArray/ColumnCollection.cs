@@ -33,7 +33,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<int> wrapper = delegate { return ((Automation.IViColumns)this).Count; };
-                    return (int)m_STAInvoker.Call(wrapper);
+                    return m_STAInvoker.Call(wrapper);
                 }
 
                 // The validity check fails as a COMException so that automation clients get a COM
@@ -61,7 +61,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<Automation.IViColumn, torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants> wrapper = delegate(torneTec.Common.Automation.Enums.VariableArrayColumnTypeConstants x) { return ((Automation.IViColumns)this).Add(x); };
-                return (Automation.IViColumn)m_STAInvoker.Call(wrapper, VariableArrayColumnType);
+                return m_STAInvoker.Call(wrapper, VariableArrayColumnType);
             }
 
             using (new AutomationFlag(true))
@@ -82,7 +82,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<System.Collections.IEnumerator> wrapper = delegate { return ((Automation.IViColumns)this).GetEnumerator(); };
-                return (System.Collections.IEnumerator)m_STAInvoker.Call(wrapper);
+                return m_STAInvoker.Call(wrapper);
             }
 
             using (new AutomationFlag(true))
@@ -103,7 +103,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<Automation.IViColumn, int> wrapper = delegate(int x) { return ((Automation.IViColumns)this).Item(x); };
-                return (Automation.IViColumn)m_STAInvoker.Call(wrapper, Index);
+                return m_STAInvoker.Call(wrapper, Index);
+
             }
 
             using (new AutomationFlag(true))

@@ -41,7 +41,8 @@ internal class ComboBoxControl : ComboBox, IEditingControl
         Items.Add("Hallo4");
         Items.Add("Hallo5");
 
-        ((ListControl)this).SelectedIndex = 1;
+        SelectedIndex = 1;
+
     }
 
     protected override void OnCreateControl()

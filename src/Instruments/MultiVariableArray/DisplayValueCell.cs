@@ -34,7 +34,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants> wrapper = delegate { return ((Automation.IViDisplayCell)this).CellType; };
-                    return (torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants)m_STAInvoker.Call(wrapper);
+                    return m_STAInvoker.Call(wrapper);
                 }
 
                 using (new AutomationFlag(true))
@@ -58,7 +58,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<Automation.IViRangeCheck> wrapper = delegate { return ((Automation.IViDisplayCell)this).RangeCheck; };
-                    return (Automation.IViRangeCheck)m_STAInvoker.Call(wrapper);
+                    return m_STAInvoker.Call(wrapper);
+
                 }
 
                 using (new AutomationFlag(true))
