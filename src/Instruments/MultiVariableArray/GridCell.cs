@@ -53,8 +53,8 @@ public abstract class GridCell : CellBase
         {
             if (VariableArray.IsValid)
             {
-                var row = Row;
-                if (row is { IsValid: true })
+                if (Row is { IsValid: true })
+
                 {
                     return Row.Contains(this);
                 }
@@ -109,7 +109,7 @@ public abstract class GridCell : CellBase
     /// </summary>
     public override ContextMenuStrip GetContextMenu()
     {
-        ContextMenuStrip rowCxtBtm = GetContextMenuTop();
+        ContextMenuStrip menu = GetContextMenuTop();
         ContextMenuStrip optionsMenu = new GridCellContextMenu();
         ContextMenuStrip cellSubLevelMenu = GetCellSpecificContextMenuSubLevel();
         // An options submenu with no entries is shown disabled. Returning null leaves it enabled
@@ -130,16 +130,16 @@ public abstract class GridCell : CellBase
         ContextMenuStrip cellTopLevelMenu = GetCellSpecificContextMenuTopLevel();
         if( cellTopLevelMenu is not null)
         {
-            rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, cellTopLevelMenu, true);
+            menu = ContextMenuStripMerger.Merge(menu, cellTopLevelMenu, true);
         }
         else
         {
-            rowCxtBtm.Items.Add(new ToolStripSeparator());
+            menu.Items.Add(new ToolStripSeparator());
         }
-        rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, optionsMenu, false);
-        rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, base.GetContextMenu(), false);
-        rowCxtBtm = ContextMenuStripMerger.Merge(rowCxtBtm, GetContextMenuBottom(), true);
-        return rowCxtBtm;
+        menu = ContextMenuStripMerger.Merge(menu, optionsMenu, false);
+        menu = ContextMenuStripMerger.Merge(menu, base.GetContextMenu(), false);
+        menu = ContextMenuStripMerger.Merge(menu, GetContextMenuBottom(), true);
+        return menu;
     }
 
     public virtual ContextMenuStrip GetContextMenuBottom()

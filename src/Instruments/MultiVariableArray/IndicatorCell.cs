@@ -310,9 +310,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// </returns>
         protected internal override ContextMenuStrip GetCellSpecificContextMenuTopLevel()
         {
-            ContextMenuStrip res = null;
             // no context menu entries available
-            return res;
+            return null;
         }
 
         /// <summary>
@@ -378,8 +377,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 // compare.
                 if (((IValueAccessAsDouble)VariableManager).IsSupported)
                 {
-                    object workVal = ((IValueAccessAsObject)VariableManager).WorkPageValue;
-                    if (workVal is var workPageValue && workPageValue != null)
+                    object workPageValue = ((IValueAccessAsObject)VariableManager).WorkPageValue;
+                    if (workPageValue != null)
                     {
                         // Values counting as equal here need to differ by less than
                         // double.Epsilon, so in effect only exactly equal doubles are unchanged.
@@ -397,13 +396,14 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 }
                 else
                 {
-                    object workValString = ((IValueAccessAsObject)VariableManager).WorkPageValue;
-                    if (workValString is var workPageValString && workPageValString != null)
+                    object workPageValue = ((IValueAccessAsObject)VariableManager).WorkPageValue;
+                    if (workPageValue != null)
                     {
                         // String form: the current value is compared against the work-page value's
                         // ToStringOverride text with ordinal string equality.
                         newPropState =
-                            ((IValueAccessAsString)VariableManager).Value == workPageValString.ToStringOverride() ?
+                            ((IValueAccessAsString)VariableManager).Value == workPageValue.ToStringOverride() ?
+
                             ProposedCalibrationState.ActiveUnchanged :
                             ProposedCalibrationState.ActiveChanged;
                     }

@@ -595,10 +595,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     /// </summary>
     protected internal void OnListItemChanged()
     {
-      // The handler is copied into a local so that an unsubscribe between the null check and the
-      // call cannot cause a null invocation.
-      var handler = ListItemChanged;
-      handler?.Invoke(this, EventArgs.Empty);
+      ListItemChanged?.Invoke(this, EventArgs.Empty);
+
     }
 
     #endregion INotifyListItemChanged

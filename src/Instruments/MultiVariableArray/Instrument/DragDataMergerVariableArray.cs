@@ -33,9 +33,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Instrument
             if (rows != null && rows.Count > 0)
             {
                 dragRows = rows;
-                object dragData = dragRows;
                 // The row list itself is stored as the payload, not a copy of the rows.
-                clipboardTarget?.SetData(DragDropManager.VariableRowFormat, dragData);
+                clipboardTarget?.SetData(DragDropManager.VariableRowFormat, dragRows);
+
                 clipboardTarget?.RegisterDragSource(Format, this);
             }
         }
