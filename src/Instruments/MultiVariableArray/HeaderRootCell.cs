@@ -76,13 +76,13 @@ public class HeaderRootCell : HeaderElement, IInstrumentMouseInputReceiver, IMou
         {
             gp.AddEllipse( c );
 
-            using ( var path = new PathGradientBrush( gp ) )
+            using ( var gradientBrush = new PathGradientBrush( gp ) )
             {
-                path.SurroundColors = new[]
+                gradientBrush.SurroundColors = new[]
                                       {
                                           Owner.VariableArray.ColorProvider.HeaderGradientBegin
                                       };
-                path.CenterColor = Owner.VariableArray.ColorProvider.HeaderGradientEnd;
+                gradientBrush.CenterColor = Owner.VariableArray.ColorProvider.HeaderGradientEnd;
 
                 var colors = new[]
                              {
@@ -93,13 +93,13 @@ public class HeaderRootCell : HeaderElement, IInstrumentMouseInputReceiver, IMou
                 var cb = new ColorBlend();
                 cb.Colors = colors;
                 cb.Positions = new[] { 0, .8f, 1 };
-                path.InterpolationColors = cb;
+                gradientBrush.InterpolationColors = cb;
 
                 // Draw the header rect.
                 e.Graphics.FillRectangle( Owner.VariableArray.BrushProvider.HeaderGradientBegin, b );
                 // The solid fill first covers the parts of the rectangle that lie outside the
                 // ellipse, where the path brush paints nothing.
-                e.Graphics.FillRectangle( path, b );
+                e.Graphics.FillRectangle( gradientBrush, b );
 
                 e.Graphics.DrawLine(
                     Owner.VariableArray.PenProvider.CellBorder,

@@ -413,7 +413,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     {
       base.RefreshDisplay(sender, e);
 
-      LedState visibleState = null;
+      LedState matchingState = null;
 
       // Without an available value, or with no matching range, the default state is shown.
       IDrawingItem newVisibleState = this.defaultState;
@@ -422,18 +422,18 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
       {
         // The loop stops at the first match, so list order decides which state wins when ranges
         // overlap. Value is re-read for each state.
-        for(int i = 0; visibleState == null && i < this.ledStates.Count; i++)
+        for(int i = 0; matchingState == null && i < this.ledStates.Count; i++)
         {
           if(this.ledStates[i].IsValueInRange(this.Value, this.LEDRelevantConversionMode))
           {
-            visibleState = this.ledStates[i];
+            matchingState = this.ledStates[i];
           }
         }
 
 
-        if(visibleState != null)
+        if(matchingState != null)
         {
-          newVisibleState = visibleState;
+          newVisibleState = matchingState;
         }
       }
 
