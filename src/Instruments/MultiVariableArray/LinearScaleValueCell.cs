@@ -536,17 +536,17 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
           Overflow = OverflowState.InRange;
         }
 
-        var yBasePos = Painter.HorizontalPositionByValue(curVal);
+        var valuePixelPos = Painter.HorizontalPositionByValue(curVal);
         // Position is kept between 0 and the right edge of the remaining area, so out-of-range
         // values give a full or empty bar.
-        yBasePos = Math.Max(yBasePos, 0); //prevent negative positions
-        yBasePos = Math.Min(yBasePos, remainingRect.Right); //prevent out-of-painter area positions
+        valuePixelPos = Math.Max(valuePixelPos, 0); //prevent negative positions
+        valuePixelPos = Math.Min(valuePixelPos, remainingRect.Right); //prevent out-of-painter area positions
 
         if (Painter.ScaleRect.Width > 0)
         {
           // Width includes the value pixel; e.g. scale left 10 and value position 40 gives width
           // 31.
-          LeftSlideBarPart = new Rectangle(Painter.ScaleRect.Left, remainingRect.Top + 1, yBasePos - Painter.ScaleRect.Left + 1, remainingRect.Height - 1);
+          LeftSlideBarPart = new Rectangle(Painter.ScaleRect.Left, remainingRect.Top + 1, valuePixelPos - Painter.ScaleRect.Left + 1, remainingRect.Height - 1);
           CompleteSlideBar = new Rectangle(Painter.ScaleRect.Left, remainingRect.Top + 1, Painter.ScaleRect.Width, remainingRect.Height - 1);
         }
         else
@@ -557,11 +557,11 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
         // Only a real pixel change causes an invalidation, which keeps repainting small for
         // frequent value updates.
-        if (yBasePos != previousValuePixelPos)
+        if (valuePixelPos != previousValuePixelPos)
         {
           // Notify pixel change
-          ThumbPositionChanged(previousValuePixelPos, yBasePos);
-          previousValuePixelPos = yBasePos;
+          ThumbPositionChanged(previousValuePixelPos, valuePixelPos);
+          previousValuePixelPos = valuePixelPos;
         }
       }
       else

@@ -439,20 +439,20 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         /// </summary>
         public int CompareTo(object obj)
         {
-            int num = -1;
+            int result = -1;
             RangeCheckCell rangeCheckCell = obj as RangeCheckCell;
             if (rangeCheckCell != null)
             {
                 // Subtracting the enum values gives the ordering by their underlying numbers.
-                num = RangeCheckState - rangeCheckCell.RangeCheckState;
+                result = RangeCheckState - rangeCheckCell.RangeCheckState;
                 // When either cell has no variable manager, equal states compare as 0 with no
                 // tie-break.
-                if (num == 0 && VariableManager != null && rangeCheckCell.VariableManager != null)
+                if (result == 0 && VariableManager != null && rangeCheckCell.VariableManager != null)
                 {
-                    num = string.CompareOrdinal(VariableManager.DisplayName, rangeCheckCell.VariableManager.DisplayName);
+                    result = string.CompareOrdinal(VariableManager.DisplayName, rangeCheckCell.VariableManager.DisplayName);
                 }
             }
-            return num;
+            return result;
         }
 
         public override void DrawEnabled(PaintEventArgs e)
@@ -473,13 +473,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 if (rectangle.Height < rectangle.Width)
                 {
-                    int num = (rectangle.Width - rectangle.Height) / 2;
-                    rectangle = new Rectangle(rectangle.Left + num, rectangle.Top, rectangle.Height, rectangle.Height);
+                    int horizontalOffset = (rectangle.Width - rectangle.Height) / 2;
+                    rectangle = new Rectangle(rectangle.Left + horizontalOffset, rectangle.Top, rectangle.Height, rectangle.Height);
                 }
                 else
                 {
-                    int num2 = (rectangle.Height - rectangle.Width) / 2;
-                    rectangle = new Rectangle(rectangle.Left, rectangle.Top + num2, rectangle.Width, rectangle.Width);
+                    int verticalOffset = (rectangle.Height - rectangle.Width) / 2;
+                    rectangle = new Rectangle(rectangle.Left, rectangle.Top + verticalOffset, rectangle.Width, rectangle.Width);
                 }
             }
             // The triangle is computed in content coordinates and drawn in client coordinates.
@@ -487,34 +487,35 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             Color rangeCheckColor = Color.Black;
             // All three points start on the horizontal centre line, so any state other than
             // Overflow or Underflow collapses to a flat line.
-            float num3 = (float)(rectangle.Top + rectangle.Bottom) / 2f;
-            float y = num3;
-            float num4 = num3;
-            float centerX = (float)(rectangle.Left + rectangle.Right) / 2f;
+            float apexY = (rectangle.Top + rectangle.Bottom) / 2f;
+            float leftBaseY = apexY;
+            float rightBaseY = apexY;
+            float centerX = (rectangle.Left + rectangle.Right) / 2f;
+
             switch (RangeChecker.RangeCheckState)
             {
                 // Overflow puts the apex at the top and the base along the bottom, giving an up
                 // triangle.
                 case RangeCheckState.Overflow:
-                    num3 = rectangle.Top;
-                    y = rectangle.Bottom;
-                    num4 = rectangle.Bottom;
+                    apexY = rectangle.Top;
+                    leftBaseY = rectangle.Bottom;
+                    rightBaseY = rectangle.Bottom;
                     rangeCheckColor = ((!Row.IsSelected) ? base.VariableArray.ColorProvider.OverflowUnselected : base.VariableArray.ColorProvider.OverflowSelected);
                     break;
                 // Underflow puts the apex at the bottom and the base along the top, giving a down
                 // triangle.
                 case RangeCheckState.Underflow:
-                    num3 = rectangle.Bottom;
-                    y = rectangle.Top;
-                    num4 = rectangle.Top;
+                    apexY = rectangle.Bottom;
+                    leftBaseY = rectangle.Top;
+                    rightBaseY = rectangle.Top;
                     rangeCheckColor = ((!Row.IsSelected) ? base.VariableArray.ColorProvider.UnderflowUnselected : base.VariableArray.ColorProvider.UnderflowSelected);
                     break;
             }
             PointF[] points = new PointF[3]
             {
-                new PointF(centerX, num3),
-                new PointF(rectangle.Left, y),
-                new PointF(rectangle.Right, num4)
+                new PointF(centerX, apexY),
+                new PointF(rectangle.Left, leftBaseY),
+                new PointF(rectangle.Right, rightBaseY)
             };
             // Widens the bounding box by 1 px on each side and moves it up-left by 1 px before it
             // is passed to the shaded drawer.

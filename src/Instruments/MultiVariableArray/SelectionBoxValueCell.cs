@@ -135,20 +135,20 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
         public override void DrawEnabled(PaintEventArgs e)
         {
             base.DrawEnabled(e);
-            Rectangle rectangle = base.VariableArray.RemoveScrollOffset(ComboBoxRect);
-            Rectangle rectangle2 = base.VariableArray.RemoveScrollOffset(GlyphRect);
-            Rectangle clipRectangle = e.ClipRectangle;
+            Rectangle comboBoxRect = base.VariableArray.RemoveScrollOffset(ComboBoxRect);
+            Rectangle glyphRect = base.VariableArray.RemoveScrollOffset(GlyphRect);
             // Skips painting when the box lies outside the invalidated area or has collapsed to
             // zero size.
-            if (!clipRectangle.IntersectsWith(rectangle) || rectangle.Width <= 0 || rectangle.Height <= 0)
+            if (!e.ClipRectangle.IntersectsWith(comboBoxRect) || comboBoxRect.Width <= 0 || comboBoxRect.Height <= 0)
+
             {
                 return;
             }
             // Visual styles are used when available; otherwise the box is drawn by hand.
             if (ComboBoxRenderer.IsSupported)
             {
-                ComboBoxRenderer.DrawTextBox(e.Graphics, rectangle, "DropText", base.VariableArray.FontProvider.NumericInputFont, CurrentButtonState);
-                ComboBoxRenderer.DrawDropDownButton(e.Graphics, rectangle2, CurrentButtonState);
+                ComboBoxRenderer.DrawTextBox(e.Graphics, comboBoxRect, "DropText", base.VariableArray.FontProvider.NumericInputFont, CurrentButtonState);
+                ComboBoxRenderer.DrawDropDownButton(e.Graphics, glyphRect, CurrentButtonState);
                 return;
             }
             StringFormat stringFormat = new StringFormat
@@ -156,13 +156,13 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 Alignment = StringAlignment.Far,
                 Trimming = StringTrimming.EllipsisCharacter
             };
-            ControlPaint.DrawBorder(e.Graphics, rectangle, SystemColors.ActiveBorder, ButtonBorderStyle.Solid);
-            ControlPaint.DrawComboButton(e.Graphics, rectangle2, ButtonState.Normal);
-            rectangle.Inflate(-1, -1);
+            ControlPaint.DrawBorder(e.Graphics, comboBoxRect, SystemColors.ActiveBorder, ButtonBorderStyle.Solid);
+            ControlPaint.DrawComboButton(e.Graphics, glyphRect, ButtonState.Normal);
+            comboBoxRect.Inflate(-1, -1);
             // The text area stops short of the drop-down button so the text does not run under it.
-            rectangle.Width -= rectangle2.Width;
-            e.Graphics.FillRectangle(SystemBrushes.Window, rectangle);
-            e.Graphics.DrawString("DropText", base.VariableArray.FontProvider.NumericInputFont, SystemBrushes.WindowText, rectangle, stringFormat);
+            comboBoxRect.Width -= glyphRect.Width;
+            e.Graphics.FillRectangle(SystemBrushes.Window, comboBoxRect);
+            e.Graphics.DrawString("DropText", base.VariableArray.FontProvider.NumericInputFont, SystemBrushes.WindowText, comboBoxRect, stringFormat);
         }
 
         /// <summary>
@@ -194,7 +194,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 // its location must have the scroll offset removed.
                 Point p = new Point(ComboBoxRect.Left, ComboBoxRect.Top);
                 base.VariableArray.RemoveScrollOffset(ref p);
-                ComboBoxControl returnValue = new ComboBoxControl(this)
+                ComboBoxControl comboBoxControl = new ComboBoxControl(this)
                 {
                     Font = base.VariableArray.FontProvider.NumericInputFont,
                     Location = p,
@@ -203,8 +203,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 };
                 // Setting the parent adds the control to the array's child controls; the cell
                 // keeps no reference to it.
-                returnValue.Parent = base.VariableArray;
-                returnValue.Visible = true;
+                comboBoxControl.Parent = base.VariableArray;
+                comboBoxControl.Visible = true;
             }
         }
 
