@@ -45,8 +45,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<torneTec.Common.Automation.Enums.VariableArrayCellTypeConstants> callback = () => ((IViPushButtonCell)this).CellType;
-                    var applyer = m_STAInvoker.Call(callback);
-                    return applyer;
+                    return m_STAInvoker.Call(callback);
                 }
 
                 // The flag marks the access as coming from automation for as long as the using
@@ -76,8 +75,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<bool> callback = () => ((IViPushButtonCell)this).DisplayValue;
-                    var applyer = m_STAInvoker.Call(callback);
-                    return applyer;
+                    return m_STAInvoker.Call(callback);
                 }
 
                 using (new AutomationFlag(true))
@@ -94,8 +92,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 // the direct path on the calling thread.
                 if (m_STAInvoker.InvokeRequired)
                 {
-                    STAInvoker.STACallWrapperVoid<bool> applyer = delegate(bool param0)
-                    { ((IViPushButtonCell)this).DisplayValue = param0; };
+                    STAInvoker.STACallWrapperVoid<bool> applyer = delegate(bool newValue)
+                    { ((IViPushButtonCell)this).DisplayValue = newValue; };
                     m_STAInvoker.Call(applyer, value);
                     return;
                 }
@@ -122,8 +120,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<string> callback = () => ((IViPushButtonCell)this).Text;
-                    var applyer = m_STAInvoker.Call(callback);
-                    return applyer;
+                    return m_STAInvoker.Call(callback);
                 }
 
                 using (new AutomationFlag(true))
@@ -138,8 +135,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 if (m_STAInvoker.InvokeRequired)
                 {
-                    STAInvoker.STACallWrapperVoid<string> applyer = delegate(string param0)
-                    { ((IViPushButtonCell)this).Text = param0; };
+                    STAInvoker.STACallWrapperVoid<string> applyer = delegate(string newValue)
+                    { ((IViPushButtonCell)this).Text = newValue; };
                     m_STAInvoker.Call(applyer, value);
                     return;
                 }
@@ -166,8 +163,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<double> callback = () => ((IViPushButtonCell)this).ValueConverted;
-                    var applyer = m_STAInvoker.Call(callback);
-                    return applyer;
+                    return m_STAInvoker.Call(callback);
                 }
 
                 // Reads the converted half of the pair whatever conversion mode is active.
@@ -183,8 +179,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 if (m_STAInvoker.InvokeRequired)
                 {
-                    STAInvoker.STACallWrapperVoid<double> applyer = delegate(double param0)
-                    { ((IViPushButtonCell)this).ValueConverted = param0; };
+                    STAInvoker.STACallWrapperVoid<double> applyer = delegate(double newValue)
+                    { ((IViPushButtonCell)this).ValueConverted = newValue; };
                     m_STAInvoker.Call(applyer, value);
                     return;
                 }
@@ -211,8 +207,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<double> callback = () => ((IViPushButtonCell)this).ValueSource;
-                    var applyer = m_STAInvoker.Call(callback);
-                    return applyer;
+                    return m_STAInvoker.Call(callback);
                 }
 
                 // Reads the raw source half of the pair whatever conversion mode is active.
@@ -228,8 +223,8 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 if (m_STAInvoker.InvokeRequired)
                 {
-                    STAInvoker.STACallWrapperVoid<double> applyer = delegate(double param0)
-                    { ((IViPushButtonCell)this).ValueSource = param0; };
+                    STAInvoker.STACallWrapperVoid<double> applyer = delegate(double newValue)
+                    { ((IViPushButtonCell)this).ValueSource = newValue; };
                     m_STAInvoker.Call(applyer, value);
                     return;
                 }

@@ -131,7 +131,7 @@ public partial class RowHeaderCell : HeaderCell
         // falls through to the base class.
         if ( QueryHitPoint( new Point( e.X, e.Y ) ) == CellHitTypes.Content )
         {
-            ( (IConfigurable)this.row )?.Configure();
+            this.row?.Configure();
         }
         else
         {

@@ -46,7 +46,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 if (m_STAInvoker.InvokeRequired)
                 {
                     STAInvoker.STACallWrapper<int> caller = () => ((IViRows)this).Count;
-                    return (int)m_STAInvoker.Call(caller);
+                    return m_STAInvoker.Call(caller);
                 }
                 // The automation flag wraps the validity check and the internal call. The flag is
                 // passed true for the length of the script call and is disposed even when the
@@ -72,7 +72,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<IViRow> caller = ((IViRows)this).Add;
-                return (IViRow)m_STAInvoker.Call(caller);
+                return m_STAInvoker.Call(caller);
             }
             using (new AutomationFlag(true))
             {
@@ -117,7 +117,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             if (m_STAInvoker.InvokeRequired)
             {
                 STAInvoker.STACallWrapper<IEnumerator> caller = ((IViRows)this).GetEnumerator;
-                return (IEnumerator)m_STAInvoker.Call(caller);
+                return m_STAInvoker.Call(caller);
             }
             using (new AutomationFlag(true))
             {
@@ -139,7 +139,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 STAInvoker.STACallWrapper<IViRow, int> caller = ((IViRows)this).Item;
                 // Index is passed through the invoker as an argument rather than captured,
                 // matching the two-type-parameter wrapper.
-                return (IViRow)m_STAInvoker.Call(caller, Index);
+                return m_STAInvoker.Call(caller, Index);
             }
             using (new AutomationFlag(true))
             {
