@@ -320,7 +320,7 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             Rectangle rect = this.ButtonRect;
             this.VariableArray.RemoveScrollOffset(ref rect);
 
-            // Draw the border - see GDI*******:15911 - Variable array: enabled buttons will be hidden if other elements are selected.
+            // The button is drawn wherever it lies in the clip area, so enabled buttons stay visible while other elements are selected.
             if (e.ClipRectangle.IntersectsWith(rect) && rect.Width > 0 && rect.Height > 0)
             {
                 var flags = TextFormatFlags.PreserveGraphicsClipping | TextFormatFlags.EndEllipsis | TextFormatFlags.NoPrefix | TextFormatFlags.SingleLine | TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter;

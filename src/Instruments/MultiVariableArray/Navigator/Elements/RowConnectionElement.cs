@@ -22,17 +22,17 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Navigator.Elemen
         {
             this.row = row;
 
-            UpdateInstrumentIconElement();
+            UpdateConnectionState();
         }
 
         public override void UpdateContent()
         {
             base.UpdateContent();
 
-            UpdateInstrumentIconElement();
+            UpdateConnectionState();
         }
 
-        private void UpdateInstrumentIconElement()
+        private void UpdateConnectionState()
         {
             var variableManager = row.VariableManager;
             // A missing manager shows as unconnected with an empty tooltip.
