@@ -111,7 +111,7 @@ namespace torneTec.Visualization.PropertyGrid
                 {
                     return null;
                 }
-                return syncProperty.Value == SyncProperty.Min ? Convert.ToDouble(variableManager.MinWeak) : Convert.ToDouble(variableManager.MaxWeak);
+                return syncProperty.Value == SyncProperty.Min ? variableManager.MinWeak : variableManager.MaxWeak;
             }
         }
 

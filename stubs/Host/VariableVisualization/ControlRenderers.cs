@@ -269,9 +269,9 @@ namespace torneTec.Visualization.Instruments.VariableVisualization
 
             var upper = new Rectangle(rect.X, rect.Y, rect.Width, rect.Height / 2);
             var lower = new Rectangle(rect.X, upper.Bottom, rect.Width, rect.Height - upper.Height);
-            var inactive = Owner.IsReadOnly ? ButtonState.Inactive : ButtonState.Normal;
-            ControlPaint.DrawScrollButton(graphics, upper, ScrollButton.Up, pressed && pressedUp ? ButtonState.Pushed : inactive);
-            ControlPaint.DrawScrollButton(graphics, lower, ScrollButton.Down, pressed && !pressedUp ? ButtonState.Pushed : inactive);
+            var unpressedState = Owner.IsReadOnly ? ButtonState.Inactive : ButtonState.Normal;
+            ControlPaint.DrawScrollButton(graphics, upper, ScrollButton.Up, pressed && pressedUp ? ButtonState.Pushed : unpressedState);
+            ControlPaint.DrawScrollButton(graphics, lower, ScrollButton.Down, pressed && !pressedUp ? ButtonState.Pushed : unpressedState);
         }
 
         private void EndPress()

@@ -143,7 +143,7 @@ namespace torneTec.Common.VariableAccessLib
                 this.Owner?.RaiseConnectionAdded(info.Path);
             }
 
-            (this.Owner as IModifiedReciever)?.SetModified();
+            this.Owner?.SetModified();
         }
 
         public void ConnectAsAdditionalWriteVariables(IVaVariableInfos variables, VariableManagerAdditionalWrite variableManager)
@@ -159,7 +159,7 @@ namespace torneTec.Common.VariableAccessLib
                 .Select(i => this.VarAccessManager.GetVariableAccessor(i, VaVariableAccessType.WriteValue))
                 .ToList();
             variableManager.AdditionalWriteConnections.Add(accessors);
-            (this.Owner as IModifiedReciever)?.SetModified();
+            this.Owner?.SetModified();
         }
 
         public void DisconnectAllVariables(VariableManagerBase variableManager)
@@ -178,7 +178,7 @@ namespace torneTec.Common.VariableAccessLib
                 this.Owner?.RaiseConnectionDeleted(oldPath);
             }
 
-            (this.Owner as IModifiedReciever)?.SetModified();
+            this.Owner?.SetModified();
         }
 
         public void DisconnectVariables()
