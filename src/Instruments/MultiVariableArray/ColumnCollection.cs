@@ -104,7 +104,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             {
                 STAInvoker.STACallWrapper<Automation.IViColumn, int> wrapper = delegate(int x) { return ((Automation.IViColumns)this).Item(x); };
                 return m_STAInvoker.Call(wrapper, Index);
-
             }
 
             using (new AutomationFlag(true))

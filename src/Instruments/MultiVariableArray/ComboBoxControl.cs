@@ -42,7 +42,6 @@ internal class ComboBoxControl : ComboBox, IEditingControl
         Items.Add("Hallo5");
 
         SelectedIndex = 1;
-
     }
 
     protected override void OnCreateControl()

@@ -59,7 +59,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                 {
                     STAInvoker.STACallWrapper<Automation.IViRangeCheck> wrapper = delegate { return ((Automation.IViDisplayCell)this).RangeCheck; };
                     return m_STAInvoker.Call(wrapper);
-
                 }
 
                 using (new AutomationFlag(true))

@@ -54,7 +54,6 @@ public abstract class GridCell : CellBase
             if (VariableArray.IsValid)
             {
                 if (Row is { IsValid: true })
-
                 {
                     return Row.Contains(this);
                 }

@@ -403,7 +403,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                         // ToStringOverride text with ordinal string equality.
                         newPropState =
                             ((IValueAccessAsString)VariableManager).Value == workPageValue.ToStringOverride() ?
-
                             ProposedCalibrationState.ActiveUnchanged :
                             ProposedCalibrationState.ActiveChanged;
                     }

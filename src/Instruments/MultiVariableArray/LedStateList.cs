@@ -596,7 +596,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     protected internal void OnListItemChanged()
     {
       ListItemChanged?.Invoke(this, EventArgs.Empty);
-
     }
 
     #endregion INotifyListItemChanged

@@ -491,7 +491,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             float leftBaseY = apexY;
             float rightBaseY = apexY;
             float centerX = (rectangle.Left + rectangle.Right) / 2f;
-
             switch (RangeChecker.RangeCheckState)
             {
                 // Overflow puts the apex at the top and the base along the bottom, giving an up

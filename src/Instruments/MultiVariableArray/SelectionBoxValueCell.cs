@@ -140,7 +140,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
             // Skips painting when the box lies outside the invalidated area or has collapsed to
             // zero size.
             if (!e.ClipRectangle.IntersectsWith(comboBoxRect) || comboBoxRect.Width <= 0 || comboBoxRect.Height <= 0)
-
             {
                 return;
             }

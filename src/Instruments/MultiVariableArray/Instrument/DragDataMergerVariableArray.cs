@@ -35,7 +35,6 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray.Instrument
                 dragRows = rows;
                 // The row list itself is stored as the payload, not a copy of the rows.
                 clipboardTarget?.SetData(DragDropManager.VariableRowFormat, dragRows);
-
                 clipboardTarget?.RegisterDragSource(Format, this);
             }
         }
