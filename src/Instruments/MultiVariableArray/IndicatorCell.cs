@@ -247,20 +247,20 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
                     break;
             }
 
-            // ActiveUnchanged draws via DrawProposedChanged and ActiveChanged via
-            // DrawProposedActive, so the colours follow that pairing.
+            // An unchanged proposal draws the star in the active colour, a changed one in the
+            // changed colour.
             switch (proposedState)
             {
                 case ProposedCalibrationState.ActiveUnchanged:
                     if (refPageIndicator == RefPageIndicatorState.Off)
                     {
-                        DrawProposedChanged(e, ind);
+                        DrawProposedActive(e, ind);
                     }
                     break;
                 case ProposedCalibrationState.ActiveChanged:
                     if (refPageIndicator == RefPageIndicatorState.Off)
                     {
-                        DrawProposedActive(e, ind);
+                        DrawProposedChanged(e, ind);
                     }
                     break;
             }
