@@ -379,12 +379,11 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             if (control is Control ctrl2)
             {
-                // A combo box receives focus before it is shown, other controls are shown before
-                // they receive focus.
+                // A control takes the focus only once it is shown, a combo box as well.
                 if (control is ComboBox)
                 {
-                    ctrl2.Focus();
                     ctrl2.Visible = true;
+                    ctrl2.Focus();
                 }
                 else
                 {
