@@ -2634,11 +2634,11 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
     /// <summary>
     /// Moves the focus by offset rows, clamped to the first and last row. For example, from row 2
     /// with offset -5 the focus goes to row 0, and with 10 rows and offset +20 it goes to row 9.
-    /// The column focus, or the row header, is kept.
+    /// The column focus, or the row header, is kept. Without rows nothing moves.
     /// </summary>
     private void MoveSelection(int offset)
     {
-      if (offset == 0)
+      if (offset == 0 || this.Rows.Count == 0)
       {
         return;
       }
