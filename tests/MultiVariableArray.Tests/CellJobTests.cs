@@ -42,6 +42,15 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(42.0, host.Platform.Read(Path));
                 Assert.Equal(new[] { "Begin", "Value", "End" }, events);
                 Assert.Null(host.Instrument.VariableRowArray.ActiveEditingControl);
+
+                // An enumeration is edited in a combo box, which takes the keyboard focus.
+                PlatformVariable gear = host.Platform.AddVariable("Model/Engine/Gear");
+                gear.EnumerationValues.Add(0, "Off");
+                gear.EnumerationValues.Add(5, "Five");
+                host.Connect(gear);
+                Click(host, host.Row(1)[ValueColumn]);
+                Assert.True(host.Window.SendCommand(host.Instrument, "Visualization.VariableArray.EditingStart"));
+                Assert.True(Assert.IsAssignableFrom<ComboBox>(host.Instrument.VariableRowArray.ActiveEditingControl).Focused);
             }
         }
 
@@ -492,10 +501,14 @@ namespace MultiVariableArray.Tests
                 variable.ReferencePageStatus = VaRefPageStatusConstants.Inactive;
                 Assert.Equal("Off", Field(indicator, "refPageIndicator"));
 
+                // Only the star of a changed proposal takes the colour for a changed value (shades of
+                // navy in the stand-in host).
                 variable.DelayedAdjustmentActive = true;
                 Assert.Equal("ActiveUnchanged", Field(indicator, "proposedState"));
+                Assert.Equal(0, BluePixels(host, indicator));
                 variable.WorkPageValue = 25.0;
                 Assert.Equal("ActiveChanged", Field(indicator, "proposedState"));
+                Assert.NotEqual(0, BluePixels(host, indicator));
                 variable.DelayedAdjustmentActive = false;
                 Assert.Equal("Off", Field(indicator, "proposedState"));
             }
@@ -776,6 +789,8 @@ namespace MultiVariableArray.Tests
                 return b.GetPixel(1 + side * 7 / 10, (b.Height - side) / 2 + side * 7 / 10).ToArgb();
             }
         }
+
+        private static int BluePixels(TestHost host, GridCell cell) => Pixels(Snapshot(host, cell)).Count(c => Color.FromArgb(c).B - Color.FromArgb(c).R > 40);
 
         private static string Field(object target, string field) => target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(target).ToString();
 

@@ -248,6 +248,13 @@ namespace MultiVariableArray.Tests
                 Assert.Equal(new[] { 0 }, Selected(host));
                 Assert.Equal((0, 0), Focus(grid));
             }
+
+            // On an array without rows the up and down commands move nothing.
+            using (TestHost empty = new TestHost())
+            {
+                Send(empty, "SelectionOneDown");
+                Send(empty, "SelectionOneUp");
+            }
         }
 
         [Fact]
