@@ -379,17 +379,9 @@ namespace torneTec.Visualization.Instruments.MultiVariableArray
 
             if (control is Control ctrl2)
             {
-                // A control takes the focus only once it is shown, a combo box as well.
-                if (control is ComboBox)
-                {
-                    ctrl2.Visible = true;
-                    ctrl2.Focus();
-                }
-                else
-                {
-                    ctrl2.Visible = true;
-                    ctrl2.Focus();
-                }
+                // A control, a combo box as well, takes the focus only once it is shown.
+                ctrl2.Visible = true;
+                ctrl2.Focus();
             }
         }
 
